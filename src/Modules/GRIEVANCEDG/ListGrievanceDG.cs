@@ -1,0 +1,105 @@
+using Newtonsoft.Json.Linq;
+using LormeLin.Data;
+using LormeLin.Models;
+using System;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+
+
+namespace LormeLin.Modules.GRIEVANCEDG
+{
+    public partial class ListGrievanceDG : ContentPage
+    {
+        public void OnListItemClicked(object sender, EventArgs e)
+        {
+            // SelectedItem is cast directly, so a null selection or an item of another type throws
+            // here.
+            var selectedgrievance = (LormeLin.Models.ListGrievances)listGrievances.SelectedItem;
+            
+            if (selectedgrievance.gid.ToString()!="")
+            {
+
+                    // The status check ignores case. A rating of "0" or empty counts as unrated,
+                    // so only closed, unrated complaints keep an id for rating.
+                    if ((selectedgrievance.rating == "0" || selectedgrievance.rating == "") && selectedgrievance.status.ToUpper()=="CLOSED")
+                    {
+
+                        // This drops the first five characters of gid and throws if gid is shorter
+                        // than five. For example, a gid of "ABCDE123" gives "123".
+                        rate_gid = selectedgrievance.gid.Remove(0, 5);
+                      
+                        dynamic getListOfGrievance = new JObject();
+                        getListOfGrievance["srvcID"] = "F200";
+                        getListOfGrievance["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
+                        getListOfGrievance["tid"] = App.tid;
+                        getListOfGrievance["uid"] = App.uid;
+                        getListOfGrievance["utyp"] = App.utyp;
+                        // The server gets the shortened id, while the header below shows the full
+                        // gid.
+                        getListOfGrievance["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        RestService _restService = new RestService();
+                        _restService.CallService("ListOfGrievanceDG", getListOfGrievance);
+                        lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
+                        
+                    }
+                    else//Grievance Progress
+                    {
+                       
+                        // This request is the same as the one in the rated/open branch, so any
+                        // change to the payload must be made in both places.
+                        dynamic getListOfGrievance = new JObject();
+                        getListOfGrievance["srvcID"] = "F200";
+                        getListOfGrievance["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
+                        getListOfGrievance["tid"] = App.tid;
+                        getListOfGrievance["uid"] = App.uid;
+                        getListOfGrievance["utyp"] = App.utyp;
+                        getListOfGrievance["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        RestService _restService = new RestService();
+                        _restService.CallService("ListOfGrievanceDG", getListOfGrievance);
+                        lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
+                    }
+                
+               
+            }
+          
+        }
+
+        public async void OnShowAddNewGrievance(object sender, EventArgs e)
+        {
+            if(btnaddnewgrievance.Text== "Back")
+            {
+
+                panListViewInner.IsVisible = true;
+                panlistProgress.IsVisible = false;
+                btnaddnewgrievance.Text = "Add New";
+            }
+            if (btnaddnewgrievance.Text == "Back To List")
+            {
+
+                // The list panel is shown again and the progress panel hidden before the refresh,
+                // so the list reappears right away.
+                panListViewInner.IsVisible = true;
+                panlistProgress.IsVisible = false;
+                btnaddnewgrievance.Text = "Add New";
+               
+                lblprogressheader.Text = "Grievance Progress";
+                // The list is reloaded so that changes made while viewing progress appear.
+                OnListRefresh(null, null);
+
+            }
+            else
+            {
+                await Navigation.PushAsync(new GrievanceDG());
+            }
+           
+        }
+        
+        public void OnBackFromRating(object sender, EventArgs e)
+        {
+            panListViewInner.IsVisible = true;
+        }
+    }
+}

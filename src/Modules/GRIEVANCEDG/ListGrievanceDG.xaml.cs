@@ -1,0 +1,138 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using LormeLin.Data;
+using LormeLin.Models;
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LormeLin.Modules.GRIEVANCEDG
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ListGrievanceDG : ContentPage
+    {
+        public string rate_gid = "";
+        public int str_count;
+
+        protected override void OnAppearing()
+        {
+            showProgress();
+            base.OnAppearing();
+            hideProgress();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            showProgress();
+            hideProgress();
+        }
+
+        public ListGrievanceDG()
+        {
+            InitializeComponent();
+            loadGrievanceList();
+            panList.IsVisible = true;
+            panListViewInner.IsVisible = true;
+            panlistProgress.IsVisible = false;
+            panlistProgress.IsVisible = false;
+            App.ActiveMainLayoutLDG = this;
+        }
+
+        private void loadGrievanceList()
+        {
+            dynamic jObject = new JObject();
+            jObject["srvcID"] = "F200";
+            jObject["eventTyp"] = "LIST_GRIEVANCE_DG";
+            jObject["tid"] = App.tid;
+            jObject["uid"] = App.uid;
+            jObject["utyp"] = App.utyp;
+            new RestService().CallService("ListOfGrievanceDG", jObject);
+        }
+
+        public void OnLogout(object sender, EventArgs e)
+        {
+            showProgress();
+            Application.Current.MainPage = new NavigationPage(new Login());
+            hideProgress();
+        }
+
+        public void OnListRefresh(object sender, EventArgs e)
+        {
+            ListGrievances listGrievances = (ListGrievances)this.listGrievances.SelectedItem;
+            if (panlistProgress.IsVisible)
+            {
+                dynamic jObject = new JObject();
+                jObject["srvcID"] = "F200";
+                jObject["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
+                jObject["tid"] = App.tid;
+                jObject["uid"] = App.uid;
+                jObject["utyp"] = App.utyp;
+                jObject["gid"] = listGrievances.gid.Remove(0, 5);
+                new RestService().CallService("ListOfGrievanceDG", jObject);
+                lblprogressheader.Text = "Grievance Progress (" + listGrievances.gid + "-" + listGrievances.grievanceDetails + ")";
+                hideProgress();
+                panlistProgress.IsVisible = true;
+                return;
+            }
+            try
+            {
+                dynamic jObject1 = new JObject();
+                jObject1["srvcID"] = "F200";
+                jObject1["eventTyp"] = "LIST_GRIEVANCE_DG";
+                jObject1["tid"] = App.tid;
+                jObject1["uid"] = App.uid;
+                jObject1["utyp"] = App.utyp;
+                new RestService().CallService("ListOfGrievanceDG", jObject1);
+                hideProgress();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout stackMain;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout panList;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout panListViewInner11;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private Button btnaddnewgrievance;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private Button btnrefresh;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout panListViewInner;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private ListView listGrievances;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout panlistProgress;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private Label lblprogressheader;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private ListView listProgress;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout ForProgressBackground;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private StackLayout ForProgress;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private ActivityIndicator ToProgressBar;
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private Label lblLoad;
+    }
+}

@@ -1,0 +1,174 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.IO;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using LormeLin.Data;
+using LormeLin.Interfaces;
+
+namespace LormeLin.Modules.INFO_D
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class InfoAttachmentList : ContentPage
+    {
+        public InfoAttachmentList(int infoId)
+        {
+            InitializeComponent();
+
+            App.ActiveMainLayoutAL = this;
+
+            img1.Source = null;
+
+            dynamic ob = new JObject();
+
+            ob["srvcID"] = "F200";
+            ob["eventTyp"] = "INFO_ATTACHMENT";
+            ob["infoID"] = infoId;
+
+            RestService rs = new RestService();
+            rs.CallService("InfoAttachment", ob);
+        }
+
+        /// <summary>
+        /// Receives the reply to the request sent from the constructor; any exception, including a
+        /// missing key or a non-base64 payload, pops the page and shows a generic error.
+        /// </summary>
+        public async void OnDataReceived(Object oj)
+        {
+            try
+            {
+                JObject job = JObject.Parse(oj.ToString());
+
+                if (job["r_code"].ToString() == "0")
+                {
+                    // Only the first row's type decides how every row is handled; column 2 holds
+                    // the file type, column 0 the base64 content and column 1 the file name.
+                    string attachmentType = job["r_data"]["data_0"][0][2].ToString();
+                    attachmentType = attachmentType.ToUpper();
+                    int cnt = job["r_data"]["data_0"].Count();
+
+                    // Replies for any other event type fall through without closing the page.
+                    if (job["eventTyp"].ToString() == "INFO_ATTACHMENT")
+                    {
+                        if (attachmentType == "PNG" || attachmentType == "JPEG" || attachmentType == "JPG" || attachmentType == "GIF")
+                        {
+                            imageViewer.IsVisible = true;
+                            string baseImage = "";
+                            // Every row is read, but only row 0 is displayed; later rows just
+                            // overwrite baseImage.
+                            for(int i = 0; i < cnt; i++)
+                            {
+                                baseImage = job["r_data"]["data_0"][i][0].ToString();
+                                if (i == 0)
+                                {
+                                    // Copied into a local so the stream factory, which may run
+                                    // later, decodes the first image rather than whatever
+                                    // baseImage holds then.
+                                    string firstImage = baseImage;
+                                    img1.Source = ImageSource.FromStream(() => new MemoryStream(System.Convert.FromBase64String(firstImage)));
+                                }
+                            }
+
+                            // Null only when the loop never ran, so an empty row list closes the
+                            // page instead of showing a blank viewer.
+                            if (img1.Source == null)
+                            {
+                                imageViewer.IsVisible = false;
+                                await Navigation.PopAsync();
+
+                                img1.IsVisible = bxv1.IsVisible = false;
+                                return;
+                            }
+                        }
+                        else if (job["r_data"]["data_0"][0][2].ToString().ToUpper() == "PDF")
+                        {
+                            // The page is popped before the action sheet opens, so the sheet,
+                            // alerts and progress overlay are raised from a page already off the
+                            // navigation stack.
+                            await Navigation.PopAsync();
+                            HandlePdf(job["r_data"]["data_0"][0][0].ToString(), job["r_data"]["data_0"][0][1].ToString());
+                            return;
+                        }
+                        else
+                        {
+                            await Navigation.PopAsync();
+                            await DisplayAlert("Unsupported File Format", "File cannot be displayed !!", "OK");
+                            return;
+                        }
+                    }
+                }
+                else
+                {
+                    await Navigation.PopAsync();
+                    await DisplayAlert("Attachment", "No attachments", "Ok");
+                }
+            }
+            catch (Exception ex)
+            {
+                await Navigation.PopAsync();
+                await DisplayAlert("Attachment", "Some error occured", "Try agian");
+            }
+        }
+
+        /// <summary>
+        /// Decodes the whole PDF into memory before asking the user; a Cancel or dismissed sheet
+        /// does nothing further.
+        /// </summary>
+        async void HandlePdf(string pdf, string filename)
+        {
+            string extension = "pdf";
+            Byte[] bytes = Convert.FromBase64String(pdf);
+
+            Stream pdfstream = new MemoryStream(bytes);
+
+            string response = await DisplayActionSheet("PDF: What would you like to do?", "Cancel", null, "View", "Download");
+
+            if (response == "View")
+            {
+                string status = App.ViewFileFromDB(pdfstream, filename, extension);
+                // The literal "error" marks failure; any other value is treated as the saved file
+                // path to open.
+                if (status == "error")
+                {
+                    await DisplayAlert("Error Downloading", "Please check your internet and try again", "Ok");
+                }
+                else
+                {
+                    await DependencyService.Get<IOpenFileFromStorage>().OpenFile(status);
+                }
+            }
+            else if (response == "Download")
+            {
+                // The overlay stays visible until the success or failure alert is dismissed.
+                showProgress();
+
+                if (App.DownloadFileFromDB(pdfstream, filename, extension) == "error")
+                {
+                    await DisplayAlert("Error Downloading", "Please check your internet and try again", "Ok");
+                }
+                else
+                {
+                    await DisplayAlert("Downloaded", "File has been successfully downloaded.\nPlease check in Storage->ARSPARSH->Documents", "Ok");
+                }
+
+                hideProgress();
+            }
+        }
+
+        public void hideProgress()
+        {
+            ForProgress.IsVisible = false;
+            ToProgressBar.IsRunning = false;
+        }
+
+        public void showProgress()
+        {
+            ForProgress.IsVisible = true;
+            ToProgressBar.IsRunning = true;
+
+            lblLoad.Text = "Loading...";
+        }
+    }
+}

@@ -1,0 +1,114 @@
+#pragma warning disable 1591
+
+namespace LormeLin.Pages {
+    using System;
+    using System.IO;
+    using System.Linq;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    
+    
+    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class GrievanceAttachment : global::Xamarin.Forms.ContentPage {
+        
+        public GrievanceAttachment(string ID)
+        {
+            InitializeComponent();
+            App.ActiveMainLayoutGA = this;
+            dynamic obj = new Newtonsoft.Json.Linq.JObject();
+            obj["srvcID"] = "F200";
+            obj["eventTyp"] = "GET_NG_ATTACHMENT";
+            obj["gid"] = ID;
+
+            LormeLin.Data.RestService rs = new LormeLin.Data.RestService();
+            rs.CallService("NormalGrievanceAttachment", obj);
+            // The indicator is shown after the request is sent, so a reply that arrives very fast
+            // could hide it before it shows.
+            showProgress();
+        }
+
+        /// <summary>
+        /// Runs when the service reply arrives. It is async void, so callers cannot await it, and
+        /// any fault outside the try block would not reach them.
+        /// </summary>
+        public async void OnDataReceived(object oj)
+        {
+            hideProgress();
+            try
+            {
+                Newtonsoft.Json.Linq.JObject resp = Newtonsoft.Json.Linq.JObject.Parse(oj.ToString());
+                if (resp["r_code"].ToString() == "0")
+                {
+
+                    // Row 0 of data_0 is read before any check. An empty data_0 or a missing field
+                    // throws here and lands in the catch, which closes the page.
+                    string fileType = resp["r_data"]["data_0"][0][2].ToString().ToUpper();
+                    int total = resp["r_data"]["data_0"].Count();
+
+                    if (resp["eventTyp"].ToString() == "GET_NG_ATTACHMENT")
+                    {
+                        if (fileType == "PNG" || fileType == "JPEG" || fileType == "JPG" || fileType == "GIF")
+                        {
+
+
+                            byte[] imgByte = null;
+                            // Column 0 holds the file as Base64. Malformed text throws
+                            // FormatException, which the catch handles.
+                            imgByte = Convert.FromBase64String(resp["r_data"]["data_0"][0][0].ToString());
+
+                            // A fresh MemoryStream is built on each load from the same bytes,
+                            // because the image may read the stream more than once.
+                            xfImage.Source = ImageSource.FromStream(() =>
+                            {
+                                return new MemoryStream(imgByte);
+                            });
+
+
+                        }
+                        else
+                        {
+                            // The page is popped before the alert, so the alert is raised by a
+                            // page that has already left the stack.
+                            await Navigation.PopAsync();
+                            await DisplayAlert("Unsupported File Format", "File cannot be displayed !!", "OK");
+
+                        }
+
+
+                    }
+                }
+
+                else
+                {
+                    await Navigation.PopAsync();
+                    await DisplayAlert("Attachment", "No attachments", "Ok");
+                }
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+                await Navigation.PopAsync();
+                await DisplayAlert("Attachment", "Some error occured", "Try agian");
+            }
+
+
+        }
+
+        public void showProgress()
+        {
+            ForProgress.IsVisible = true;
+            ToProgressBar.IsRunning = true;
+            lblLoad.Text = "Loading...";
+        }
+
+        public void hideProgress()
+        {
+            ForProgress.IsVisible = false;
+            ToProgressBar.IsRunning = false;
+        }
+    }
+}
+#pragma warning restore 1591
