@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using LormeLin.Data;
-using LormeLin.Helpers;
 using LormeLin.Models;
 using Plugin.Share;
 using Plugin.Share.Abstractions;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LormeLin.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListOfGrievance : ContentPage
     {
 

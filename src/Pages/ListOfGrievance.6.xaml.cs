@@ -5,8 +5,10 @@ namespace LormeLin.Pages
 {
     public partial class ListOfGrievance : ContentPage
     {
-        private sealed partial class am
+        private sealed partial class GrievanceItemTemplate
         {
+            internal ListOfGrievance root;
+
             /// <summary>
             /// Builds one card per call, with every label bound by property name to the row's item.
             /// </summary>

@@ -4,16 +4,27 @@ using static Xamarin.Forms.Application;
 
 namespace LormeLin.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ListOfGrievance : ContentPage
 	{
-		/// <summary>
-		/// Page for listing grievances; its content and behavior come from the XAML.
-		/// </summary>
-		public ListOfGrievance()
-		{
-			// Must run first: builds the XAML-defined controls this page uses.
-			InitializeComponent();
-		}
+		private ActivityIndicator ToProgressBar;
+		private Button btnaddnewgrievance;
+		private Button btnaddrating;
+		private Button btnbackfromrating;
+		private Button btnrefresh;
+		private Image img1;
+		private Image img2;
+		private Label lblLoad;
+		private Label lblheaderrating;
+		private Label lblprogressheader;
+		private ListView listGrievances;
+		private ListView listProgress;
+		private StackLayout ForProgress;
+		private StackLayout ForProgressBackground;
+		private StackLayout panList;
+		private StackLayout panListViewInner;
+		private StackLayout panListViewInner11;
+		private StackLayout panNewRating;
+		private StackLayout panlistProgress;
+		private StackLayout stackMain;
 	}
 }

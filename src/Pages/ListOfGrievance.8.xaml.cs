@@ -1,11 +1,8 @@
 #pragma warning disable 105
 using Xamarin.Forms;
 
-using LormeLin.Resx;
 using Plugin.Share;
 using Plugin.Share.Abstractions;
-using LormeLin.DB;
-using LormeLin.CustomClasses;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Plugin.Permissions.Abstractions;
@@ -17,7 +14,9 @@ namespace LormeLin.Pages
 {
 	public partial class ListOfGrievance : global::Xamarin.Forms.ContentPage
 	{
-		private sealed partial class an {
+		private sealed partial class ProgressItemTemplate {
+			internal ListOfGrievance root;
+
 			/// <summary>
 			/// Builds one list row; each call makes a fresh cell with its own name scope, so the
 			/// name "lbl_status" is registered once per row and never clashes between rows.

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LormeLin.Code;
 using LormeLin.Data;
 using LormeLin.Pages;
 using System;

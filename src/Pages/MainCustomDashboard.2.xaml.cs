@@ -1,6 +1,5 @@
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json.Linq;
-using LormeLin.Controls;
 using LormeLin.Data;
 using System;
 using Xamarin.Forms;

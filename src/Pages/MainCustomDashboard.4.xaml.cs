@@ -1,11 +1,3 @@
-using Plugin.Media;
-using Plugin.Media.Abstractions;
-using Plugin.Permissions.Abstractions;
-using LormeLin.AllDataModels;
-using LormeLin.Constant;
-using LormeLin.CustomControl;
-using LormeLin.DataAccess;
-using LormeLin.NotificationManagers;
 using System;
 using System.Linq;
 using Xamarin.Forms;
@@ -13,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LormeLin.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainCustomDashboard : ContentPage
     {
         private StackLayout stackMain;
@@ -44,11 +35,6 @@ namespace LormeLin.Pages
         private StackLayout ForProgress;
         private ActivityIndicator ToProgressBar;
         private Label lblLoad;
-
-        public MainCustomDashboard()
-        {
-            InitializeComponent();
-        }   
 
         /// <summary>
         /// The root is an AbsoluteLayout, and the order children are added sets their stacking. The
@@ -236,82 +222,6 @@ namespace LormeLin.Pages
             Grid.SetRow(tile, row);
             Grid.SetColumn(tile, column);
             return tile;
-        }
-
-        async void onInfo(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new InfoDisseminatorList(), true);
-        }
-
-        async void onCPBO(object ob, EventArgs ev)
-        {
-           await Navigation.PushAsync(new CbpoFeedBackListPage(), true);
-        }
-
-        async void onUPAO(object ob, EventArgs ev)
-        {
-          await  Navigation.PushAsync(new UpaoFeedBackListPage(), true);
-        }
-
-        async void onSYVOLIN(object ob, EventArgs ev)
-        {
-          await  Navigation.PushAsync(new SyvolinList(), true);
-        }
-
-        async void onARGIS(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new ArgisList(), true);
-        }
-
-        async void onComplaints(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new ComplaintList(), true);
-        }
-        async void onVigilance(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new ComplaintList(), true);
-        }
-        async void onARCADRE(object ob, EventArgs ev)
-        {
-             await Navigation.PushAsync(new ArCadreOfficerList (), true);
-        }
-        async void onChangePassword(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new PressPage (), true);
-        }
-
-        async void onDG(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new UnitGrievanceList(), true);
-        }
-        async void onRECORDS(object ob, EventArgs ev)
-        {
-            await Navigation.PushAsync(new RecordsList(), true);
-        }
-        protected override bool OnBackButtonPressed()
-        {
-              // If the top page is anything other than MainDashboard, pop it and report the press
-              // as handled. Otherwise, including an empty stack, return false so the platform's
-              // default back action runs.
-              var checkBackIsHome = Navigation.NavigationStack.LastOrDefault();
-              if (checkBackIsHome != null)
-                {
-                var currntpage = Navigation.NavigationStack.LastOrDefault().GetType();
-              var thispage = typeof(MainDashboard);
-              if (currntpage != thispage)
-                {
-                    // PopAsync is not awaited, so true is returned at once and the platform does
-                    // not also act on the press.
-                    Navigation.PopAsync();
-                    return true;
-                }
-            }
-
-          return false;
-        }
-       async void onFAQ(object ob,EventArgs ev)
-        {
-              await Navigation.PushAsync(new QueriesDashboard(),true);
         }
     }
 }

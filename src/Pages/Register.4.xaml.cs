@@ -2,12 +2,10 @@ using System;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LormeLin.Utility;
 using System.Net.Security;
 using System.Linq;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
-using Plugin.LocalNotifications;
 using static LormeLin.Pages.Register;
 namespace LormeLin.Pages
 {
@@ -533,69 +531,6 @@ namespace LormeLin.Pages
             rootLayout.Children.Add(ForALertNOK);
 
             Content = rootLayout;
-        }
-
-        /// <summary>
-        /// Only this category shows the retirement date, last unit and next-of-kin fields. The
-        /// other two handlers do not set these fields themselves.
-        /// </summary>
-        void OnClickAR(object sender, EventArgs e)
-        {
-            stackMain.IsVisible = false;
-            registerLayout.IsVisible = true;
-            loadingpage.IsVisible = false;
-            lbl_usertype.Text = "Ex-servicemen (AR)";
-            // userType is a code string ("AR", "SERVING" or "EM") and is separate from the display
-            // label above.
-            userType = "AR";
-            labeldor.IsVisible = true;
-            dor.IsVisible = true;
-            labelULS.IsVisible = true;
-            pickerUnit.IsVisible = true;
-            labelNOK.IsVisible = true;
-            txtNOK.IsVisible = true;
-            labelRelation.IsVisible = true;
-            pickerRelation.IsVisible = true;
-            // While resendOTP is anything other than "NO", prv_form keeps the category it had
-            // before, so a resend does not overwrite it.
-            if (resendOTP == "NO")
-            {
-                prv_form = userType;
-            }
-            // FormBak and Resetdate run after userType and the field visibility are set. Keep this
-            // order in every category handler.
-            FormBak();
-            Resetdate();
-        }
-
-        void OnClickServing(object sender, EventArgs e)
-        {
-            stackMain.IsVisible = false;
-            registerLayout.IsVisible = true;
-            loadingpage.IsVisible = false;
-            lbl_usertype.Text = "Serving JCO/OR";
-            userType = "SERVING";
-            if (resendOTP == "NO")
-            {
-                prv_form = userType;
-            }
-            FormBak();
-            Resetdate();
-        }
-
-        void OnClickESM(object sender, EventArgs e)
-        {
-            stackMain.IsVisible = false;
-            registerLayout.IsVisible = true;
-            loadingpage.IsVisible = false;
-            lbl_usertype.Text = "ALL RANKS EX-SERVICEMEN (EM)";
-            userType = "EM";
-            if (resendOTP == "NO")
-            {
-                prv_form = userType;
-            }
-            FormBak();
-            Resetdate();
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Android.Manifest;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Newtonsoft.Json.Linq;
@@ -11,8 +10,6 @@ using LormeLin.Models;
 
 using System.Threading.Tasks;
 
-using Android.Provider;
-using LormeLin.Views;
 using LormeLin.Data;
 using System.Linq;
 using Newtonsoft.Json;

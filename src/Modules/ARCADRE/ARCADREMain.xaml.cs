@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Android.Views;
-using Java.Security;
 using Newtonsoft.Json;
 using Plugin.Share;
 using Plugin.Share.Abstractions;

@@ -12,7 +12,6 @@ using Plugin.Share;
 using Plugin.Share.Abstractions;
 using SkiaSharp;
 using Xamarin.Forms.Internals;
-using LormeLin.Services;
 using System.Runtime;
 
 namespace LormeLin.Modules.ARCADRE

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using LormeLin.Models;
 using System.Linq;
-using LormeLin.Renderers;
 namespace LormeLin.Modules.ARCAMS
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

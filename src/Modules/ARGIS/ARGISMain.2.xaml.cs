@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
-using LormeLin.Helpers;
 using LormeLin.Data;
 using Newtonsoft.Json;
 

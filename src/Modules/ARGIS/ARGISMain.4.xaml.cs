@@ -10,23 +10,12 @@ using Xamarin.Forms.Internals;
 
 namespace LormeLin.Modules.ARGIS
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ARGISMain : ContentPage
     {
         #region Variables
         int nDataFound;
         #endregion
-
         #region PageLoad
-        public ARGISMain()
-        {
-            InitializeComponent();
-            // Both loads start here without being awaited, so they run at the same time and share
-            // one loading overlay. Whichever finishes first hides the overlay while the other may
-            // still be waiting on the server.
-            GetloanData();
-            GetEmiStatus();
-        }
         #endregion
 
         #region Page_Back

@@ -9,8 +9,6 @@ using LormeLin.Pages;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
-using LormeLin.Modules.Commom;
-using LormeLin.HanlderTemp;
 
 namespace LormeLin.Modules.GRIEVANCEDG
 {

@@ -48,7 +48,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 if (attachmentvsimage.StyleId == null) {
                     attachmentvsimage.StyleId = "aaaa";
                 }
-                maingridlayoutsv.SetValue (Layout.PaddingProperty, new Thickness(2, 2, 2, 2));
+                maingridlayoutsv.SetValue (Xamarin.Forms.Layout.PaddingProperty, new Thickness(2, 2, 2, 2));
                 // A single star column and star row let the one child fill the whole cell.
                 col0.SetValue (ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
                 maingridlayoutsv.ColumnDefinitions.Add (col0);

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LormeLin.Modules.GRIEVANCEDG
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ListGrievanceDG : ContentPage
 	{
 	}

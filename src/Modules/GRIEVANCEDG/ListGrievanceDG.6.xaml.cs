@@ -4,15 +4,11 @@ using System.Net.Http;
 using SQLite;
 using SkiaSharp;
 using Xamarin.Forms.Xaml;
-using LormeLin.Modules.MAIN;
 using Plugin.LocalNotifications;
-using LormeLin.Modules.SURVEYOR;
-using LormeLin.Modules.REPORTSYSTEM;
 
 
 namespace LormeLin.Modules.GRIEVANCEDG
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ListGrievanceDG : ContentPage
 	{
 		// Builds one grievance row of the list: date, remarks, author and coloured status.

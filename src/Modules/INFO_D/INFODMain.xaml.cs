@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LormeLin.Data;
-using LormeLin.Resx;
 using System.Collections.Generic;
 using LormeLin.Models;
 using LormeLin.Pages;

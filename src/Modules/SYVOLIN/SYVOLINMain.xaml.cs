@@ -8,8 +8,6 @@ using LormeLin.Interfaces;
 using LormeLin.Data;
 using Newtonsoft.Json.Linq;
 using LormeLin.Models;
-using Android.Preferences;
-using Android.Content;
 using System.IO;
 
 namespace LormeLin.Modules.SYVOLIN

@@ -4,7 +4,6 @@ using Plugin.Share;
 using Plugin.Share.Abstractions;
 using LormeLin.Data;
 using LormeLin.Models;
-using LormeLin.Modules.GRIEVANCE;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -11,14 +11,10 @@ namespace LormeLin.Modules.VIGILANCE
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using LormeLin.Modules.VIGILANCE.Model;
-    using Plugin.Share.Abstractions;
-    using Plugin.Share;
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Linq;
     using Xamarin.Essentials;
-
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListGrievanceVigilance : ContentPage
     {
         int irefresh;
@@ -338,78 +334,6 @@ namespace LormeLin.Modules.VIGILANCE
             nameScope.RegisterName("ForProgress", ForProgress);
             nameScope.RegisterName("ToProgressBar", ToProgressBar);
             nameScope.RegisterName("lblLoad", lblLoad);
-        }
-
-        /// <summary>
-        /// Each appearance checks connectivity, sets the back button and reloads the current page
-        /// window. Coming back from a pushed page therefore refetches the list.
-        /// </summary>
-        protected override async void OnAppearing()
-        {
-            base.OnAppearing();
-
-
-            NetworkAccess accessType = Connectivity.NetworkAccess;
-            // Connectivity is compared through its enum name, so only NetworkAccess.None counts as
-            // offline. Local, ConstrainedInternet and Unknown all go on to the web request.
-            if (!accessType.ToString().Equals("None"))
-            {
-                // When saveLow is set the back button is hidden. Otherwise it stays visible and is
-                // titled "Logout".
-                if (ConfigCommonModel.saveLow)
-                    NavigationPage.SetHasBackButton(this, false);
-                else
-                {
-                    NavigationPage.SetHasBackButton(this, true);
-
-                    NavigationPage.SetBackButtonTitle(this, "Logout");
-                }
-                // Shows the loading overlay before the request. ProcessGrievanceList hides it
-                // again at its end, on both the filled and the empty path.
-                await this.Loading(true, "Loading...");
-                await ProcessGrievanceList(irefresh);
-            }
-            else
-            {
-                await this.CustomAlert("INTERNET_CONNECTION_MSG", "INTERNET__CONNECTION_HEADER", "Close");
-            }
-        }
-
-        void OnShowAddNewGrievance(object sender, EventArgs e)
-        {
-            try
-            {
-                Navigation.PushAsync(new GrievanceRegistration(0));
-            }
-            catch (Exception ex)
-            {
-
-
-
-                Console.WriteLine(ex.Message);
-                COMMON.Services.Services.RegisterErrorLog(ex.ToString());
-            }
-        }
-        /// <summary>
-        /// The refresh button is disabled while the request runs, so repeated taps cannot start
-        /// overlapping loads. It is enabled again only after the awaited load returns.
-        /// </summary>
-        async void OnListRefresh(object sender, EventArgs e)
-        {
-            NetworkAccess accessType = Connectivity.NetworkAccess;
-            if (!accessType.ToString().Equals("None"))
-            {
-                await Loading(true, "Loading...");
-                btnrefresh.IsEnabled = false;
-                // Refresh reuses the current start and end. After "Load More" it reloads the later
-                // window, not the first ten rows.
-                await ProcessGrievanceList(irefresh);
-                btnrefresh.IsEnabled = true;
-            }
-            else
-            {
-                await this.CustomAlert("INTERNET_CONNECTION_MSG", "INTERNET__CONNECTION_HEADER", "Close");
-            }
         }
         /// <summary>
         /// Fetches one window of grievances, from start to end inclusive as sent, and rebuilds the
@@ -1005,86 +929,6 @@ namespace LormeLin.Modules.VIGILANCE
             panlistProgress.IsVisible = false;
             ForProgress.IsVisible = false;
             ForProgressBackground.IsVisible = false;
-        }
-        /// <summary>
-        /// Loads the progress view first, then fetches the read details, then builds the detail
-        /// page. The loading overlay is cleared just before navigation.
-        /// </summary>
-        async void OnListItemClicked(object sender, EventArgs e)
-        {
-            NameValueCollection parameters = new NameValueCollection();
-            ItemTappedEventArgs e1 = e as ItemTappedEventArgs;
-            // The tapped item must be a GrievanceList; any other type leaves item null.
-            var item = e1.Item as GrievanceList;
-            NetworkAccess accessType = Connectivity.NetworkAccess;
-            if (!accessType.ToString().Equals("None"))
-            {
-                await Loading(true, "Loading...");
-               // istatus must hold an integer string, "0" for resolved rows, or Convert.ToInt32
-               // throws.
-               await ProcessGrievanceDetailStatusList(item.eidgrievancestatusid, Convert.ToInt32(item.istatus), item.id_gmarka);
-                parameters.Add("prmLanguage", ConfigCommonModel.language);
-                parameters.Add("prmUserid", ConfigCommonModel.UserId);
-                parameters.Add("prmGrievancestatusid", item.eidgrievancestatusid.ToString());
-                parameters.Add("prmAction", "READ");
-                GrievanceReadListModel GrievanceReadList = await ProcessController.GetAsync<GrievanceReadListModel>(COMMON.Services.Services.WebApiUrl+"Vigilance/GrievanceReadList", parameters);
-                // Only the first content record is used, and the response must contain at least
-                // one.
-                GrievanceReadList grievanceRead = GrievanceReadList.Content[0];
-                // Each header lookup uses Single(), so every stage code must appear exactly once
-                // in Header. A missing or repeated code throws InvalidOperationException, and the
-                // page is not pushed.
-                Page page = new CommonMessageAction(
-                    Convert.ToInt32(item.istatus),
-                    item.strheader,
-                    item.eidgrievancedate.ToString(),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "GRIEVANCERECEIVEDDATE").Single().esubject + " " + Convert.ToDateTime(item.edate).ToLongDateString(),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUETYPE").Single().esubject + " : " + item.etype,
-                    GrievanceReadList.Header.Where(x => x.estagecode == "TOPIC").Single().esubject + " : " + item.ecategorytype,
-                    GrievanceReadList.Header.Where(x => x.estagecode == "DESCRIPTION").Single().esubject + " : " + item.ecase,
-                    GrievanceReadList.Header.Where(x => x.estagecode == "SUPPORTINGDOCUMENT").Single().esubject + " : " + (grievanceRead.eimage1.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage1),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "SUPPORTINGDOCUMENT1").Single().esubject + " : " + (grievanceRead.eimage2.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage2),
-                        GrievanceReadList.Header.Where(x => x.estagecode == "SUPPORTINGDOCUMENT2").Single().esubject + " : " + (grievanceRead.eimage3.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage3),
-                        GrievanceReadList.Header.Where(x => x.estagecode == "ATTACHMENTS").Single().esubject,
-                    "NIL",
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES2").Single().esubject + " : " + (grievanceRead.eimage4.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage4),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES3").Single().esubject + " : " + (grievanceRead.eimage5.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage5),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES4").Single().esubject + " : " + (grievanceRead.eimage6.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage6),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES5").Single().esubject + " : " + (grievanceRead.eimage7.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage7),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES6").Single().esubject + " : " + (grievanceRead.eimage8.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage8),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES7").Single().esubject + " : " + (grievanceRead.eimage9.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage9),
-                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES8").Single().esubject + " : " + (grievanceRead.eimage10.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage10),
-                                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES9").Single().esubject + " : " + (grievanceRead.eimage11.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage11),
-                                    GrievanceReadList.Header.Where(x => x.estagecode == "ISSUES10").Single().esubject + " : " + (grievanceRead.eimage12.Equals("Nothing To Show") ? string.Empty : grievanceRead.eimage12),
-                    "",
-                    grievanceRead.eoffice1,
-                    grievanceRead.eoffice2,
-                    grievanceRead.eoffice3,
-                    grievanceRead.eoffice4,
-                    grievanceRead.eoffice5,
-                    grievanceRead.eoffice6,
-                    grievanceRead.eoffice7,
-                    grievanceRead.eoffice8,
-                    grievanceRead.eoffice9,
-                    grievanceRead.eoffice10,
-                    ConfigCommonModel.GetTerminology("_grievance_treatment_type", "GRIEVANCETREATMENTSTATUS"),
-                    item.ecasetype,
-                    item.ecaseid,
-                       "Grievance Alert",
-                       "Quarenex Emergency Alert",
-                        item.eidgrievancestatusid,
-                ConfigCommonModel.GetTerminology("_date_of_grievance", "Date Of Grievance")
-                    ) ;
-                    
-                // The overlay is dismissed before the push so it is not left showing behind the
-                // new page.
-                await Loading(); 
-                await Navigation.PushAsync(page);
-            }
-            else
-            {
-                await this.CustomAlert("INTERNET_CONNECTION_MSG", "INTERNET__CONNECTION_HEADER", "Close");
-            }
         }
         /// <summary>
         /// Builds the share text with a random link suffix: "123" plus three characters drawn from

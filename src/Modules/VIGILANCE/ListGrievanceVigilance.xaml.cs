@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using LormeLin.Modules.TravelSchedule;
 using Plugin.Share.Abstractions;
 using Xamarin.Forms;
 using System;

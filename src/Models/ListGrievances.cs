@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace Quarenex.Models
+namespace LormeLin.Models
 {
     public class ListGrievances
     {
@@ -26,6 +26,11 @@ namespace Quarenex.Models
             }
         }
         public string rating { get; set; }
+        public string grievanceType { get; set; }
+        public string category { get; set; }
+        public string btnID { get; set; }
+        public ImageSource attachment { get; set; }
+        public bool visibility { get; set; }
     }
     
        

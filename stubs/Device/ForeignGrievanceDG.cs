@@ -1,0 +1,8 @@
+// Stands in for another program's types that the kept fields of the piece src/Modules/GRIEVANCEDG/ListGrievanceDG.3
+// name (cont, contDetails, cont1, grivanceProgressList, sendGrievanceUpdate) and that nothing in this app calls.
+namespace LormeLin.Modules.GRIEVANCEDG
+{
+    public class HttpResult { }
+    public class GrievanceProgress { }
+    public class SendgrievanceUpdate { }
+}
