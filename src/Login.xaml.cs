@@ -71,6 +71,7 @@ namespace LormeLin
             // reach this instance.
             App.ActiveMainLayout = this;
             lbl_Register.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => OnRegisterClick()) });
+            lbl_Forgot.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => OnForgotClicked()) });
             lbl_ResetPwd.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => OnResetClicked()) });
             lbl_ReportProblem.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => OnReportClicked()) });
             lbl_Help.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => OnHelpClicked()) });

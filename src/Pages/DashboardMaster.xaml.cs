@@ -51,6 +51,7 @@ namespace LormeLin.Pages
                     MenuItems = new ObservableCollection<DashboardMenuItem>(new[]
                     {                    
                         new DashboardMenuItem { Id = 6, Title = "INFO/NOTICE DISSEMINATOR",Colour = "Navy" },
+                        new DashboardMenuItem { Id = 19, Title = "INFO/NOTICE DISS. (OTHERS)",Colour = "Navy" },
                         new DashboardMenuItem { Id = 0, Title = "ARGIS",Colour="Navy" },
                         new DashboardMenuItem { Id = 1, Title = "SYVOLIN" ,Colour="Navy" },
                         new DashboardMenuItem { Id = 2, Title = "CPBO" ,Colour="Navy" },
@@ -80,6 +81,7 @@ namespace LormeLin.Pages
                     MenuItems = new ObservableCollection<DashboardMenuItem>(new[]
                     {
                         new DashboardMenuItem { Id = 6, Title = "INFO/NOTICE DISSEMINATOR",Colour = "Navy" },
+                        new DashboardMenuItem { Id = 19, Title = "INFO/NOTICE DISS. (OTHERS)",Colour = "Navy" },
                         new DashboardMenuItem { Id = 0, Title = "ARGIS" ,Colour="Navy" },
                         new DashboardMenuItem { Id = 1, Title = "SYVOLIN",Colour="Navy" },
                         new DashboardMenuItem { Id = 2, Title = "CPBO",Colour="Navy" },

@@ -18,7 +18,7 @@ namespace LormeLin.Pages
         public void OnListItemClicked(object sender, EventArgs e)
         {
             var item = (ListGrievances)listGrievances.SelectedItem;
-            if (item.gid.ToString() != "")
+            if (item.gid != null && item.gid.ToString() != "")
             {
 
                 // A rating of "0" or an empty rating both count as not yet rated.

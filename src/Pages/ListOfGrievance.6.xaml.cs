@@ -89,6 +89,20 @@ namespace LormeLin.Pages
                 // Rows without an attachment then avoid a blank 500-unit area.
                 attachmentImage.SetBinding(VisualElement.IsVisibleProperty, "visibility");
 
+                // Opens the grievance's attachment: OnViewAttachment reads the raw id from
+                // CommandParameter. The "No Grievance Found" row has no btnID and shows no button.
+                var btnAttachment = new Button
+                {
+                    Text = "VIEW ATTACHMENT",
+                    HorizontalOptions = LayoutOptions.Start
+                };
+                btnAttachment.SetDynamicResource(VisualElement.StyleProperty, "buttonStyle");
+                btnAttachment.SetBinding(Button.CommandParameterProperty, "btnID");
+                btnAttachment.Clicked += root.OnViewAttachment;
+                var noId = new DataTrigger(typeof(Button)) { Binding = new Binding("btnID") { TargetNullValue = "" }, Value = "" };
+                noId.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
+                btnAttachment.Triggers.Add(noId);
+
                 var stl1 = new StackLayout
                 {
                     Children =
@@ -139,7 +153,8 @@ namespace LormeLin.Pages
                                 },
                                 new StackLayout
                                 {
-                                    Margin = new Thickness(5, 5, 5, 5)
+                                    Margin = new Thickness(5, 5, 5, 5),
+                                    Children = { btnAttachment }
                                 },
                                 new StackLayout
                                 {

@@ -50,15 +50,13 @@ namespace LormeLin.Pages
         {
             InitializeComponent();
             App.ActiveMainLayoutDASH = this;
-            // Unlike the parameterless constructor, only usertypes 3 and 1 set the grids; any
-            // other value leaves both at whatever the XAML declares.
+            // As in the parameterless constructor, usertype 3 gets GridAR and any other GridNormal.
             if (App.usertype == 3)
             {
                 GridNormal.IsVisible = false;
                 GridAR.IsVisible = true;
             }
             else
-                if (App.usertype == 1)
             {
                 GridNormal.IsVisible = true;
                 GridAR.IsVisible = false;

@@ -17,7 +17,7 @@ namespace LormeLin.Modules.ARGIS
         /// </summary>
         public void onPaymentStatus(object sender, EventArgs e)
         {
-            stackBack.IsVisible = stackPaymentStatus.IsVisible = true;
+            stackPaymentStatus.IsVisible = true;
             stackChoice.IsVisible = stackAnnualStatement.IsVisible = stackNoRecord.IsVisible = stackHbaUpdate.IsVisible = emiStatus.IsVisible = false;
             txtRN2.Text = "Regimental Number : " + App.regtno;
 
@@ -41,7 +41,7 @@ namespace LormeLin.Modules.ARGIS
 
         public void onHbaUpdate(object sender, EventArgs e)
         {
-            stackBack.IsVisible = stackHbaUpdate.IsVisible = true;
+            stackHbaUpdate.IsVisible = true;
             stackChoice.IsVisible = stackPaymentStatus.IsVisible = stackAnnualStatement.IsVisible = stackNoRecord.IsVisible = emiStatus.IsVisible = false;
 
             txtRN3.Text = "Regimental Number : " + App.regtno;
@@ -66,7 +66,7 @@ namespace LormeLin.Modules.ARGIS
             emistatusRegNo.Text = "Regimental Number: " + App.regtno;
             // The picker list is rebuilt each time this handler runs.
             loanPicker.ItemsSource = new List<string> { "HBA", "CAR", "TWO WHEELER", "MARRIAGE", "EDUCATION" };
-            stackBack.IsVisible = emiStatus.IsVisible = stackButtons.IsVisible = true;
+            emiStatus.IsVisible = stackButtons.IsVisible = true;
             stackChoice.IsVisible = stackAnnualStatement.IsVisible = stackNoRecord.IsVisible = stackPaymentStatus.IsVisible = stackHbaUpdate.IsVisible = false;
         }
         

@@ -149,9 +149,9 @@ namespace LormeLin.Modules.ARGIS
                             {
                                 stackNoRecord.IsVisible = stackButtons.IsVisible = false;
                                 stackReport.IsVisible = true;
-                                // The loan type label is fixed to "HBA" whatever type was picked.
+                                // The loan type label shows the type picked.
                                 // Each amount below falls back to "NA" when it is empty.
-                                txtTypeOfLoan.Text = "HBA";
+                                txtTypeOfLoan.Text = loanPicker.SelectedItem.ToString();
 
                                 // Calling ToString on a missing key throws, so a reply without
                                 // total_amt, amt_received or balance ends in the catch with some

@@ -28,10 +28,9 @@ namespace LormeLin.Modules.ARGIS
             var result = await this.DisplayAlert("Confirm Exit", "Do you want to exit?", "Yes", "No");
             if (result)
             {
-                // Pops the top modal page from the main page's navigation, so this only closes the
-                // screen when it was pushed modally.
+                // Back to the dashboard, as the hardware back does.
                 if (Application.Current.MainPage != null)
-                    await Application.Current.MainPage.Navigation.PopModalAsync();
+                    await BackButtonPressed();
             }
             else
             {

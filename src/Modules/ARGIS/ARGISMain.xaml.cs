@@ -21,6 +21,9 @@ namespace LormeLin.Modules.ARGIS
             txtOpenBal.Text = "Opening Balance As On 1st of April " + (year - 1).ToString();
             txtClose.Text= "Closing Balance As On 31st of March " + year.ToString();
             stackNoRecord.IsVisible=stackBack.IsVisible = false;
+            // On opening only the four tiles show; a tile shows its own section.
+            stackAnnualStatement.IsVisible = stackHbaUpdate.IsVisible = stackPaymentStatus.IsVisible = emiStatus.IsVisible = stackButtons.IsVisible = stackReport.IsVisible = false;
+            hideProgress();
         }
         public void OnGoBack(object sender, EventArgs w)
         {
@@ -33,7 +36,7 @@ namespace LormeLin.Modules.ARGIS
         public void onAnnualSubscription(object sender, EventArgs w)
         {
             
-            stackBack.IsVisible = stackAnnualStatement.IsVisible = true;
+            stackAnnualStatement.IsVisible = true;
             stackNoRecord.IsVisible = stackChoice.IsVisible = stackPaymentStatus.IsVisible = stackHbaUpdate.IsVisible = emiStatus.IsVisible = false;
             txtRN1.Text = "Regimental Number : "+App.regtno;
             JObject sendData = new JObject();

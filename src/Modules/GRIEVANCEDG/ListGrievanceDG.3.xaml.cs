@@ -150,6 +150,7 @@ namespace LormeLin.Modules.GRIEVANCEDG {
 
 			listGrievances = new ListView { HasUnevenRows = true };
 			listGrievances.ItemTapped += OnListItemClicked;
+			listGrievances.ItemTemplate = new DataTemplate(new da().LoadDataTemplate);
 
 			panListViewInner = new StackLayout {
 				Padding = new Thickness(2),
@@ -174,6 +175,7 @@ namespace LormeLin.Modules.GRIEVANCEDG {
 				HasUnevenRows = true,
 				BackgroundColor = backgroundColor
 			};
+			listProgress.ItemTemplate = new DataTemplate(LoadGrievanceItemTemplate);
 
 			panlistProgress = new StackLayout {
 				Padding = new Thickness(2),

@@ -19,7 +19,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
             // here.
             var selectedgrievance = (LormeLin.Models.ListGrievances)listGrievances.SelectedItem;
             
-            if (selectedgrievance.gid.ToString()!="")
+            if (selectedgrievance.gid != null && selectedgrievance.gid.ToString()!="")
             {
 
                     // The status check ignores case. A rating of "0" or empty counts as unrated,

@@ -213,6 +213,7 @@ namespace LormeLin.Modules.VIGILANCE
 
             listGrievances = new ListView { HasUnevenRows = true };
             listGrievances.ItemTapped += OnListItemClicked;
+            listGrievances.ItemTemplate = new DataTemplate(new bw().LoadDataTemplate);
 
             panListViewInner = new StackLayout
             {
@@ -234,6 +235,7 @@ namespace LormeLin.Modules.VIGILANCE
 
             lblprogressheader = new Label { Text = "Grievance Progress", Style = (Style)Resources["header"], HorizontalOptions = LayoutOptions.Center, FontSize = 20 };
             listProgress = new ListView { HasUnevenRows = true, BackgroundColor = (Color)Resources["backgroundColor"] };
+            listProgress.ItemTemplate = CreateGrievanceItemTemplate();
 
             panlistProgress = new StackLayout
             {

@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Linq;
+using LormeLin;
+using LormeLin.Pages;
+using Xunit;
+
+public class SignInTests
+{
+    // J2: empty fields, a wrong password, an expired registration, and the default password that leads to ChangePassword(1).
+    [Fact]
+    public void SignInChecksCredentialsExpiryAndDefaultPassword()
+    {
+        using var d = new AppDriver();
+        d.Click("btnlogin");
+        AccountTests.Alert(d, "Login", "Please Enter All Credentials");
+
+        string password = TestAccounts.Register(d, "21100001", 1);
+        TestAccounts.SignIn(d, "21100001", password + "x", 1);
+        AccountTests.Alert(d, "Wrong Credentials");
+        TestAccounts.SignIn(d, "21100001", password, 3);
+        AccountTests.Alert(d, "Wrong Credentials");
+
+        string old = TestAccounts.Register(d, "21100002", 1);
+        lock (d.Server.Store.Lock) d.Server.Store.FindUser("21100002").RegisterDate = DateTime.Today.AddDays(-367);
+        TestAccounts.SignIn(d, "21100002", old, 1);
+        AccountTests.Alert(d, "REGISTRATION EXPIRED");
+        Assert.IsType<Login>(d.Current);
+
+        TestAccounts.SignIn(d, "21100001", password, 1);
+        Assert.IsType<ChangePassword>(d.Current);
+        Assert.Equal("Default Password", d.Find<Xamarin.Forms.Label>("lbloldpassword").Text);
+    }
+
+    // J3: HELP brings the user manual; "Download" saves it as a PDF under GALVAVEL/Documents.
+    [Fact]
+    public void HelpManualIsDownloaded()
+    {
+        using var d = new AppDriver();
+        d.Tap("lbl_Help");
+        Assert.Equal("FILE IS READY", d.LastDialog.Title);
+        d.Answer("Download");
+        AccountTests.Alert(d, "Downloaded");
+        string file = Directory.GetFiles(Path.Combine(d.Storage, "GALVAVEL", "Documents")).Single();
+        Assert.Equal("%PDF", new string(File.ReadAllText(file).Take(4).ToArray()));
+    }
+}
