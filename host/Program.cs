@@ -1,4 +1,4 @@
-// The program's start: sets up the platform, starts the app against the given backend and runs its main thread.
+// The program's start, standing in for the phone's platform head (MainActivity): sets up the platform, starts the app against the given backend and runs its main thread.
 using System;
 using System.Linq;
 using System.Threading;
@@ -15,7 +15,7 @@ namespace LormeLin.Host
             if (string.IsNullOrEmpty(url))
             {
                 Console.Error.WriteLine("usage: LormeLin.Host --server http://HOST:PORT/app_service/appindex.php  (or set LORMELIN_REST_URL)");
-                Console.Error.WriteLine("Lines typed on standard input answer the oldest open dialog (a button's text, or a prompt's text).");
+                Console.Error.WriteLine("Lines typed on standard input answer the oldest open dialog (a button's text).");
                 return 2;
             }
             Startup.Init(url);

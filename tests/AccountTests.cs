@@ -8,26 +8,6 @@ using Xunit;
 
 public class AccountTests
 {
-    /// <summary>The newest alert has this title (and message); the user presses its button.</summary>
-    internal static void Alert(AppDriver d, string title, string message = null)
-    {
-        var alert = d.LastDialog;
-        Assert.True(alert != null && !alert.Answered, "no alert waiting");
-        Assert.Equal(title, alert.Title);
-        if (message != null) Assert.Equal(message, alert.Message);
-        d.Answer(true);
-    }
-
-    /// <summary>The visible button or tappable label of the front page showing this text.</summary>
-    static View ByText(AppDriver d, string text)
-    {
-        View Walk(Element e) =>
-            e is VisualElement v && !v.IsVisible ? null
-            : e is Button b && b.Text == text || e is Label l && l.Text == text ? (View)e
-            : ((IElementController)e).LogicalChildren.Select(Walk).FirstOrDefault(x => x != null);
-        return Walk(d.Current) ?? throw new System.InvalidOperationException("No '" + text + "' on " + d.Current);
-    }
-
     static string LastSms(AppDriver d, string number) => d.Server.Sms.Last(s => s.Number == number).Text;
 
     // J4: an ex-serviceman registers (unit list, captcha read off the picture, OTP with a resend) and signs in with the SMS password.
@@ -36,7 +16,7 @@ public class AccountTests
     {
         using var d = new AppDriver();
         d.Tap("lbl_Register");
-        d.Click(ByText(d, "All Ranks Ex-Servicemen"));
+        d.Click(d.ByText<View>("All Ranks Ex-Servicemen"));
         Assert.Equal("ALL RANKS EX-SERVICEMEN", d.Find<Label>("lbl_usertype").Text);
         Assert.Equal(new[] { "1st Battalion", "2nd Battalion", "3rd Battalion", "Regimental Centre" }, d.Find<Picker>("pickerUnit").Items);
         d.Type("txtname", "Thapa");
@@ -53,7 +33,7 @@ public class AccountTests
         };
         d.Type("captahaEntry", "wrong1");
         d.Click("btnregister");
-        Alert(d, "Wrong Captcha");
+        d.Alert("Wrong Captcha");
         Assert.Equal("", d.Find<Entry>("captahaEntry").Text);
         Assert.True(inked > 500, "the captcha is drawn again");
 
@@ -61,16 +41,16 @@ public class AccountTests
         d.Click("btnregister");
         Assert.True(d.Find<StackLayout>("panVerify").IsVisible);
         string first = LastSms(d, "9000041101");
-        d.Tap(ByText(d, "Resend OTP"));
-        Alert(d, "OTP RESENT");
+        d.Tap(d.ByText<View>("Resend OTP"));
+        d.Alert("OTP RESENT");
         string otp = LastSms(d, "9000041101").Substring(0, 6);
         Assert.NotEqual(first, LastSms(d, "9000041101"));
         d.Type("txtotp", otp == "000000" ? "111111" : "000000");
         d.Click("btnvalidateotp");
-        Alert(d, "ERROR");
+        d.Alert("ERROR");
         d.Type("txtotp", otp);
         d.Click("btnvalidateotp");
-        Alert(d, "MOBILE NUMBER VERIFIED");
+        d.Alert("MOBILE NUMBER VERIFIED");
         Assert.IsType<Login>(d.Current);
 
         string password = LastSms(d, "9000041101").Split(' ').Last();
@@ -85,16 +65,16 @@ public class AccountTests
     {
         using var d = new AppDriver();
         d.Tap("lbl_Register");
-        d.Click(ByText(d, "Serving JCO/OR"));
+        d.Click(d.ByText<View>("Serving JCO/OR"));
         Assert.Equal("SERVING JCO/OR", d.Find<Label>("lbl_usertype").Text);
         Assert.False(d.Find<Picker>("pickerUnit").IsVisible);
         d.Click("btnregister");
-        Alert(d, "Invalid Operation", "Please Enter all Input");
+        d.Alert("Invalid Operation", "Please Enter all Input");
         d.Tap("lbl_Login");
         Assert.IsType<Login>(d.Current);
 
         d.Tap("lbl_Register");
-        d.Click(ByText(d, "Serving Officer"));
+        d.Click(d.ByText<View>("Serving Officer"));
         Assert.Equal("SERVING OFFICER", d.Find<Label>("lbl_usertype").Text);
         d.Type("txtname", "Kumar");
         d.Type("txticno", "IC41100002");
@@ -106,7 +86,7 @@ public class AccountTests
         Assert.Equal(("REGISTERO", 3), ((string)request["eventTyp"], (int)request["registerType"]));
         d.Type("txtotp", "123");
         d.Click("btnvalidateotp");
-        Alert(d, "Invalid Operation", "Please Enter a Valid OTP");
+        d.Alert("Invalid Operation", "Please Enter a Valid OTP");
     }
 
     // J5: the password is reset with an OTP sent by SMS, then the new password signs in to the dashboard.
@@ -118,26 +98,26 @@ public class AccountTests
         d.Tap("lbl_ResetPwd");
         d.Type("txtuserid", "51100001");
         d.Click("btnSubmit");
-        Alert(d, "ERROR");                                   // no user type chosen
+        d.Alert("ERROR");                                   // no user type chosen
         d.Pick("pickerUserType", "SERVING JCO/OR");
         d.Click("btnSubmit");
         string otp = LastSms(d, "9000051101").Substring(0, 6);
         d.Type("txtOTP", otp == "000000" ? "111111" : "000000");
         d.Click("btnSubmitOTP");
-        Alert(d, "ERROR", "Wrong OTP, please check and try again.");
+        d.Alert("ERROR", "Wrong OTP, please check and try again.");
         d.Type("txtOTP", otp);
         d.Click("btnSubmitOTP");
         Assert.True(d.Find<StackLayout>("stackChange").IsVisible);
         d.Type("txtNewPassword", "Ab1!");
         d.Type("txtCPassword", "Ab1!");
         d.Click("btnSubmitChange");
-        Alert(d, "Error");
+        d.Alert("Error");
         d.Type("txtNewPassword", "Newpass1!");
         d.Click("btnSubmitChange");
-        Alert(d, "Password Mismatch");
+        d.Alert("Password Mismatch");
         d.Type("txtCPassword", "Newpass1!");
         d.Click("btnSubmitChange");
-        Alert(d, "SUCCESSFUL");
+        d.Alert("SUCCESSFUL");
         Assert.IsType<Login>(d.Current);
         TestAccounts.SignIn(d, "51100001", "Newpass1!", 1);
         Assert.IsType<MainCustomDashboard>(d.Current);
@@ -152,10 +132,10 @@ public class AccountTests
         d.Tap("lbl_Forgot");
         d.Type("txtuserid", "61100009");
         d.Click("btnSubmit");
-        Alert(d, "Error", "This number is not registered.");
+        d.Alert("Error", "This number is not registered.");
         d.Type("txtuserid", "61100001");
         d.Click("btnSubmit");
-        Alert(d, "ALERT");
+        d.Alert("ALERT");
         Assert.IsType<Login>(d.Current);
         string password = LastSms(d, "9000061101").Split(' ').Last();
         Assert.NotEqual(old, password);
@@ -172,10 +152,10 @@ public class AccountTests
         d.Type("txtuserid", "71100001");
         d.Type("txtdetails", "Cannot sign in");
         d.Click("btnSubmit");
-        Alert(d, "MISSING DETAILS");                         // no user type chosen
+        d.Alert("MISSING DETAILS");                         // no user type chosen
         d.Pick("pickerUserType", "ALL RANKS EX-SERVICEMAN");
         d.Click("btnSubmit");
-        Alert(d, "ALERT", "Your authority is informed about your problem.");
+        d.Alert("ALERT", "Your authority is informed about your problem.");
         Assert.IsType<Login>(d.Current);
         var problem = d.Server.Store.Problems.Single();
         Assert.Equal(("71100001", "2", "Cannot sign in"), (problem.UserId, problem.UserType, problem.Details));
@@ -192,23 +172,23 @@ public class AccountTests
         d.Type("txtoldpassword", "wrong");
         d.Type("txtnewpassword", "Own1!pass");
         Assert.True(d.Find<StackLayout>("ForALert").IsVisible);
-        d.Tap(ByText(d, "OK"));
+        d.Tap(d.ByText<View>("OK"));
         d.Type("txtcpassword", "Own1!pass");
         d.Type("txtscqAnswer", "Shillong");
         d.Click("btnSubmit");
-        Alert(d, "Wrong UserId");
+        d.Alert("Wrong UserId");
         d.Type("txtuserid", "81100001");
         d.Click("btnSubmit");
-        Alert(d, "Wrong Input", "Please enter the correct default password.");
+        d.Alert("Wrong Input", "Please enter the correct default password.");
         d.Type("txtoldpassword", password);
         d.Click("btnSubmit");
-        Alert(d, "Security Question");
+        d.Alert("Security Question");
         d.Pick("secutiryQuestion", "In which town were you born?");
         d.Click("btnSubmit");
-        Alert(d, "Success");
+        d.Alert("Success");
         Assert.IsType<Login>(d.Current);
         TestAccounts.SignIn(d, "81100001", password, 1);
-        Alert(d, "Wrong Credentials");
+        d.Alert("Wrong Credentials");
         TestAccounts.SignIn(d, "81100001", "Own1!pass", 1);
         Assert.IsType<MainCustomDashboard>(d.Current);
     }
@@ -219,24 +199,23 @@ public class AccountTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, "91100001", 2);
-        var menu = d.Find<ListView>("MenuItemsListView");
-        d.TapRow("MenuItemsListView", menu.ItemsSource.Cast<DashboardMenuItem>().ToList().FindIndex(i => i.Id == 9));
+        d.ChooseMenuItem(i => i.Id == 9);
         Assert.IsType<ChangePassword>(d.Current);
         Assert.Equal("Q. What is the name of your first school?", d.Find<Label>("lblsecurityquestion").Text);
         d.Type("txtuserid", "91100001");
         d.Type("txtoldpassword", "Wrong1!x");
         d.Type("txtnewpassword", "Second2@");
-        d.Tap(ByText(d, "OK"));
+        d.Tap(d.ByText<View>("OK"));
         d.Type("txtcpassword", "Second2@");
         d.Type("txtscqAnswer", "Army School");
         d.Click("btnSubmit");
-        Alert(d, "Wrong Input", "Please enter the correct old password.");
+        d.Alert("Wrong Input", "Please enter the correct old password.");
         d.Type("txtoldpassword", TestAccounts.OwnPassword);
         d.Click("btnSubmit");
-        Alert(d, "Security Answer");
+        d.Alert("Security Answer");
         d.Type("txtscqAnswer", TestAccounts.Answer.ToUpper());
         d.Click("btnSubmit");
-        Alert(d, "Success");
+        d.Alert("Success");
         TestAccounts.SignIn(d, "91100001", "Second2@", 2);
         Assert.IsType<MainCustomDashboard>(d.Current);
     }

@@ -3,9 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using HeadlessForms;
 using LormeLin.Host;
+using LormeLin.Pages;
+using Newtonsoft.Json.Linq;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
 
@@ -99,6 +103,33 @@ public sealed class AppDriver : IDisposable
         if (view.IsEnabled) Act(() => tap.SendTapped(view));
     }
 
+    /// <summary>Taps a dashboard tile: the named StackLayout holds the Frame that takes the tap.</summary>
+    public void TapTile(string name) => Tap(Find<StackLayout>(name).Children[0]);
+
+    /// <summary>The first visible button or label of type T showing this text, on the front page or inside within.</summary>
+    public T ByText<T>(string text, Element within = null) where T : View
+    {
+        T Walk(Element e) =>
+            e is VisualElement v && !v.IsVisible ? null
+            : e is T found && (e is Button b && b.Text == text || e is Label l && l.Text == text) ? found
+            : ((IElementController)e).LogicalChildren.Select(Walk).FirstOrDefault(x => x != null);
+        var root = within ?? Current;
+        return Walk(root) ?? throw new InvalidOperationException($"No {typeof(T).Name} '{text}' on {root}");
+    }
+
+    /// <summary>The element and everything inside it (shown or not) that is a T, in order.</summary>
+    public static IEnumerable<T> Descendants<T>(Element root) where T : Element =>
+        new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Descendants<Element>)).OfType<T>();
+
+    /// <summary>The entries of the dashboard's side menu.</summary>
+    public List<DashboardMenuItem> MenuItems => Find<ListView>("MenuItemsListView").ItemsSource.Cast<DashboardMenuItem>().ToList();
+
+    /// <summary>Taps the first side-menu entry that matches.</summary>
+    public void ChooseMenuItem(Predicate<DashboardMenuItem> match) => TapRow("MenuItemsListView", MenuItems.FindIndex(match));
+
+    /// <summary>The device's hardware back button.</summary>
+    public void PressHardwareBack() => Act(() => Application.Current.MainPage.SendBackButtonPressed());
+
     public void Pick(string name, string item)
     {
         var picker = Find<Picker>(name);
@@ -116,6 +147,30 @@ public sealed class AppDriver : IDisposable
     public void Answer(bool accept) { Open().Answer(accept); Pump(); }
     public void Answer(string button) { Open().Answer(button); Pump(); }
 
+    /// <summary>The newest alert waits with this title (and message); the user presses its accept button.</summary>
+    public void Alert(string title, string message = null)
+    {
+        var alert = LastDialog;
+        Assert.True(alert != null && !alert.Answered, "no alert waiting");
+        Assert.Equal(title, alert.Title);
+        if (message != null) Assert.Equal(message, alert.Message);
+        Answer(true);
+    }
+
+    /// <summary>Answers the PDF sheet with choice; returns the saved file's text (Download: GALVAVEL/Documents after the
+    /// "Downloaded" alert, View: GALVAVEL/Temp, the file opened).</summary>
+    public string AnswerPdfSheet(string sheet, string choice, string file)
+    {
+        Assert.Equal(sheet, LastDialog.Title);
+        Answer(choice);
+        string path = Path.Combine(Storage, "GALVAVEL", choice == "View" ? "Temp" : "Documents", file);
+        if (choice == "View") Assert.Equal(path, OpenedFiles.Last());
+        else Alert("Downloaded");
+        string text = File.ReadAllText(path);
+        Assert.StartsWith("%PDF", text);
+        return text;
+    }
+
     Dialog Open() => Platform.Dialogs.FirstOrDefault(d => !d.Answered) ?? throw new InvalidOperationException("No dialog is waiting for an answer");
 
     public IList<Uri> OpenedUris => Platform.OpenedUris;
@@ -130,6 +185,9 @@ public sealed class AppDriver : IDisposable
         Platform.Run(() => { for (int i = 0; i < ((ICollection)items).Count; i++) cells.Add(items[i]); });
         return cells;
     }
+
+    /// <summary>The texts of the list's row at index.</summary>
+    public string[] RowTexts(string listName, int index) => Texts(Cells(listName)[index]);
 
     public void TapRow(string listName, int index)
     {
@@ -150,6 +208,21 @@ public sealed class AppDriver : IDisposable
         }
         Walk(root);
         return texts.ToArray();
+    }
+
+    /// <summary>Sends a request to the backend as the app sends it; returns the reply's text.</summary>
+    public string PostToServer(JObject request) =>
+        new HttpClient().PostAsync(Server.Url, new StringContent(request.ToString())).Result.Content.ReadAsStringAsync().Result;
+
+    /// <summary>Puts a small teal PNG as the device's newest picture, &lt;storage&gt;/Pictures/fileName; returns its bytes.</summary>
+    public byte[] AddPicture(string fileName, int width, int height)
+    {
+        using var bitmap = new SKBitmap(width, height);
+        bitmap.Erase(SKColors.Teal);
+        byte[] png = bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        Directory.CreateDirectory(Path.Combine(Storage, "Pictures"));
+        File.WriteAllBytes(Path.Combine(Storage, "Pictures", fileName), png);
+        return png;
     }
 
     public void Dispose()

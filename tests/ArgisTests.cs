@@ -12,9 +12,7 @@ public class ArgisTests
     /// <summary>Signs in as a JCO/OR and taps the ARGIS tile of the dashboard: only the four tiles show.</summary>
     static void OpenArgis(AppDriver d, string icno)
     {
-        TestAccounts.SignInToDashboard(d, icno, 1);
-        d.Tap(d.Find<StackLayout>("stackGrid1").Children[0]);
-        Assert.IsType<ARGISMain>(d.Current);
+        TestAccounts.SignInAndOpenTile<ARGISMain>(d, icno, "stackGrid1");
         Assert.Equal(Tiles, AppDriver.Texts(d.Current));
     }
 
@@ -75,11 +73,10 @@ public class ArgisTests
 
         var back = (View)((StackLayout)NavigationPage.GetTitleView(d.Current)).Children[0];
         d.Tap(back);
-        Assert.Equal("Confirm Exit", d.LastDialog.Title);
-        d.Answer(true);
+        d.Alert("Confirm Exit");
         Assert.IsType<MainCustomDashboard>(d.Current);
 
-        d.Tap(d.Find<StackLayout>("stackGrid1").Children[0]);
+        d.TapTile("stackGrid1");
         d.Tap("stackGrid4");
         d.Pick("loanPicker", "HBA");
         Assert.Equal(new[] { "No Data Found", "No Loan Record Found" }, AppDriver.Texts(d.Current));

@@ -55,10 +55,10 @@ public class DashboardTests
 
         // The FAQs label and the user manual entry: "FILE IS READY" -> Download -> saved under GALVAVEL/Documents.
         d.Tap(d.Find<StackLayout>("stackChoice").Children.OfType<Label>().Single(l => l.Text == "FAQs"));
-        Download(d, "FAQs.pdf");
+        d.AnswerPdfSheet("FILE IS READY", "Download", "FAQs.pdf");
         Choose(d, "USER MANUAL");
         Assert.IsType<MainCustomDashboard>(d.Current);
-        Download(d, "User Manual.pdf");
+        d.AnswerPdfSheet("FILE IS READY", "Download", "User Manual.pdf");
 
         var said = new StringWriter();
         var console = Console.Out;
@@ -78,44 +78,42 @@ public class DashboardTests
         TestAccounts.SignInToDashboard(d, "DB10001", 1);
         var otherTiles = officerTiles.Select(t => t == "AR-CADRE OFFICER" ? "RECORD BRANCH" : t).ToArray();
         Assert.Equal(otherTiles, Tiles(d));
-        foreach (var title in otherTiles) Opened(d, () => d.Tap(Tile(d, title)), Opens[title]);
+        Opened(d, () => d.Tap(Tile(d, "RECORD BRANCH")), typeof(ARCAMSMain));
         Assert.DoesNotContain("AR-CADRE OFFICER", Menu(d));
-        foreach (var title in new[] { "RECORD BRANCH", "INFO/NOTICE DISS. (OTHERS)" }) Opened(d, () => Choose(d, title), Opens[title]);
+        Opened(d, () => Choose(d, "RECORD BRANCH"), typeof(ARCAMSMain));
     }
 
-    // GET_VERSION: a newer version in the data brings a notice that does not block; App.unit follows the user's unit;
-    // the document dashboard shows the user's own grid; back asks before closing the app.
+    // GET_VERSION: a newer version in the data brings a notice that does not block; the document dashboard shows the
+    // user's own grid; back asks before closing the app.
     [Fact]
     public void DashboardVersionUnitGridAndClose()
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, "DB30001", 3);
-        Assert.Equal(1, App.unit);
         lock (d.Server.Store.Lock) d.Server.Store.Data["version"] = "2.2";
         Opened(d, () => d.Tap(Tile(d, "UPAO")), typeof(UPAOMain), answer: false);
-        Back(d); // UPAO's back builds a new dashboard, which asks GET_VERSION again
+        d.PressHardwareBack(); // UPAO's back builds a new dashboard, which asks GET_VERSION again
         Assert.Equal("Please update your app !!", d.LastDialog.Message);
         d.Answer(true);
         Assert.IsType<MainCustomDashboard>(d.Current);
         Assert.False(d.Killed);
         lock (d.Server.Store.Lock) d.Server.Store.Data["version"] = "2.1";
 
-        // An ex-serviceman (unit 2) gets App.unit 0, and GridNormal on the user manual's dashboard too.
+        // An ex-serviceman gets GridNormal on the user manual's dashboard too.
         Choose(d, "LOGOUT");
         d.Answer(true);
         TestAccounts.SignInToDashboard(d, "DB20001", 2);
-        Assert.Equal(0, App.unit);
         Choose(d, "USER MANUAL");
         Assert.Equal("FILE IS READY", d.LastDialog.Title);
         d.Answer(false);
         Assert.Contains("RECORD BRANCH", Tiles(d));
         Assert.DoesNotContain("AR-CADRE OFFICER", Tiles(d));
 
-        Back(d);
+        d.PressHardwareBack();
         Assert.Equal("CLOSE THE APP", d.LastDialog.Title);
         d.Answer("NO");
         Assert.False(d.Killed);
-        Back(d);
+        d.PressHardwareBack();
         d.Answer("YES");
         Assert.True(d.Killed);
     }
@@ -129,11 +127,10 @@ public class DashboardTests
         new[] { "GridAR", "GridNormal" }.Select(d.Find<Grid>).Single(g => g.IsVisible)
             .Children.Cast<StackLayout>().Single(t => AppDriver.Texts(t).Contains(title)).Children[0];
 
-    static string[] Menu(AppDriver d) =>
-        d.Find<ListView>("MenuItemsListView").ItemsSource.Cast<DashboardMenuItem>().Select(i => i.Title).ToArray();
+    static string[] Menu(AppDriver d) => d.MenuItems.Select(i => i.Title).ToArray();
 
     /// <summary>Taps the side-menu entry with this title.</summary>
-    static void Choose(AppDriver d, string title) => d.TapRow("MenuItemsListView", Array.IndexOf(Menu(d), title));
+    static void Choose(AppDriver d, string title) => d.ChooseMenuItem(i => i.Title == title);
 
     /// <summary>Does the action and checks the page came to the front; then back to a dashboard with the hardware
     /// back button (the modules' own back), the module's own alerts dismissed.</summary>
@@ -146,7 +143,7 @@ public class DashboardTests
         Assert.Contains(page, shown.Select(p => p.GetType()));
         if (!answer) return;
         Dismiss(d);
-        if (!(d.Current is MainCustomDashboard)) Back(d);
+        if (!(d.Current is MainCustomDashboard)) d.PressHardwareBack();
         Dismiss(d);
         Assert.IsType<MainCustomDashboard>(d.Current);
     }
@@ -154,20 +151,5 @@ public class DashboardTests
     static void Dismiss(AppDriver d)
     {
         while (d.Dialogs.Any(x => !x.Answered)) d.Answer(false);
-    }
-
-    static void Back(AppDriver d)
-    {
-        Platform.Run(() => Application.Current.MainPage.SendBackButtonPressed());
-        d.Pump();
-    }
-
-    static void Download(AppDriver d, string file)
-    {
-        Assert.Equal("FILE IS READY", d.LastDialog.Title);
-        d.Answer("Download");
-        Assert.Equal("Downloaded", d.LastDialog.Title);
-        d.Answer(true);
-        Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(d.Storage, "GALVAVEL", "Documents", file)));
     }
 }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LormeLin.Modules.GRIEVANCEDG;
 using LormeLin.Pages;
 using Newtonsoft.Json.Linq;
-using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
 
@@ -14,18 +12,8 @@ public class DgVigilanceTests
 {
     const string DgTile = "stackGrid8", VigilanceTile = "stackGrid20";
 
-    static void OpenTile(AppDriver d, string tile) => d.Tap(d.Find<StackLayout>(tile).Children[0]);
-
-    static Button ButtonWithText(AppDriver d, string text) =>
-        Descendants(d.Current).OfType<Button>().First(b => b.Text == text);
-
-    static IEnumerable<Element> Descendants(Element e) =>
-        new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
-
-    static string[] Row(AppDriver d, string list, int i) => AppDriver.Texts(d.Cells(list)[i]);
-
     static Color StatusColor(AppDriver d, string list, int i) =>
-        Descendants(d.Cells(list)[i]).OfType<Label>().Single(l => l.StyleId == "lbl_status").TextColor;
+        AppDriver.Descendants<Label>(d.Cells(list)[i]).Single(l => l.StyleId == "lbl_status").TextColor;
 
     /// <summary>Files a grievance for icno through the backend, as the form sends it (no photo).</summary>
     static void File(AppDriver d, string icno, string eventTyp, string details, int complaintId = 10)
@@ -35,19 +23,7 @@ public class DgVigilanceTests
             ["srvcID"] = "F100", ["eventTyp"] = eventTyp, ["details"] = details, ["complaintId"] = complaintId,
             ["uid"] = d.Server.Store.FindUser(icno).Uid, ["regtlno"] = icno, ["attach"] = new JObject(), ["type"] = "3"
         };
-        string reply = new System.Net.Http.HttpClient().PostAsync(d.Server.Url, new System.Net.Http.StringContent(q.ToString())).Result.Content.ReadAsStringAsync().Result;
-        Assert.Equal("0", (string)JObject.Parse(reply)["r_code"]);
-    }
-
-    /// <summary>A small real PNG as the newest picture of the device.</summary>
-    static byte[] Photo(AppDriver d)
-    {
-        using var bitmap = new SKBitmap(8, 8);
-        bitmap.Erase(SKColors.Teal);
-        byte[] png = bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
-        Directory.CreateDirectory(Path.Combine(d.Storage, "Pictures"));
-        System.IO.File.WriteAllBytes(Path.Combine(d.Storage, "Pictures", "IMG_7.png"), png);
-        return png;
+        Assert.Equal("0", (string)JObject.Parse(d.PostToServer(q))["r_code"]);
     }
 
     /// <summary>Answers the notice of the form just opened by "Add New" and checks its question.</summary>
@@ -56,7 +32,7 @@ public class DgVigilanceTests
         d.Click("btnaddnewgrievance");
         Assert.Equal(question, d.Find<Label>("alertLblQ").Text);
         Assert.True(d.Find<View>("ForAlert").IsVisible);
-        d.Click(ButtonWithText(d, answer));
+        d.Click(d.ByText<Button>(answer));
     }
 
     // J12 file: the notice (No leads to the dashboard, Yes to the form), content missing, type, photo, submit, list.
@@ -65,11 +41,11 @@ public class DgVigilanceTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, "DG0101", 1);
-        OpenTile(d, DgTile);
+        d.TapTile(DgTile);
         AnswerNotice(d, "Do you agree that you have used the Normal Grievance?", "No");
         Assert.IsType<MainCustomDashboard>(d.Current);
 
-        OpenTile(d, DgTile);
+        d.TapTile(DgTile);
         AnswerNotice(d, "Do you agree that you have used the Normal Grievance?", "Yes");
         Assert.False(d.Find<View>("ForAlert").IsVisible);
         d.Click("btnsavegrievance");
@@ -78,15 +54,14 @@ public class DgVigilanceTests
 
         d.Pick("pickerTypeOfComplaint", "Suggestion");
         d.Type("txtdetails", "Canteen hours at the depot");
-        byte[] png = Photo(d);
+        byte[] png = d.AddPicture("IMG_7.png", 8, 8);
         d.Click("btnsavegrievance1");
         d.Click("btnsavegrievance");
-        Assert.Equal("Success", d.LastDialog.Title);
-        d.Answer(true);
+        d.Alert("Success");
 
         Assert.IsType<ListGrievanceDG>(d.Current);
         Assert.Equal(new[] { "ID : 1", "TYPE : Suggestion", "Canteen hours at the depot", "DG", "OPEN" },
-            Row(d, "listGrievances", 0).Where(t => !t.StartsWith("DATE")));
+            d.RowTexts("listGrievances", 0).Where(t => !t.StartsWith("DATE")));
         var stored = d.Server.Store.DgGrievances.Single();
         Assert.Equal(("IMG_7", "png"), (stored.Attachments.Single().Name, stored.Attachments.Single().Extension));
         Assert.Equal(png, stored.Attachments.Single().Bytes);
@@ -98,22 +73,20 @@ public class DgVigilanceTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, "VG0101", 1);
-        OpenTile(d, VigilanceTile);
+        d.TapTile(VigilanceTile);
         AnswerNotice(d, "Do you agree to continue with VIGILANCE GRIEVANCE?", "No");
         Assert.IsType<MainCustomDashboard>(d.Current);
 
-        OpenTile(d, VigilanceTile);
+        d.TapTile(VigilanceTile);
         AnswerNotice(d, "Do you agree to continue with VIGILANCE GRIEVANCE?", "Yes");
         d.Click("btnsavegrievance");
-        Assert.Equal(("CONTENT MISSING", "Please Enter Grievance"), (d.LastDialog.Title, d.LastDialog.Message));
-        d.Answer(true);
+        d.Alert("CONTENT MISSING", "Please Enter Grievance");
 
         d.Type("txtdetails", "Stores issued against a false demand");
-        byte[] png = Photo(d);
+        byte[] png = d.AddPicture("IMG_7.png", 8, 8);
         d.Click("btnsavegrievance1");
         d.Click("btnsavegrievance");
-        Assert.Equal("Success", d.LastDialog.Title);
-        d.Answer(true);
+        d.Alert("Success");
         Assert.IsType<MainCustomDashboard>(d.Current);
 
         var stored = d.Server.Store.VigilanceGrievances.Single();
@@ -134,8 +107,8 @@ public class DgVigilanceTests
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, icno, 1);
         TestAccounts.Register(d, icno + "9", 1, "97" + icno.Substring(2) + "0000");
-        OpenTile(d, tile);
-        Assert.Equal(new[] { "No Grievance Found", "You have not submitted any grievance yet !!" }, Row(d, "listGrievances", 0).Where(t => t != ""));
+        d.TapTile(tile);
+        Assert.Equal(new[] { "No Grievance Found", "You have not submitted any grievance yet !!" }, d.RowTexts("listGrievances", 0).Where(t => t != ""));
         d.TapRow("listGrievances", 0);
         Assert.False(d.Find<View>("panlistProgress").IsVisible);
 
@@ -147,8 +120,8 @@ public class DgVigilanceTests
         Assert.Equal(2, cells.Count);
         string today = System.DateTime.Now.ToString("yyyy-MM-dd");
         Assert.Equal(new[] { "ID : 3", "DATE/TIME : " + today, type, "Quarter allotment delayed", authority, "OPEN" },
-            Row(d, "listGrievances", 0).Select(t => t.StartsWith("DATE") ? t.Substring(0, 22) : t));
-        Assert.Equal("Leave not credited", Row(d, "listGrievances", 1)[3]);
+            d.RowTexts("listGrievances", 0).Select(t => t.StartsWith("DATE") ? t.Substring(0, 22) : t));
+        Assert.Equal("Leave not credited", d.RowTexts("listGrievances", 1)[3]);
         Assert.Equal(Color.Green, StatusColor(d, "listGrievances", 1));
     }
 
@@ -167,26 +140,26 @@ public class DgVigilanceTests
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, icno, 1);
         File(d, icno, eventTyp, "Pension papers pending");
-        OpenTile(d, tile);
+        d.TapTile(tile);
         d.TapRow("listGrievances", 0);
         Assert.False(d.Find<View>("panListViewInner").IsVisible);
         Assert.Equal("Grievance Progress (ID : 1-Pension papers pending)", d.Find<Label>("lblprogressheader").Text);
         Assert.Equal("Back To List", d.Find<Button>("btnaddnewgrievance").Text);
         string today = System.DateTime.Now.ToString("yyyy-MM-dd");
         Assert.Equal(new[] { datePrefix + today, "Grievance received", authority, "OPEN" },
-            Row(d, "listProgress", 0).Select(t => t.StartsWith(datePrefix) ? t.Substring(0, datePrefix.Length + 10) : t));
+            d.RowTexts("listProgress", 0).Select(t => t.StartsWith(datePrefix) ? t.Substring(0, datePrefix.Length + 10) : t));
 
         lock (d.Server.Store.Lock)
             store(d).Single().Progress.Add(new AppService.DgProgress { Authority = authority, Date = System.DateTime.Now, Remarks = "Papers sent to the record office", Status = "Closed" });
         d.Click("btnrefresh");
-        Assert.Equal(new[] { "Papers sent to the record office", authority, "CLOSED" }, Row(d, "listProgress", 1).Skip(1));
+        Assert.Equal(new[] { "Papers sent to the record office", authority, "CLOSED" }, d.RowTexts("listProgress", 1).Skip(1));
         Assert.Equal(Color.Red, StatusColor(d, "listProgress", 1));
 
         d.Click("btnaddnewgrievance");
         Assert.True(d.Find<View>("panListViewInner").IsVisible);
         Assert.False(d.Find<View>("panlistProgress").IsVisible);
         Assert.Equal("Add New", d.Find<Button>("btnaddnewgrievance").Text);
-        Assert.Equal("CLOSED", Row(d, "listGrievances", 0).Last());
+        Assert.Equal("CLOSED", d.RowTexts("listGrievances", 0).Last());
         Assert.Equal(Color.Red, StatusColor(d, "listGrievances", 0));
     }
 }

@@ -1,83 +1,45 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using HeadlessForms;
 using LormeLin.Modules.CPBO;
 using LormeLin.Modules.INFO_D;
 using LormeLin.Modules.SYVOLIN;
 using LormeLin.Modules.UPAO;
-using LormeLin.Pages;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
 // J14-J17: CPBO, UPAO, SYVOLIN and INFO-D from the dashboard tiles of a JCO/OR (15581001 has pay, bill and claim
-// records in data.json; 15581999 has none). Notices and their attachments are data.json's "notices".
+// records in data.json; 15581999 has none). Tiles of GridNormal: stackGrid7 INFO-D, 2 SYVOLIN, 3 CPBO, 4 UPAO.
+// Notices and their attachments are data.json's "notices".
 public class ModuleTests
 {
     const string Member = "15581001", NoRecord = "15581999";
 
-    /// <summary>Signs in and taps a dashboard tile (GridNormal: stackGrid7 INFO-D, 2 SYVOLIN, 3 CPBO, 4 UPAO).</summary>
-    static void Open(AppDriver d, string icno, string tile, Type page)
-    {
-        TestAccounts.SignInToDashboard(d, icno, 1);
-        TapTile(d, tile);
-        Assert.IsType(page, d.Current);
-    }
-
-    /// <summary>A tile is a StackLayout holding the Frame that takes the tap.</summary>
-    static void TapTile(AppDriver d, string name) => d.Tap(d.Find<StackLayout>(name).Children[0]);
-
     /// <summary>Clicks the button with this text inside the named layout.</summary>
-    static void ClickIn(AppDriver d, string layout, string text) => d.Click(ButtonIn(d.Find<Element>(layout), text));
-
-    static Button ButtonIn(Element e, string text) => e is Button b && b.Text == text ? b
-        : ((IElementController)e).LogicalChildren.Select(c => ButtonIn(c, text)).FirstOrDefault(x => x != null);
-
-    static void Alert(AppDriver d, string title, string message = null)
-    {
-        Assert.Equal(title, d.LastDialog.Title);
-        if (message != null) Assert.Equal(message, d.LastDialog.Message);
-        d.Answer(true);
-    }
-
-    /// <summary>Answers the PDF sheet; returns the saved file's text (Download: GALVAVEL/Documents, View: the opened file).</summary>
-    static string Pdf(AppDriver d, string sheet, string choice, string file)
-    {
-        Assert.Equal(sheet, d.LastDialog.Title);
-        d.Answer(choice);
-        string path = Path.Combine(d.Storage, "GALVAVEL", choice == "View" ? "Temp" : "Documents", file);
-        if (choice == "View") Assert.Equal(path, d.OpenedFiles.Last());
-        else Alert(d, "Downloaded");
-        string text = File.ReadAllText(path);
-        Assert.StartsWith("%PDF", text);
-        return text;
-    }
-
-    static string[] Row(AppDriver d, string list, int i) => AppDriver.Texts(((ViewCell)d.Cells(list)[i]).View);
+    static void ClickIn(AppDriver d, string layout, string text) => d.Click(d.ByText<Button>(text, d.Find<Element>(layout)));
 
     // J14: the pay slip of last month and the Form-16 (Part-B) of the last completed financial year, downloaded.
     [Fact]
     public void CpboDownloadsPaySlipAndForm16()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid3", typeof(CPBOMain));
-        TapTile(d, "stackGrid1");
+        TestAccounts.SignInAndOpenTile<CPBOMain>(d, Member, "stackGrid3");
+        d.TapTile("stackGrid1");
         var month = DateTime.Today.AddMonths(-1);
         d.Pick("monthFilter", month.ToString("MMMM-yyyy"));
         ClickIn(d, "cpboMonth", "Submit");
-        string slip = Pdf(d, "FILE IS READY", "Download", "payslip_" + month.ToString("MMMM", CultureInfo.InvariantCulture) + ".pdf");
+        string slip = d.AnswerPdfSheet("FILE IS READY", "Download", "payslip_" + month.ToString("MMMM", CultureInfo.InvariantCulture) + ".pdf");
         Assert.Contains("(Regimental No: " + Member + ")", slip);
         Assert.Contains("(Net Pay: 51795)", slip);
 
-        TapTile(d, "stackGrid2");
+        d.TapTile("stackGrid2");
         string year = d.Find<Picker>("yearFilter").Items.Last();
         d.Pick("yearFilter", year);
         d.Pick("partFilter", "Part-B");
         ClickIn(d, "cpboYear", "Submit");
-        string form16 = Pdf(d, "FILE IS READY", "Download", "Form16_PartB_" + year.Remove(5, 2) + ".pdf");
+        string form16 = d.AnswerPdfSheet("FILE IS READY", "Download", "Form16_PartB_" + year.Remove(5, 2) + ".pdf");
         Assert.Contains("(Gross Salary: ", form16);
     }
 
@@ -86,17 +48,17 @@ public class ModuleTests
     public void CpboBillStatusListsBillsOfType()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid3", typeof(CPBOMain));
+        TestAccounts.SignInAndOpenTile<CPBOMain>(d, Member, "stackGrid3");
         lock (d.Server.Store.Lock)
             ((JArray)d.Server.Store.Person(Member)["bills"]).Add(new JObject { ["type"] = 2, ["bill_no"] = "AB/1", ["year"] = DateTime.Today.Year,
                 ["month"] = DateTime.Today.Month, ["amount"] = 4200, ["status"] = "UNDER AUDIT", ["modified_by"] = "Auditor CPBO", ["modified_on"] = "2026-12-01" });
-        TapTile(d, "stackGrid3");
+        d.TapTile("stackGrid3");
         Assert.IsType<BillStatus>(d.Current);
         d.Pick("typeFilter", "Arrear Bill");
         ClickIn(d, "cpboBillStatus", "Submit");
         Assert.Equal("List of Arrear Bill Status (1)", d.Find<Label>("lblListType").Text);
         Assert.Equal(new[] { Member, DateTime.Today.Year.ToString(), DateTime.Today.ToString("MMMM", CultureInfo.InvariantCulture), "UNDER AUDIT", "Auditor CPBO" },
-            Row(d, "listBillStatus", 0).Where((t, i) => i % 3 == 2));
+            d.RowTexts("listBillStatus", 0).Where((t, i) => i % 3 == 2));
     }
 
     // J14 checks: nothing picked ("No Month Selected", "Selection Error"), and a number without pay or bill records.
@@ -104,29 +66,29 @@ public class ModuleTests
     public void CpboChecksSelectionsAndMissingRecords()
     {
         using var d = new AppDriver();
-        Open(d, NoRecord, "stackGrid3", typeof(CPBOMain));
-        TapTile(d, "stackGrid1");
+        TestAccounts.SignInAndOpenTile<CPBOMain>(d, NoRecord, "stackGrid3");
+        d.TapTile("stackGrid1");
         ClickIn(d, "cpboMonth", "Submit");
-        Alert(d, "No Month Selected");
+        d.Alert("No Month Selected");
         d.Pick("monthFilter", d.Find<Picker>("monthFilter").Items[0]);
         ClickIn(d, "cpboMonth", "Submit");
-        Alert(d, "Error", "Pay Slip not found for the selected month!!");
+        d.Alert("Error", "Pay Slip not found for the selected month!!");
 
-        TapTile(d, "stackGrid2");
+        d.TapTile("stackGrid2");
         d.Pick("yearFilter", d.Find<Picker>("yearFilter").Items[0]);
         ClickIn(d, "cpboYear", "Submit");
-        Alert(d, "Selection Error");
+        d.Alert("Selection Error");
         d.Pick("partFilter", "Part-A");
         ClickIn(d, "cpboYear", "Submit");
-        Alert(d, "Error", "Form-16 not found for the selected year!!");
+        d.Alert("Error", "Form-16 not found for the selected year!!");
 
-        TapTile(d, "stackGrid3");
+        d.TapTile("stackGrid3");
         ClickIn(d, "cpboBillStatus", "Submit");
-        Alert(d, "Selection Error", "Please select the BILL TYPE!!");
+        d.Alert("Selection Error", "Please select the BILL TYPE!!");
         d.Pick("typeFilter", "Salary Bill");
         ClickIn(d, "cpboBillStatus", "Submit");
         Assert.IsType<CPBOMain>(d.Current);
-        Alert(d, "STATUS NOT AVAILABLE");
+        d.Alert("STATUS NOT AVAILABLE");
     }
 
     // J15: the pension calculator, then procedure documents 12 (viewed) and 13 (downloaded).
@@ -134,8 +96,8 @@ public class ModuleTests
     public void UpaoCalculatesPensionAndOpensProcedures()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid4", typeof(UPAOMain));
-        TapTile(d, "stackGrid1");
+        TestAccounts.SignInAndOpenTile<UPAOMain>(d, Member, "stackGrid4");
+        d.TapTile("stackGrid1");
         d.Type("txtbasicPay", "40000");
         d.Type("txtPcDisability", "60");
         ClickIn(d, "stackOuter", "Calculate");
@@ -144,10 +106,10 @@ public class ModuleTests
         ClickIn(d, "stackBack", "Back");
         Assert.True(d.Find<StackLayout>("stackChoice").IsVisible);
 
-        TapTile(d, "stackGrid2");
-        Assert.Contains("(Procedure for forwarding pension claims:)", Pdf(d, "PDF: What would you like to do?", "View", "Pension Procedures.pdf"));
-        TapTile(d, "stackGrid5");
-        Pdf(d, "PDF: What would you like to do?", "Download", "Constant Attendance Allowance.pdf");
+        d.TapTile("stackGrid2");
+        Assert.Contains("(Procedure for forwarding pension claims:)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Pension Procedures.pdf"));
+        d.TapTile("stackGrid5");
+        d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "Constant Attendance Allowance.pdf");
     }
 
     // J16: documents of a claim type from the list (viewed) and the rally updates (downloaded).
@@ -155,14 +117,14 @@ public class ModuleTests
     public void SyvolinOpensClaimDocumentsAndRallyUpdates()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid2", typeof(SYVOLINMain));
-        TapTile(d, "stackGrid1");
-        Assert.Equal(new[] { "5", "Medical Grant" }, AppDriver.Texts(d.Cells("PdfListView")[4]));
+        TestAccounts.SignInAndOpenTile<SYVOLINMain>(d, Member, "stackGrid2");
+        d.TapTile("stackGrid1");
+        Assert.Equal(new[] { "5", "Medical Grant" }, d.RowTexts("PdfListView", 4));
         d.TapRow("PdfListView", 4);
-        Assert.Contains("(Documents required for the Medical Grant:)", Pdf(d, "PDF: What would you like to do?", "View", "Medical Grant.pdf"));
+        Assert.Contains("(Documents required for the Medical Grant:)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Medical Grant.pdf"));
         ClickIn(d, "stackBack", "Back");
-        TapTile(d, "stackGrid3");
-        Pdf(d, "PDF: What would you like to do?", "Download", "Forthcoming ESM Rally Updates.pdf");
+        d.TapTile("stackGrid3");
+        d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "Forthcoming ESM Rally Updates.pdf");
     }
 
     // J16: claim status of a claim on record, "Claim Type" when none is picked, "No record found!" for another.
@@ -170,16 +132,16 @@ public class ModuleTests
     public void SyvolinShowsClaimStatus()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid2", typeof(SYVOLINMain));
-        TapTile(d, "stackGrid2");
+        TestAccounts.SignInAndOpenTile<SYVOLINMain>(d, Member, "stackGrid2");
+        d.TapTile("stackGrid2");
         ClickIn(d, "stackPorformaButtons", "Submit");
-        Alert(d, "Claim Type");
+        d.Alert("Claim Type");
         d.Pick("claimPicker", "Medical Grant");
         ClickIn(d, "stackPorformaButtons", "Submit");
         Assert.Equal(new[] { Member, "Havildar", "Ram Bahadur Thapa", "05-03-2026" },
             new[] { "txtRegtlNo", "txtRank", "txtName", "txtDtSubmission" }.Select(n => d.Find<Label>(n).Text));
 
-        TapTile(d, "stackGrid2");
+        d.TapTile("stackGrid2");
         d.Pick("claimPicker", "Funeral Grant");
         ClickIn(d, "stackPorformaButtons", "Submit");
         Assert.Equal(new[] { "No record found!" }, AppDriver.Texts(d.Find<StackLayout>("stackNoRecord")));
@@ -190,26 +152,25 @@ public class ModuleTests
     public void InfoShowsNoticesAndOpensAttachments()
     {
         using var d = new AppDriver();
-        Open(d, Member, "stackGrid7", typeof(INFODMain));
+        TestAccounts.SignInAndOpenTile<INFODMain>(d, Member, "stackGrid7");
         Assert.Equal(3, d.Cells("infoDList").Count);
         Assert.Equal(new[] { "1", "Date: 2026-12-01", "The parade ground is closed for levelling. The plan of the area in use is attached.",
-            "Message by: Quartermaster, Assam Rifles Directorate" }, Row(d, "infoDList", 0));
+            "Message by: Quartermaster, Directorate" }, d.RowTexts("infoDList", 0));
         d.TapRow("infoDList", 0);
         Assert.IsType<InfoAttachmentList>(d.Current);
         Assert.True(d.Find<StackLayout>("imageViewer").IsVisible);
         var image = new byte[8];
         ((StreamImageSource)d.Find<Image>("img1").Source).Stream(CancellationToken.None).Result.Read(image, 0, 8);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, image);
-        Platform.Run(() => Application.Current.MainPage.SendBackButtonPressed());
-        d.Pump();
+        d.PressHardwareBack();
         Assert.IsType<INFODMain>(d.Current);
 
         d.TapRow("infoDList", 1);
         Assert.IsType<INFODMain>(d.Current);
-        Assert.Contains("(9 January: finals and prize distribution.)", Pdf(d, "PDF: What would you like to do?", "View", "Sports Meet Schedule.pdf"));
+        Assert.Contains("(9 January: finals and prize distribution.)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Sports Meet Schedule.pdf"));
         d.TapRow("infoDList", 2);
         Assert.IsType<INFODMain>(d.Current);
-        Alert(d, "Attachment", "No attachments");
+        d.Alert("Attachment", "No attachments");
     }
 
     // J17: notices from others, from the side menu, and the attachment downloaded.
@@ -218,13 +179,12 @@ public class ModuleTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, Member, 1);
-        var menu = d.Find<ListView>("MenuItemsListView");
-        d.TapRow("MenuItemsListView", menu.ItemsSource.Cast<DashboardMenuItem>().ToList().FindIndex(i => i.Id == 19));
+        d.ChooseMenuItem(i => i.Id == 19);
         Assert.IsType<InfoDOthers>(d.Current);
         Assert.Equal(new[] { "1", "Date: 2026-11-28", "An ex-servicemen rally is planned for February. Details of the registration are attached.",
-            "Message by: Zila Sainik Welfare Office" }, Row(d, "infoDList", 0));
+            "Message by: Zila Sainik Welfare Office" }, d.RowTexts("infoDList", 0));
         d.TapRow("infoDList", 0);
         Assert.Contains("(Bring the discharge book, PPO and two photographs.)",
-            Pdf(d, "PDF: What would you like to do?", "Download", "ESM Rally Registration.pdf"));
+            d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "ESM Rally Registration.pdf"));
     }
 }

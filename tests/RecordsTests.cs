@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text;
 using LormeLin.Modules.ARCADRE;
 using LormeLin.Modules.ARCAMS;
 using Xamarin.Forms;
@@ -18,13 +16,13 @@ public class RecordsTests
         int seen = Enter(d, "IC70101", 3);
         Assert.IsType<ARCADREMain>(d.Current);
 
-        TapTile(d, "stackGrid1");
+        d.TapTile("stackGrid1");
         Assert.IsType<LormeLin.Modules.ARCADRE.Posting>(d.Current);
         Assert.Equal(new[] { "Test User IC70101", "IC70101", "Lt Col", "HQ DGAR", "9 AR", "2025-08-01", "NA" },
             Read(d, "lblName", "lblARNo", "lblRank", "lblPresent", "lblPostedTo", "lblDtOfRpt", "lblRemarks"));
         Back(d);
 
-        TapTile(d, "stackGrid2");
+        d.TapTile("stackGrid2");
         Assert.IsType<LormeLin.Modules.ARCADRE.Promotion>(d.Current);
         Assert.Equal(new[] { "HQ DGAR", "Colonel", "2025-01-01", "MS Branch letter 12/2024" },
             Read(d, "lblPresent", "lblPromotedTo", "lblDtOfPro", "lblAuthority"));
@@ -37,21 +35,21 @@ public class RecordsTests
     {
         using var d = new AppDriver();
         int seen = Enter(d, "IC70101", 3);
-        TapTile(d, "stackGrid3");
+        d.TapTile("stackGrid3");
         Assert.True(d.Find<View>("stackChoiceCR").IsVisible);
         Assert.False(d.Find<View>("stackChoice").IsVisible);
 
-        TapTile(d, "stackGridCR1");
+        d.TapTile("stackGridCR1");
         Assert.Equal(new[] { "Annual CR", "2024-06-01 to 2025-05-31", "2025-06-30" }, Read(d, "lblTypeOfCr", "lblDuration", "lblDueDate"));
         Back(d);
-        TapTile(d, "stackGridCR2");
+        d.TapTile("stackGridCR2");
         Assert.Equal(new[] { "Annual CR", "2023-06-01 to 2024-05-31", "2024-07-15", "NA" },
             Read(d, "lblTypeofCr", "lblDuration", "lblDate", "lblObservation"));
         Back(d);
-        TapTile(d, "stackGridCR3");
+        d.TapTile("stackGridCR3");
         Assert.Equal(new[] { "2021-01-01 - 2021-05-31", "5 months" }, Read(d, "lblFrmTo", "lblGap"));
         Back(d);
-        TapTile(d, "stackGridCR4");
+        d.TapTile("stackGridCR4");
         Assert.Equal("Your Annual CR for 2023-24 was received by MS Branch on 2024-07-15", Read(d, "lblMessage")[0]);
         Back(d);
         Assert.Equal(seen, d.Dialogs.Count);
@@ -67,11 +65,11 @@ public class RecordsTests
     {
         using var d = new AppDriver();
         int seen = Enter(d, "IC70102", 3);
-        TapTile(d, "stackGrid1");
+        d.TapTile("stackGrid1");
         Assert.Equal("No Record", d.LastDialog.Title);
         Assert.IsType<ARCADREMain>(d.Current);
-        TapTile(d, "stackGrid3");
-        TapTile(d, "stackGridCR1");
+        d.TapTile("stackGrid3");
+        d.TapTile("stackGridCR1");
         Assert.Equal(new[] { "No Record", "No Record" }, d.Dialogs.Skip(seen).Select(x => x.Title));
         Assert.IsType<ARCADREMain>(d.Current);
     }
@@ -84,19 +82,19 @@ public class RecordsTests
         int seen = Enter(d, "15570101", 1);
         Assert.IsType<ARCAMSMain>(d.Current);
 
-        TapTile(d, "stackGrid1");
+        d.TapTile("stackGrid1");
         Assert.Equal(new[] { "5 AR|01-03-2015|28-02-2018|Field|NA", "HQ 21 Sector AR|15-03-2018|NA|Peace|Present unit" }, Rows(d));
         Back(d);
-        TapTile(d, "stackGrid2");
+        d.TapTile("stackGrid2");
         Assert.Equal(new[] { "MACP-I|01-07-2018|PTO 45/2018|NA" }, Rows(d));
         Back(d);
-        TapTile(d, "stackGrid3");
+        d.TapTile("stackGrid3");
         Assert.Equal(new[] { "Naik|01-04-2012|PTO 12/2012|NA", "Havildar|13-10-2019|PTO 88/2019|Substantive" }, Rows(d));
         Back(d);
-        TapTile(d, "stackGrid4");
+        d.TapTile("stackGrid4");
         Assert.Equal(new[] { "1|Posted to HQ 21 Sector AR|PTO 30/2018|20-03-2018" }, Rows(d));
         Back(d);
-        TapTile(d, "stackGrid5");
+        d.TapTile("stackGrid5");
         Assert.Equal(new[] { "Annual Leave|01-04-2024|30-05-2024|60" }, Rows(d));
         Assert.Equal(seen, d.Dialogs.Count);
     }
@@ -107,21 +105,14 @@ public class RecordsTests
     {
         using var d = new AppDriver();
         Enter(d, "15570101", 1);
-        TapTile(d, "stackGrid6");
-        Assert.Equal("PDF: What would you like to do?", d.LastDialog.Title);
-        d.Answer("View");
-        string viewed = Assert.Single(d.OpenedFiles);
-        Assert.Equal(Path.Combine(d.Storage, "GALVAVEL", "Temp", "sheetroll.pdf"), viewed);
-        string pdf = Encoding.Latin1.GetString(File.ReadAllBytes(viewed));
-        Assert.StartsWith("%PDF", pdf);
+        d.TapTile("stackGrid6");
+        string pdf = d.AnswerPdfSheet("PDF: What would you like to do?", "View", "sheetroll.pdf");
+        Assert.Single(d.OpenedFiles);
         Assert.Contains("Regimental No: 15570101", pdf);
         Assert.Contains("HQ 21 Sector AR, 2018-03-15, , Peace, Present unit", pdf);
 
-        TapTile(d, "stackGrid6");
-        d.Answer("Download");
-        Assert.Equal("Downloaded", d.LastDialog.Title);
-        d.Answer(true);
-        Assert.True(File.Exists(Path.Combine(d.Storage, "GALVAVEL", "Documents", "sheetroll.pdf")));
+        d.TapTile("stackGrid6");
+        d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "sheetroll.pdf");
     }
 
     // J19: without records a list page says "No Data" and goes back; the service record answers "Error".
@@ -130,10 +121,10 @@ public class RecordsTests
     {
         using var d = new AppDriver();
         Enter(d, "15570102", 1);
-        TapTile(d, "stackGrid5");
+        d.TapTile("stackGrid5");
         Assert.Equal("No Data", d.LastDialog.Title);
         Assert.IsType<ARCAMSMain>(d.Current);
-        TapTile(d, "stackGrid6");
+        d.TapTile("stackGrid6");
         Assert.Equal("Error", d.LastDialog.Title);
         Assert.Empty(d.OpenedFiles);
     }
@@ -143,12 +134,9 @@ public class RecordsTests
     static int Enter(AppDriver d, string icno, int type)
     {
         TestAccounts.SignInToDashboard(d, icno, type);
-        TapTile(d, type == 3 ? "stackGridC9" : "stackGrid5");
+        d.TapTile(type == 3 ? "stackGridC9" : "stackGrid5");
         return d.Dialogs.Count;
     }
-
-    /// <summary>Taps the framed tile held by the named tile layout.</summary>
-    static void TapTile(AppDriver d, string name) => d.Tap(d.Find<StackLayout>(name).Children[0]);
 
     /// <summary>The navigation bar's back arrow.</summary>
     static void Back(AppDriver d)

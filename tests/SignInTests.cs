@@ -13,18 +13,18 @@ public class SignInTests
     {
         using var d = new AppDriver();
         d.Click("btnlogin");
-        AccountTests.Alert(d, "Login", "Please Enter All Credentials");
+        d.Alert("Login", "Please Enter All Credentials");
 
         string password = TestAccounts.Register(d, "21100001", 1);
         TestAccounts.SignIn(d, "21100001", password + "x", 1);
-        AccountTests.Alert(d, "Wrong Credentials");
+        d.Alert("Wrong Credentials");
         TestAccounts.SignIn(d, "21100001", password, 3);
-        AccountTests.Alert(d, "Wrong Credentials");
+        d.Alert("Wrong Credentials");
 
         string old = TestAccounts.Register(d, "21100002", 1);
         lock (d.Server.Store.Lock) d.Server.Store.FindUser("21100002").RegisterDate = DateTime.Today.AddDays(-367);
         TestAccounts.SignIn(d, "21100002", old, 1);
-        AccountTests.Alert(d, "REGISTRATION EXPIRED");
+        d.Alert("REGISTRATION EXPIRED");
         Assert.IsType<Login>(d.Current);
 
         TestAccounts.SignIn(d, "21100001", password, 1);
@@ -40,7 +40,7 @@ public class SignInTests
         d.Tap("lbl_Help");
         Assert.Equal("FILE IS READY", d.LastDialog.Title);
         d.Answer("Download");
-        AccountTests.Alert(d, "Downloaded");
+        d.Alert("Downloaded");
         string file = Directory.GetFiles(Path.Combine(d.Storage, "GALVAVEL", "Documents")).Single();
         Assert.Equal("%PDF", new string(File.ReadAllText(file).Take(4).ToArray()));
     }

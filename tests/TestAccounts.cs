@@ -11,9 +11,6 @@ public static class TestAccounts
     public const string OwnPassword = "Abcdef1!";
     public const string Answer = "Kendriya Vidyalaya";
 
-    static string Post(AppDriver d, JObject q) =>
-        new System.Net.Http.HttpClient().PostAsync(d.Server.Url, new System.Net.Http.StringContent(q.ToString())).Result.Content.ReadAsStringAsync().Result;
-
     /// <summary>Registers icno as a user of the sign-in type (3 officer, 1 JCO/OR, 2 ex-serviceman) through REGISTER*
     /// and VERIFY_OTP with the OTP from the SMS; returns the default password the SMS brought.</summary>
     public static string Register(AppDriver d, string icno, int type, string mobile = null)
@@ -22,9 +19,9 @@ public static class TestAccounts
         string eventTyp = type == 3 ? "REGISTERO" : type == 1 ? "REGISTER" : "REGISTERX";
         var q = new JObject { ["srvcID"] = "F000", ["eventTyp"] = eventTyp, ["icno"] = icno, ["mobileno"] = mobile, ["registerType"] = type, ["lastname"] = "Test User " + icno };
         if (type == 2) q["uls"] = "2";
-        Assert.Contains("\"0\"", Post(d, q));
+        Assert.Contains("\"0\"", d.PostToServer(q));
         string otp = d.Server.Sms.Last().Text.Substring(0, 6);
-        Assert.Contains("\"0\"", Post(d, new JObject { ["srvcID"] = "F000", ["eventTyp"] = "VERIFY_OTP", ["icno"] = icno, ["mobileno"] = mobile, ["otp"] = otp }));
+        Assert.Contains("\"0\"", d.PostToServer(new JObject { ["srvcID"] = "F000", ["eventTyp"] = "VERIFY_OTP", ["icno"] = icno, ["mobileno"] = mobile, ["otp"] = otp }));
         return d.Server.Sms.Last().Text.Split(' ').Last();
     }
 
@@ -56,5 +53,13 @@ public static class TestAccounts
         Assert.IsType<Login>(d.Current);
         SignIn(d, icno, OwnPassword, type);
         Assert.IsType<MainCustomDashboard>(d.Current);
+    }
+
+    /// <summary>Signs in a JCO/OR to the dashboard and taps the named tile: TPage comes to the front.</summary>
+    public static void SignInAndOpenTile<TPage>(AppDriver d, string icno, string tile)
+    {
+        SignInToDashboard(d, icno, 1);
+        d.TapTile(tile);
+        Assert.IsType<TPage>(d.Current);
     }
 }

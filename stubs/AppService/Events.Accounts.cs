@@ -78,8 +78,7 @@ public partial class Events
             Uid = old?.Uid ?? Store.NewUid(),
             PasswordHash = Hash(password),
             DefaultPassword = true,
-            RegisterDate = DateTime.Today,
-            Details = r
+            RegisterDate = DateTime.Today
         };
         user.Tid = user.Type.ToString();
         Store.Users.Add(user);

@@ -26,7 +26,6 @@ public partial class Events
             Icno = u.Icno,
             Date = DateTime.Now.ToString("yyyy-MM-dd HH:mm"),
             ComplaintId = type,
-            Coy = (int?)q["coy"] ?? 0,
             Details = (string)q["details"],
             Status = "PENDING",
             Rating = "0",

@@ -32,7 +32,6 @@ public partial class Events
         var g = new DgGrievance
         {
             Id = store.Count + 1,
-            ComplaintId = (int?)q["complaintId"] ?? 0,
             Uid = user.Uid,
             Icno = (string)q["regtlno"],
             Details = (string)q["details"],

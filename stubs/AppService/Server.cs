@@ -3,7 +3,6 @@
 using System.Reflection;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.AspNetCore.WebUtilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -45,10 +44,8 @@ public sealed class Server : IDisposable
 
     async Task Handle(HttpContext ctx)
     {
-        // The JSON is the raw body, or else the value of a url-encoded form field.
+        // The JSON request is the raw body.
         var body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
-        if (!body.TrimStart().StartsWith('{'))
-            body = QueryHelpers.ParseQuery(body).Select(f => f.Value.ToString()).FirstOrDefault(v => v.TrimStart().StartsWith('{'));
         var reply = Dispatch(body);
         ctx.Response.ContentType = "application/json";
         await ctx.Response.WriteAsync(reply.ToString(Formatting.None));

@@ -28,7 +28,7 @@ public sealed partial class Store
 
 public sealed class Grievance
 {
-    public int Gid, ComplaintId, Coy;
+    public int Gid, ComplaintId;
     public string Icno, Date, Details, Status, Authority, Rating;
     /// <summary>Images as filed: name (without extension), extension (no dot), bytes.</summary>
     public List<(string Name, string Extension, byte[] Bytes)> Attachments = new();

@@ -11,7 +11,7 @@ public sealed partial class Store
 /// <summary>One grievance to the DG or to the vigilance branch.</summary>
 public sealed class DgGrievance
 {
-    public int Id, ComplaintId;
+    public int Id;
     public string Uid, Icno, Details, TypeName, Authority, Rating = "0";
     public DateTime Date;
     /// <summary>The photos as sent: filename, extension and the base64 bytes under one key ("0", "1", ...).</summary>

@@ -34,8 +34,6 @@ public sealed class User
     /// <summary>True while the password is one the server made and sent by SMS.</summary>
     public bool DefaultPassword;
     public DateTime RegisterDate;
-    /// <summary>The registration request (pan, email, dob, dor, uls, nok, relation).</summary>
-    public JObject Details;
     public string ResetOtp;
     public bool ResetVerified;
 }

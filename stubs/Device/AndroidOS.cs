@@ -1,4 +1,4 @@
-// Stand-in for the Android.OS platform API (Environment, Process) that the app calls on a phone.
+// Stand-in for the Android.OS platform API (Environment, Process) and the Java.IO.File it returns, which the app calls on a phone.
 // External storage is a folder on this machine: LORMELIN_STORAGE, or ~/.lormelin/storage.
 using System;
 using System.IO;

@@ -1,6 +1,6 @@
 // Stands in for the Xamarin.Forms Android platform (Forms.Init, the activity's UI thread and the page renderers):
 // a headless platform that runs the app's real pages on a main-thread queue, sends page lifecycle as a phone does,
-// and captures alerts, action sheets, prompts and opened Uris so a host or a test can show and answer them.
+// and captures alerts, action sheets and opened Uris so a host or a test can show and answer them.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,7 +14,7 @@ using Xamarin.Forms.Internals;
 
 namespace HeadlessForms
 {
-    /// <summary>A captured alert ("alert"), action sheet ("sheet") or prompt ("prompt"); Buttons in the order shown.</summary>
+    /// <summary>A captured alert ("alert") or action sheet ("sheet"); Buttons in the order shown.</summary>
     public sealed class Dialog
     {
         public string Kind, Title, Message, Accept, Cancel;
@@ -22,14 +22,14 @@ namespace HeadlessForms
         public bool Answered;
         internal Action<object> Reply;
 
-        /// <summary>Accept (true) or cancel (false): an alert with one button only cancels, a sheet's false is its Cancel button, a prompt's false gives no text.</summary>
+        /// <summary>Accept (true) or cancel (false): an alert with one button only cancels, a sheet's false is its Cancel button.</summary>
         public void Answer(bool accept) =>
-            Send(Kind == "alert" ? accept && Accept != null : Kind == "sheet" ? (accept ? Buttons.FirstOrDefault() : Cancel) : (object)(accept ? "" : null));
+            Send(Kind == "alert" ? accept && Accept != null : (object)(accept ? Buttons.FirstOrDefault() : Cancel));
 
-        /// <summary>Press the button with this text (an alert's Accept or Cancel, a sheet's button), or type a prompt's text.</summary>
+        /// <summary>Press the button with this text (an alert's Accept or Cancel, a sheet's button).</summary>
         public void Answer(string button)
         {
-            if (Kind != "prompt" && !Buttons.Contains(button)) throw new ArgumentException($"No button '{button}' on {this}");
+            if (!Buttons.Contains(button)) throw new ArgumentException($"No button '{button}' on {this}");
             Send(Kind == "alert" ? button == Accept : (object)button);
         }
 
@@ -76,7 +76,6 @@ namespace HeadlessForms
             DependencyService.Register<IDeserializer, Deserializer>();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(owner, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(owner, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(owner, Page.PromptSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(owner, Page.AlertSignalName, (p, a) => Show(new Dialog
             { Kind = "alert", Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel,
               Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(), Reply = r => a.SetResult((bool)r) }));
@@ -84,9 +83,6 @@ namespace HeadlessForms
             { Kind = "sheet", Title = a.Title, Cancel = a.Cancel,
               Buttons = new[] { a.Destruction }.Concat(a.Buttons ?? new string[0]).Concat(new[] { a.Cancel }).Where(b => b != null).ToList(),
               Reply = r => a.SetResult((string)r) }));
-            MessagingCenter.Subscribe<Page, PromptArguments>(owner, Page.PromptSignalName, (p, a) => Show(new Dialog
-            { Kind = "prompt", Title = a.Title, Message = a.Message, Accept = a.Accept, Cancel = a.Cancel,
-              Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToList(), Reply = r => a.SetResult((string)r) }));
         }
 
         static void Show(Dialog d) { Dialogs.Add(d); DialogShown?.Invoke(d); }
