@@ -31,15 +31,6 @@ namespace LormeLin.Modules.COMMON
         public static Task<T> GetAsync<T>(string url, NameValueCollection parameters) => Task.FromResult(default(T));
     }
 
-    public class ShareMessage { public string Title { get; set; } public string Text { get; set; } }
-
-    public static class CrossShare
-    {
-        public static readonly ShareImpl Current = new ShareImpl();
-        // No share sheet here: nothing is shared.
-        public class ShareImpl { public Task<bool> Share(ShareMessage message) => Task.FromResult(false); }
-    }
-
     public class BoolToViewConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value is bool b && b;

@@ -11,6 +11,8 @@ namespace LormeLin.Modules.VIGILANCE
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     using LormeLin.Modules.VIGILANCE.Model;
+    using Plugin.Share.Abstractions;
+    using Plugin.Share;
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Linq;
