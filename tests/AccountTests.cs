@@ -10,7 +10,7 @@ public class AccountTests
 {
     static string LastSms(AppDriver d, string number) => d.Server.Sms.Last(s => s.Number == number).Text;
 
-    // J4: an ex-serviceman registers (unit list, captcha read off the picture, OTP with a resend) and signs in with the SMS password.
+    // J4: an ex-serviceman registers (unit list, the captcha code the page drew, OTP with a resend) and signs in with the SMS password.
     [Fact]
     public void RegisterExServicemanWithCaptchaAndOtp()
     {
