@@ -1,10 +1,8 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using HeadlessForms;
 using LormeLin.Host;
 using LormeLin.Pages;
@@ -45,107 +43,34 @@ public sealed class AppDriver : IDisposable
         return null;
     }
 
-    /// <summary>The page at the front: top modal, else the navigation's current page, descending into a flyout's Detail.</summary>
-    public Page Current => Platform.FrontPage;
-
-    /// <summary>A view of the front page by x:Name, else a field of that name on the page; then the pages holding it (and a side menu).</summary>
-    public T Find<T>(string name) where T : class
-    {
-        foreach (var page in Pages())
-        {
-            try { if (page.FindByName<object>(name) is T found) return found; } catch (InvalidOperationException) { }
-            for (var t = page.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.GetValue(page) is T field)
-                    return field;
-        }
-        throw new InvalidOperationException($"No {typeof(T).Name} '{name}' on {Current?.GetType().Name}");
-    }
-
-    IEnumerable<Page> Pages()
-    {
-        yield return Current;
-        for (var e = Current?.Parent; e != null; e = e.Parent)
-        {
-            if (e is MasterDetailPage m) yield return m.Master;
-            if (e is FlyoutPage f) yield return f.Flyout;
-            if (e is Page p) yield return p;
-        }
-    }
-
-    void Act(Action action) { Platform.Run(action); Pump(); }
-
-    /// <summary>Focus the field, type the text, leave the field.</summary>
-    public void Type(string name, string text)
-    {
-        var input = Find<InputView>(name);
-        Act(() =>
-        {
-            input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-            input.Text = text;
-            input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-        });
-    }
-
-    public void Click(string name) => Click(Find<View>(name));
-
-    /// <summary>Clicks a button (also one inside a list row); a disabled button does nothing.</summary>
-    public void Click(View button)
-    {
-        if (button.IsEnabled) Act(() => ((IButtonController)button).SendClicked());
-    }
-
-    public void Tap(string name) => Tap(Find<View>(name));
-
-    /// <summary>Taps a view with a tap gesture (also one inside a list row); a disabled view does nothing.</summary>
-    public void Tap(View view)
-    {
-        var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-        if (view.IsEnabled) Act(() => tap.SendTapped(view));
-    }
-
-    /// <summary>Taps a dashboard tile: the named StackLayout holds the Frame that takes the tap.</summary>
-    public void TapTile(string name) => Tap(Find<StackLayout>(name).Children[0]);
-
-    /// <summary>The first visible button or label of type T showing this text, on the front page or inside within.</summary>
-    public T ByText<T>(string text, Element within = null) where T : View
-    {
-        T Walk(Element e) =>
-            e is VisualElement v && !v.IsVisible ? null
-            : e is T found && (e is Button b && b.Text == text || e is Label l && l.Text == text) ? found
-            : ((IElementController)e).LogicalChildren.Select(Walk).FirstOrDefault(x => x != null);
-        var root = within ?? Current;
-        return Walk(root) ?? throw new InvalidOperationException($"No {typeof(T).Name} '{text}' on {root}");
-    }
-
-    /// <summary>The element and everything inside it (shown or not) that is a T, in order.</summary>
-    public static IEnumerable<T> Descendants<T>(Element root) where T : Element =>
-        new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Descendants<Element>)).OfType<T>();
+    // The user's touches go through the phone's touch screen (stubs/Forms), the same one the host reads its lines into.
+    public Page Current => Touchscreen.Current;
+    public T Find<T>(string name) where T : class => Touchscreen.Find<T>(name);
+    public void Type(string name, string text) => Touchscreen.Type(name, text);
+    public void Click(string name) => Touchscreen.Click(name);
+    public void Click(View button) => Touchscreen.Click(button);
+    public void Tap(string name) => Touchscreen.Tap(name);
+    public void Tap(View view) => Touchscreen.Tap(view);
+    public void TapTile(string name) => Touchscreen.TapTile(name);
+    public T ByText<T>(string text, Element within = null) where T : View => Touchscreen.ByText<T>(text, within);
+    public static IEnumerable<T> Descendants<T>(Element root) where T : Element => Touchscreen.Descendants<T>(root);
+    public void PressHardwareBack() => Touchscreen.PressHardwareBack();
+    public void Pick(string name, string item) => Touchscreen.Pick(name, item);
+    public void Pump() => Touchscreen.Settle();
+    public void Answer(bool accept) => Touchscreen.Answer(accept);
+    public void Answer(string button) => Touchscreen.Answer(button);
+    public List<Cell> Cells(string listName) => Touchscreen.Cells(Find<ListView>(listName));
+    public void TapRow(string listName, int index) => Touchscreen.TapRow(listName, index);
+    public static string[] Texts(Element root) => Touchscreen.Texts(root);
 
     /// <summary>The entries of the dashboard's side menu.</summary>
     public List<DashboardMenuItem> MenuItems => Find<ListView>("MenuItemsListView").ItemsSource.Cast<DashboardMenuItem>().ToList();
 
     /// <summary>Taps the first side-menu entry that matches.</summary>
-    public void ChooseMenuItem(Predicate<DashboardMenuItem> match) => TapRow("MenuItemsListView", MenuItems.FindIndex(match));
-
-    /// <summary>The device's hardware back button.</summary>
-    public void PressHardwareBack() => Act(() => Application.Current.MainPage.SendBackButtonPressed());
-
-    public void Pick(string name, string item)
-    {
-        var picker = Find<Picker>(name);
-        int index = picker.Items.IndexOf(item);
-        if (index < 0) throw new ArgumentException($"'{item}' is not in {name}: {string.Join(", ", picker.Items)}");
-        Act(() => picker.SelectedIndex = index);
-    }
-
-    /// <summary>Runs the main thread until it is idle and no reply is still on its way.</summary>
-    public void Pump() => Platform.Settle(TimeSpan.FromMilliseconds(50), TimeSpan.FromSeconds(10));
+    public void ChooseMenuItem(Predicate<DashboardMenuItem> match) => Touchscreen.ChooseMenuItem(MenuItems.Find(match).Title);
 
     public IReadOnlyList<Dialog> Dialogs => Platform.Dialogs;
     public Dialog LastDialog => Platform.Dialogs.LastOrDefault();
-
-    public void Answer(bool accept) { Open().Answer(accept); Pump(); }
-    public void Answer(string button) { Open().Answer(button); Pump(); }
 
     /// <summary>The newest alert waits with this title (and message); the user presses its accept button.</summary>
     public void Alert(string title, string message = null)
@@ -171,44 +96,11 @@ public sealed class AppDriver : IDisposable
         return text;
     }
 
-    Dialog Open() => Platform.Dialogs.FirstOrDefault(d => !d.Answered) ?? throw new InvalidOperationException("No dialog is waiting for an answer");
-
     public IList<Uri> OpenedUris => Platform.OpenedUris;
     public IList<string> OpenedFiles => Startup.OpenedFiles;
 
-    /// <summary>The list's rows as realised cells (bound to their items).</summary>
-    public List<Cell> Cells(string listName)
-    {
-        var list = Find<ListView>(listName);
-        var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-        var cells = new List<Cell>();
-        Platform.Run(() => { for (int i = 0; i < ((ICollection)items).Count; i++) cells.Add(items[i]); });
-        return cells;
-    }
-
     /// <summary>The texts of the list's row at index.</summary>
     public string[] RowTexts(string listName, int index) => Texts(Cells(listName)[index]);
-
-    public void TapRow(string listName, int index)
-    {
-        var list = Find<ListView>(listName);
-        Act(() => list.NotifyRowTapped(index, null));
-    }
-
-    /// <summary>The texts a user reads inside an element or cell: its visible labels (and text cells), in order.</summary>
-    public static string[] Texts(Element root)
-    {
-        var texts = new List<string>();
-        void Walk(Element e)
-        {
-            if (e is VisualElement v && !v.IsVisible) return;
-            if (e is Label l && (l.Text ?? l.FormattedText?.ToString()) is string s) texts.Add(s);
-            if (e is TextCell t) texts.AddRange(new[] { t.Text, t.Detail }.Where(x => x != null));
-            foreach (var child in ((IElementController)e).LogicalChildren) Walk(child);
-        }
-        Walk(root);
-        return texts.ToArray();
-    }
 
     /// <summary>Sends a request to the backend as the app sends it; returns the reply's text.</summary>
     public string PostToServer(JObject request) =>

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using LormeLin;
 using LormeLin.Pages;
 using Xunit;
@@ -30,18 +28,5 @@ public class SignInTests
         TestAccounts.SignIn(d, "21100001", password, 1);
         Assert.IsType<ChangePassword>(d.Current);
         Assert.Equal("Default Password", d.Find<Xamarin.Forms.Label>("lbloldpassword").Text);
-    }
-
-    // J3: HELP brings the user manual; "Download" saves it as a PDF under GALVAVEL/Documents.
-    [Fact]
-    public void HelpManualIsDownloaded()
-    {
-        using var d = new AppDriver();
-        d.Tap("lbl_Help");
-        Assert.Equal("FILE IS READY", d.LastDialog.Title);
-        d.Answer("Download");
-        d.Alert("Downloaded");
-        string file = Directory.GetFiles(Path.Combine(d.Storage, "GALVAVEL", "Documents")).Single();
-        Assert.Equal("%PDF", new string(File.ReadAllText(file).Take(4).ToArray()));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for SkiaSharp.Views.Forms: SKCanvasView draws through the real SkiaSharp onto a raster surface of the
-// view's size (a fixed size before layout) whenever it is invalidated, raising PaintSurface as the phone's view does.
+// view's size (a fixed size before layout) whenever it is invalidated, raising PaintSurface as the phone's view does;
+// the drawn picture stays for the screen to show.
 using System;
 using SkiaSharp;
 using Xamarin.Forms;
@@ -17,6 +18,9 @@ namespace SkiaSharp.Views.Forms
     {
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
+        /// <summary>What the screen shows: the picture last drawn.</summary>
+        public SKImage Picture { get; private set; }
+
         public void InvalidateSurface()
         {
             int width = Width > 0 ? (int)Width : 600, height = Height > 0 ? (int)Height : 200;
@@ -24,6 +28,7 @@ namespace SkiaSharp.Views.Forms
             using (var surface = SKSurface.Create(info))
             {
                 PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, info));
+                Picture = surface.Snapshot();
             }
         }
     }
