@@ -92,10 +92,11 @@ namespace LormeLin.Host
             if (bar.Shown) output.WriteLine($"  BAR {(bar.Back != null ? "< " : "")}{(bar.TitleView == null ? page.Title : "")}");
             var lines = new List<string>();
             int row = 0;
-            foreach (var (e, menu) in Touchscreen.Seen(bar.TitleView).Concat(Touchscreen.Seen(page)).Select(e => (e, false))
-                .Concat(Touchscreen.Seen(Touchscreen.SideMenu).Select(e => (e, true))))
+            bool fresh = false;
+            var menu = Touchscreen.SideMenu;
+            foreach (var e in new Element[] { bar.TitleView, page, menu }.SelectMany(Touchscreen.Seen))
             {
-                if (menu && e == Touchscreen.SideMenu) { lines.Add("MENU"); continue; }
+                if (e == menu) { lines.Add("MENU"); continue; }
                 string text = Touchscreen.Shows(e);
                 string said = e is ListView ? $"LIST {Name(e)}"
                     : e is Button ? $"BUTTON {text}"
@@ -105,8 +106,8 @@ namespace LormeLin.Host
                     : e is SKCanvasView canvas && canvas.Picture != null ? $"CANVAS {Name(e)}: {SavePicture(canvas.Picture, Name(e) ?? "canvas")}"
                     : string.IsNullOrWhiteSpace(text) ? null : text.Trim();
                 if (e is ListView) row = 0;
-                if (e is Cell) lines.Add($"    {++row}.");
-                if (said != null && InRow(e)) lines[^1] += (lines[^1].EndsWith(".") ? " " : " | ") + said;
+                if (e is Cell) { lines.Add($"    {++row}."); fresh = true; }
+                if (said != null && InRow(e)) { lines[^1] += (fresh ? " " : " | ") + said; fresh = false; }
                 else if (said != null) lines.Add("  " + said);
             }
             foreach (var l in lines) output.WriteLine(l);
