@@ -2,8 +2,10 @@
 // against the given backend and runs its main thread; the screen is text: each line read is one user action.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using HeadlessForms;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -81,7 +83,8 @@ namespace LormeLin.Host
             else throw new InvalidOperationException($"'{line}' is not an action: {Actions}");
         }
 
-        /// <summary>Prints the front page as a user sees it, top to bottom; a drawn canvas is saved as a PNG under the storage folder.</summary>
+        /// <summary>Prints the front page as a user sees it, top to bottom; a drawn canvas or a picture the page was sent
+        /// is saved as a PNG under the storage folder.</summary>
         static void Show(TextWriter output)
         {
             var page = Touchscreen.Current;
@@ -100,7 +103,10 @@ namespace LormeLin.Host
                 string text = Touchscreen.Shows(e);
                 string said = e is ListView ? $"LIST {Name(e)}"
                     : e is Button ? $"BUTTON {text}"
+                    : e is Image img && img.Source is StreamImageSource sent ? $"IMAGE {Name(e)}: {SavePicture(Decode(sent), Name(e) ?? "image")}"
                     : e is Image ? (text == null ? null : $"IMAGE {Name(e) ?? text}")
+                    : e is TextCell cell && !string.IsNullOrWhiteSpace(cell.Detail) ? $"{text?.Trim()} | {cell.Detail.Trim()}"
+                    : e is DatePicker date ? $"DATE {Name(e)}: {date.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}"
                     : e is InputView input ? $"{(e is Editor ? "EDITOR" : "ENTRY")} {Name(e)}: {(e is Entry entry && entry.IsPassword ? new string('*', input.Text?.Length ?? 0) : input.Text)}"
                     : e is Picker p ? $"PICKER {Name(e)} \"{p.Title}\": {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-")} [{string.Join(" | ", p.Items)}]"
                     : e is SKCanvasView canvas && canvas.Picture != null ? $"CANVAS {Name(e)}: {SavePicture(canvas.Picture, Name(e) ?? "canvas")}"
@@ -114,6 +120,13 @@ namespace LormeLin.Host
         }
 
         static bool InRow(Element e) { for (; e != null; e = e.Parent) if (e is Cell) return true; return false; }
+
+        /// <summary>The picture of an image set from a stream, as the page set it.</summary>
+        static SKImage Decode(StreamImageSource source)
+        {
+            using (var stream = source.Stream(CancellationToken.None).GetAwaiter().GetResult())
+            using (var bitmap = SKBitmap.Decode(stream)) return SKImage.FromBitmap(bitmap);
+        }
 
         static string SavePicture(SKImage picture, string name)
         {

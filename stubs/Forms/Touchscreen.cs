@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
@@ -113,14 +114,14 @@ namespace HeadlessForms
 
         /// <summary>A finger on the n-th place (from 1) that takes a touch where this text shows, or on the view of this name:
         /// a button is clicked, a view with a tap gesture (or the one its text is on: a tile, a label) is tapped, a list row
-        /// (a side-menu entry) is tapped; "&lt;" is the title bar's back arrow.</summary>
+        /// (a side-menu entry, by either text of a text cell) is tapped; "&lt;" is the title bar's back arrow.</summary>
         public static void TapText(string text, int n = 1)
         {
             var bar = TitleBar(Current);
             if (text == "<" && bar.Back != null) { Act(() => bar.Back.PopAsync()); return; }
             var names = Names();
             var touches = new Element[] { bar.TitleView, Current, SideMenu }.SelectMany(Seen)
-                .Where(e => Shows(e)?.Trim() == text || names.TryGetValue(e, out var name) && name == text)
+                .Where(e => Shows(e)?.Trim() == text || e is TextCell c && c.Detail?.Trim() == text || names.TryGetValue(e, out var name) && name == text)
                 .Select(Touch).Where(touch => touch != null).ToList();
             if (n < 1 || n > touches.Count) throw new InvalidOperationException($"'{text}' takes {touches.Count} touch(es) on {Current?.GetType().Name}");
             touches[n - 1]();
@@ -176,8 +177,16 @@ namespace HeadlessForms
         /// <summary>The device's hardware back button.</summary>
         public static void PressHardwareBack() => Act(() => Application.Current.MainPage.SendBackButtonPressed());
 
+        /// <summary>Chooses the item of a picker, or sets a date picker to the date yyyy-MM-dd.</summary>
         public static void Pick(string name, string item)
         {
+            if (Find<View>(name) is DatePicker date)
+            {
+                if (!DateTime.TryParseExact(item, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day))
+                    throw new ArgumentException($"'{item}' is not a date yyyy-MM-dd");
+                Act(() => date.Date = day);
+                return;
+            }
             var picker = Find<Picker>(name);
             int index = picker.Items.IndexOf(item);
             if (index < 0) throw new ArgumentException($"'{item}' is not in {name}: {string.Join(", ", picker.Items)}");
