@@ -89,7 +89,7 @@ public class AccountTests
         d.Alert("Invalid Operation", "Please Enter a Valid OTP");
     }
 
-    // J5: the password is reset with an OTP sent by SMS, then the new password signs in to the dashboard.
+    // J5: the password is reset with an OTP sent by SMS, then the new password signs in (to set the security question).
     [Fact]
     public void ResetPasswordWithOtp()
     {
@@ -120,7 +120,8 @@ public class AccountTests
         d.Alert("SUCCESSFUL");
         Assert.IsType<Login>(d.Current);
         TestAccounts.SignIn(d, "51100001", "Newpass1!", 1);
-        Assert.IsType<MainCustomDashboard>(d.Current);
+        Assert.IsType<ChangePassword>(d.Current);           // reset before the first sign-in: no security question yet
+        Assert.True(d.Find<Picker>("secutiryQuestion").IsVisible);
     }
 
     // J6: "Forgot Password" sends a new password by SMS; it signs in (and must be changed). An unknown number is refused.

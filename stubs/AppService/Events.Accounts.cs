@@ -86,13 +86,15 @@ public partial class Events
         return Reply("0", "r_data", "Your mobile number is verified. Your password is sent to it by SMS.");
     }
 
-    /// <summary>Sign-in by regimental number or mobile number, type and password hash.</summary>
+    /// <summary>Sign-in by regimental number or mobile number, type and password hash. The password is one still to be
+    /// changed (is_def_password "1") while it is one made here or while no security question is set.</summary>
     public JObject LOGIN(JObject q)
     {
         string id = (string)q["loginid"], hash = (string)q["password"];
         int type = (int?)q["type"] ?? 0;
         var u = Store.Users.FirstOrDefault(x => (x.Icno == id || x.Mobile == id) && x.Type == type && x.PasswordHash == hash);
         if (u == null) return Reply("101", "r_message", "Wrong credentials");
+        bool toChange = u.DefaultPassword || u.SqId == 0;
         return new JObject
         {
             ["r_code"] = "0",
@@ -103,8 +105,8 @@ public partial class Events
             ["rankname"] = u.Rank,
             ["unit"] = u.Unit,
             ["registerDate"] = u.RegisterDate.ToString("yyyy-MM-dd"),
-            ["is_def_password"] = u.DefaultPassword ? "1" : "0",
-            ["def_password"] = u.DefaultPassword ? u.PasswordHash : "",
+            ["is_def_password"] = toChange ? "1" : "0",
+            ["def_password"] = toChange ? u.PasswordHash : "",
             ["icno"] = u.Icno,
             ["regType"] = u.Type.ToString(),
             ["mobileno"] = u.Mobile
