@@ -8,7 +8,8 @@ using Xunit;
 public class StartTests
 {
     // J1 and J3 through the start's own screen (host/): the version check brings the sign-in page; typed lines show it,
-    // get the HELP manual downloaded, say when a line can't be done, sign in with a wrong password, and set a date.
+    // get the HELP manual downloaded, say when a line can't be done, set a date on Register, and sign in with a wrong
+    // password.
     [Fact]
     public void StartShowsSignInAndDoesTypedActions()
     {
@@ -16,8 +17,8 @@ public class StartTests
         TestAccounts.Register(app, "11100009", 1);
         var said = new StringWriter();
         LormeLin.Host.Program.Run(new StringReader(string.Join("\n", "show", "tap HELP", "answer Download", "answer Later", "OK", "tap Nowhere",
-            "type txtloginid 11100009", "type txtloginpassword wrong", "pick pickerUserType SERVING JCO/OR", "tap Login", "OK",
-            "tap Register New Personnel", "tap Serving JCO/OR", "pick dob 1978-03-15", "show")), said);
+            "tap Register New Personnel", "tap Serving JCO/OR", "pick dob 1978-03-15", "show", "back",
+            "type txtloginid 11100009", "type txtloginpassword wrong", "pick pickerUserType SERVING JCO/OR", "tap Login")), said);
         var lines = said.ToString().Split(Environment.NewLine);
         Assert.Equal(new[] { "PAGE LormeLin.Login", "PAGE LormeLin.Login", "  QUARENEX" }, lines.Take(3));
         Assert.Contains("  ENTRY txtloginid: ", lines);
@@ -28,8 +29,8 @@ public class StartTests
         Assert.Contains(lines, l => l.StartsWith("CANNOT No button 'Later'"));
         Assert.Contains(lines, l => l.StartsWith("ALERT Downloaded"));
         Assert.Contains("CANNOT 'Nowhere' takes 0 touch(es) on Login", lines);
-        Assert.Contains(lines, l => l.StartsWith("ALERT Wrong Credentials"));
         Assert.Contains("  DATE dob: 1978-03-15", lines);
+        Assert.StartsWith("ALERT Wrong Credentials", lines[^2]);
         Assert.DoesNotContain(lines, l => l.Contains("UPDATE"));
         Assert.False(app.Killed);
         string file = Directory.GetFiles(Path.Combine(app.Storage, "GALVAVEL", "Documents")).Single();
