@@ -33,6 +33,11 @@ public class ModuleTests
         string slip = d.AnswerPdfSheet("FILE IS READY", "Download", "payslip_" + month.ToString("MMMM", CultureInfo.InvariantCulture) + ".pdf");
         Assert.Contains("(Regimental No: " + Member + ")", slip);
         Assert.Contains("(Net Pay: 51795)", slip);
+        // A pay slip reply whose pdfstring is not Base64 gets the error alert.
+        Device.BeginInvokeOnMainThread(() => LormeLin.App.ActiveMainLayoutCPB.OnDataReceived(
+            "{\"eventTyp\":\"CPBO\",\"type\":\"PAYSLIP\",\"r_code_payslip\":\"0\",\"pdfstring\":\"File not found.\"}"));
+        d.Pump();
+        d.Alert("Error", "Some error occured");
 
         d.TapTile("stackGrid2");
         string year = d.Find<Picker>("yearFilter").Items.Last();
@@ -110,6 +115,11 @@ public class ModuleTests
         Assert.Contains("(Procedure for forwarding pension claims:)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Pension Procedures.pdf"));
         d.TapTile("stackGrid5");
         d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "Constant Attendance Allowance.pdf");
+        // A document reply whose pdf is not Base64 gets the error alert.
+        Device.BeginInvokeOnMainThread(() => LormeLin.App.ActiveMainLayoutUPAO.OnDataReceived(
+            "{\"r_code\":\"0\",\"eventTyp\":\"GETPDF\",\"pdf\":\"File not found.\",\"filename\":\"Pension Procedures\"}"));
+        d.Pump();
+        d.Alert("Error", "Some error occured");
     }
 
     // J16: documents of a claim type from the list (viewed) and the rally updates (downloaded).

@@ -113,6 +113,12 @@ public class RecordsTests
 
         d.TapTile("stackGrid6");
         d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "sheetroll.pdf");
+
+        // A success reply whose pdfstring is not Base64 gets the error alert.
+        Device.BeginInvokeOnMainThread(() => LormeLin.App.ActiveMainLayoutARCMAIN.OnDataReceived(
+            "{\"r_code\":\"0\",\"eventTyp\":\"ARCAMSSERVICE\",\"pdfstring\":\"File not found.\"}"));
+        d.Pump();
+        d.Alert("Error", "Some Unexpected error occured. Please try again");
     }
 
     // J19: without records a list page says "No Data" and goes back; the service record answers "Error".

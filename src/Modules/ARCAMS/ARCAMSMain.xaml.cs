@@ -113,7 +113,17 @@ namespace LormeLin.Modules.ARCAMS
             string extension = "pdf";
             // Throws FormatException if "pdfstring" is not valid Base64; the catch in
             // OnDataReceived does not cover this async void method.
-            byte[] bytes = Convert.FromBase64String(pdf);
+            // So it is caught here and the page's error alert is shown.
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromBase64String(pdf);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "Some Unexpected error occured. Please try again", "Ok");
+                return;
+            }
             System.IO.Stream pdfstream = new System.IO.MemoryStream(bytes);
             var response = (await DisplayActionSheet("PDF: What would you like to do?", "Cancel", null, "View", "Download"));
             if (response == "View")

@@ -80,7 +80,17 @@ namespace LormeLin.Modules.ARCAMS
             string extension = "pdf";
             // A pdfstring that is not valid Base64 throws a FormatException; because this method
             // is async void, that exception escapes the caller's try block.
-            byte[] bytes = Convert.FromBase64String(pdf);
+            // So it is caught here and the page's error alert is shown.
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromBase64String(pdf);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "Some Unexpected error occured. Please try again", "Ok");
+                return;
+            }
             Stream pdfstream = new MemoryStream(bytes);
             var answer = await DisplayActionSheet("PDF: What would you like to do?", "Cancel", null, "View", "Download");
             if (answer == "View")

@@ -261,8 +261,17 @@ namespace LormeLin.Modules.ARGIS
         {
             string extension = "pdf";
             // Invalid Base64 throws here. Because this is an async void method, the exception is
-            // not caught by the try in OnDataReceived.
-            byte[] bytes = Convert.FromBase64String(pdf);
+            // not caught by the try in OnDataReceived, so it is caught here.
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromBase64String(pdf);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert(ConstValues.TAG_ALERT, ConstValues.FETCH_ERROR, ConstValues.TAG_BTN_TRYAGAIN);
+                return;
+            }
 
             Stream pdfstream = new MemoryStream(bytes);
 

@@ -402,9 +402,19 @@ namespace LormeLin.Modules.CPBO
         async void HandlePdf(string pdf, string filename)
         {
             string extension = "pdf";
-            // An invalid base64 string throws here, before the first await. The exception
-            // therefore reaches the caller's try block in OnDataReceived.
-            byte[] pdfAsBytes = Convert.FromBase64String(pdf);
+            // An invalid base64 string throws here, before the first await. In an async void
+            // method the exception would not reach the caller's try block in OnDataReceived, so
+            // it is caught here and the page's error alert is shown.
+            byte[] pdfAsBytes;
+            try
+            {
+                pdfAsBytes = Convert.FromBase64String(pdf);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "Some error occured", "Try Again");
+                return;
+            }
              System.IO.Stream pdfstream = new System.IO.MemoryStream(pdfAsBytes);
             // The sheet offers only "Download". Cancel or dismissing the sheet returns a value
             // that matches neither branch, so nothing is saved.

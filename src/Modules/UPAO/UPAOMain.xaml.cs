@@ -194,7 +194,17 @@ namespace LormeLin.Modules.UPAO
             var extension = "pdf";
 
             //Convert base64 to stream
-            byte[] bytes = Convert.FromBase64String(pdf);
+            // Invalid Base64 is caught here: in this async void method it would escape the caller's try.
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromBase64String(pdf);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "Some error occured", "Ok");
+                return;
+            }
             // One stream serves both View and Download. Only one branch runs, so it is read at
             // most once.
             Stream pdfstream = new MemoryStream(bytes);
