@@ -103,6 +103,9 @@ public class ModuleTests
         using var d = new AppDriver();
         TestAccounts.SignInAndOpenTile<UPAOMain>(d, Member, "stackGrid4");
         d.TapTile("stackGrid1");
+        d.Type("txtbasicPay", "");
+        ClickIn(d, "stackOuter", "Calculate");
+        d.Alert("Error", "Some error occured");
         d.Type("txtbasicPay", "40000");
         d.Type("txtPcDisability", "60");
         ClickIn(d, "stackOuter", "Calculate");

@@ -113,8 +113,17 @@ namespace LormeLin.Modules.UPAO
             double sp;
             double disability_pension;
 
-            basic_pay = Convert.ToDouble(txtbasicPay.Text);
-            percentageDisability = Convert.ToDouble(txtPcDisability.Text);
+            // An empty or non-numeric field shows the page's error alert instead of a result.
+            try
+            {
+                basic_pay = Convert.ToDouble(txtbasicPay.Text);
+                percentageDisability = Convert.ToDouble(txtPcDisability.Text);
+            }
+            catch (Exception)
+            {
+                DisplayAlert("Error", "Some error occured", "Ok");
+                return;
+            }
             // Worked example: basic pay 40000 and 60% disability give family pension 12000,
             // service pension 20000 and disability pension 0.30 × 40000 × 0.60 = 7200.
             fp = 0.30 * basic_pay;
