@@ -411,10 +411,11 @@ namespace LormeLin.Modules.ARGIS
                 // only key that links the two.
                 var param = new
                 {
-                    QueryId = ConstValues.TAG_APP_07,
+                    QueryId = ConstValues.TAG_APP_01,
                     Town_Code = Application.Current.Properties[ConstValues.KEY_TOWNCODE],
                     Office_Code = Application.Current.Properties[ConstValues.KEY_OFFICECODE],
                     forApp_STR_FIELD5= Application.Current.Properties[ConstValues.KEY_CITIZENID],
+                    forApp_STR_FIELD6 = Application.Current.Properties[ConstValues.KEY_ULCODE],
                 };
 
                 ToProgressBar.IsRunning = true;
