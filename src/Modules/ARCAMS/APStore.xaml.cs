@@ -88,7 +88,9 @@ namespace LormeLin.Modules.ARCAMS {
 				}
 			}
 			catch(Exception er)
-			{  }
+			{
+				DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
+			}
 		}
 
 		public void hideProgress()

@@ -22,13 +22,13 @@ namespace LormeLin.Modules.ARCAMS
         public async void OnDataReceived(Object oj)
         {
             // The overlay is hidden before parsing, so it goes away even when the reply is
-            // malformed and the catch below swallows the error.
+            // malformed and the catch below shows the error alert.
             hideProgress();
             try 
             {
                 JObject r = JObject.Parse(oj.ToString());
                 // Only "0" counts as success; any other code shows the generic alert, and a reply
-                // missing "r_code" throws and is ignored.
+                // missing "r_code" throws into the catch, which shows it too.
                 if (r["r_code"].ToString() == "0")
                 {
                     if (r["eventTyp"].ToString() == "ARCAMSSERVICE")
@@ -44,7 +44,10 @@ namespace LormeLin.Modules.ARCAMS
                     await DisplayAlert("Error", "Some Unexpected error occured. Please try again", "Ok");
                 }
             }
-            catch(Exception) { }
+            catch(Exception)
+            {
+                await DisplayAlert("Error", "Some Unexpected error occured. Please try again", "Ok");
+            }
         }
         public void hideProgress()
         {         

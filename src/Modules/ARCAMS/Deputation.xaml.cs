@@ -86,6 +86,7 @@ namespace LormeLin.Modules.ARCAMS
             }
             catch (Exception)
             {
+                DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
             }
         }
         public void hideProgress()

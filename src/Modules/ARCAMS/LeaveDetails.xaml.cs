@@ -41,7 +41,7 @@ namespace LormeLin.Modules.ARCAMS
             try
             {
                 // Expects r_code, with r_data.data_0 as an array of rows; any missing key or bad
-                // date throws and is swallowed below, leaving the list empty.
+                // date throws and is reported below, leaving the list empty.
                 JObject jsonResponse = JObject.Parse(oj.ToString());
                 List<ArLeave> details = new List<ArLeave>();
                 if (jsonResponse["r_code"].ToString() == "0")
@@ -86,7 +86,7 @@ namespace LormeLin.Modules.ARCAMS
                     Navigation.PopAsync();
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok"); }
         }
 
         public void hideProgress()

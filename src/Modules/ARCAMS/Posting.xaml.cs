@@ -75,7 +75,7 @@ namespace LormeLin.Modules.ARCAMS
                             if (ob["r_data"]["data_0"][i][1].ToString() != "")
                             {
                                 // Dates arrive as text; DateTime.Parse uses the device culture and
-                                // throws on unparsable input, which the catch below swallows,
+                                // throws on unparsable input, which the catch below reports,
                                 // leaving the list unset. Example: "2015-03-01" becomes
                                 // "01-03-2015".
                                 date1 = (DateTime.Parse((ob["r_data"]["data_0"][i][1]).ToString()).ToString("dd-MM-yyyy"));
@@ -108,7 +108,7 @@ namespace LormeLin.Modules.ARCAMS
             }
             catch (Exception e)
             {
-
+                DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
             }
         }
 

@@ -39,8 +39,8 @@ namespace LormeLin.Modules.ARCAMS
             hideProgress();
             try
             {
-                // oj + "" turns a null reply into an empty string, so Parse throws and the empty
-                // catch swallows it, leaving the list empty and the page open.
+                // oj + "" turns a null reply into an empty string, so Parse throws and the
+                // catch reports it, leaving the list empty and the page open.
                 JObject op = JObject.Parse(oj + "");
                 var PromDList = new List<ArPromotion>();
                 if (op["r_code"] + "" == "0")
@@ -90,6 +90,7 @@ namespace LormeLin.Modules.ARCAMS
             }
             catch (Exception e)
             {
+                DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
             }
         }
         public void hideProgress()

@@ -40,8 +40,8 @@ namespace LormeLin.Modules.ARCAMS
             try
             {
                 JObject data = JObject.Parse(oj.ToString());
-                // A missing r_code, eventTyp or pdfstring key throws here and is swallowed by the
-                // empty catch, so the user sees nothing.
+                // A missing r_code, eventTyp or pdfstring key throws here and the catch shows the
+                // error alert.
                 if (data["r_code"].ToString() == "0")
                 {
                     // A success reply with any other eventTyp is ignored without a message.
@@ -57,7 +57,7 @@ namespace LormeLin.Modules.ARCAMS
             }
             catch (Exception)
             {
-
+                await DisplayAlert("Error", "Some Unexpected error occured. Please try again", "Ok");
             }
         }
 

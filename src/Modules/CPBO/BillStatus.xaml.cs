@@ -97,7 +97,7 @@ namespace LormeLin.Modules.CPBO
                     {
                         // Fields are read by column position in each row: 5 year, 6 month, 12
                         // status, 8 modified by. A row with fewer than 13 columns throws and the
-                        // catch drops the whole response.
+                        // catch shows the error alert for the whole response.
                         billYear = (obj["r_data"][i][5].ToString());
                         billMonth = (obj["r_data"][i][6].ToString());
                         billStatus = (obj["r_data"][i][12].ToString());
@@ -136,6 +136,7 @@ namespace LormeLin.Modules.CPBO
             catch (Exception)
             {
                 hideProgress();
+                await DisplayAlert("ERROR", "Some error occured, please try again.", "OK");
             }
         }
 

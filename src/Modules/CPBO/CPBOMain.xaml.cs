@@ -324,8 +324,8 @@ namespace LormeLin.Modules.CPBO
             {
                 stackChoice.Opacity = 1;
                 hideProgress();
-                // A missing key or unparseable payload throws inside this try. The catch only
-                // hides the progress overlay, so the user sees no message.
+                // A missing key or unparseable payload throws inside this try. The catch hides
+                // the progress overlay and shows the error alert.
                 JObject ojson = JObject.Parse(oj.ToString());
                 // Only responses with eventTyp "CPBO" are handled. Anything else shows a generic
                 // error.
@@ -369,6 +369,7 @@ namespace LormeLin.Modules.CPBO
             catch (Exception)
             {
                 hideProgress();
+                await DisplayAlert("Error", "Some error occured", "Try Again");
                 return;
             }
         }
