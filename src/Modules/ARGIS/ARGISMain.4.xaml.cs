@@ -75,11 +75,14 @@ namespace LormeLin.Modules.ARGIS
                 // The body comes from the anonymous object through RestService. The property names
                 // are the field names the server expects, so renaming them changes the request.
                 response = await client.PostAsync(ConstValues.WEBSERVICE_SVCURL + ConstValues.SVC_GETARGISGROUPLOANS, objRestService.strGetContent(param));
+                // The reply is read in full by now, so the client and its connection are released here.
+                client.Dispose();
                 JToken joResponse;
 
                 if (response.IsSuccessStatusCode == true)
                 {
                     joResponse = JObject.Parse(await response.Content.ReadAsStringAsync());
+                    response.Dispose();
                     // A missing or non-numeric status field makes this cast throw, and the catch
                     // below reports it. Status 0 shows nothing here, so the picker simply stays
                     // empty.
@@ -170,11 +173,13 @@ namespace LormeLin.Modules.ARGIS
                 // This uses the same service endpoint as the loan list, but a different QueryId
                 // selects the EMI record.
                 response = await client.PostAsync(ConstValues.WEBSERVICE_SVCURL + ConstValues.SVC_GETARGISGROUPLOANS, objRestService.strGetContent(param));
+                client.Dispose();
                 JToken joResponse;
 
                 if (response.IsSuccessStatusCode == true)
                 {
                     joResponse = JObject.Parse(await response.Content.ReadAsStringAsync());
+                    response.Dispose();
                     // For this query, status 0 means the citizen has no KYC record, not that the
                     // request failed.
                     if ((int)joResponse[ConstValues.KEY_STATUS] == 0)
@@ -281,11 +286,13 @@ namespace LormeLin.Modules.ARGIS
                 RestService objRestService = new RestService();
 
                 response = await client.PostAsync(ConstValues.WEBSERVICE_SVCURL + ConstValues.SVC_GETARGISDATA , objRestService.strGetContent(param));
+                client.Dispose();
                 JToken joResponse;
 
                 if (response.IsSuccessStatusCode == true)
                 {
                     joResponse = JObject.Parse(await response.Content.ReadAsStringAsync());
+                    response.Dispose();
                     // For this service, status 0 means the registration number returned no data.
                     // The page then swaps the picker for the no-record panel.
                     if ((int)joResponse[ConstValues.KEY_STATUS] == 0)
@@ -430,11 +437,13 @@ namespace LormeLin.Modules.ARGIS
                 RestService objRestService = new RestService();
 
                 response = await client.PostAsync(ConstValues.WEBSERVICE_SVCURL + ConstValues.SVC_GETARGISGROUPLOANS , objRestService.strGetContent(param));
+                client.Dispose();
                 JToken joResponse;
 
                 if (response.IsSuccessStatusCode == true)
                 {
                     joResponse = JObject.Parse(await response.Content.ReadAsStringAsync());
+                    response.Dispose();
                     // Status 0 on the refetch shows a separate "No Data1" alert, so this case can
                     // be told apart from the others on screen.
                     if ((int)joResponse[ConstValues.KEY_STATUS] == 0)
