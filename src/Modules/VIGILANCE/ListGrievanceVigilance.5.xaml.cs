@@ -377,22 +377,22 @@ namespace LormeLin.Modules.VIGILANCE
                     StackLayout slGreyContent = new StackLayout { Padding = 10, BackgroundColor = Color.White };
 
                     StackLayout slRed = new StackLayout { Children = { nameContact, frameRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
-                    StackLayout slGreen = new StackLayout { Children = { nameContact, frameRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
-                    StackLayout slBlue = new StackLayout { Children = { nameContact, frameRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slGreen = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slBlue = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
 
-                    StackLayout slGrey = new StackLayout { Children = { nameContact, frameRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slGrey = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
 
                     StackLayout slGreyOuter = new StackLayout { Padding = 2, Children = { slGrey }, HorizontalOptions = LayoutOptions.FillAndExpand };
-                    StackLayout slGreyOuterMain = new StackLayout { Children = { slGrey }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slGreyOuterMain = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
                     
                     StackLayout slGreenOuter = new StackLayout { Padding = 2, Children = { slGreen }, HorizontalOptions= LayoutOptions.FillAndExpand };
-                    StackLayout slGreenOuterMain = new StackLayout { Children = { slGreen }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slGreenOuterMain = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
                     
                     StackLayout slBlueOuter = new StackLayout { Padding = 2, Children = { slBlue }, HorizontalOptions= LayoutOptions.FillAndExpand };
-                    StackLayout slBlueOuterMain = new StackLayout { Children = { slBlue }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slBlueOuterMain = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
                     
                     StackLayout slRedOuter = new StackLayout { Padding = 2, Children = { slRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
-                    StackLayout slRedOuterMain = new StackLayout { Children = { slRed }, HorizontalOptions = LayoutOptions.FillAndExpand };
+                    StackLayout slRedOuterMain = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
 
                     StackLayout frameMain = new StackLayout { Padding = 2 };
                     // The outer stack is shown or hidden by ibroadcast. The loop below sets it to
@@ -441,10 +441,6 @@ namespace LormeLin.Modules.VIGILANCE
                     slBlue.Children.Add(slBlueOuterMain);
                     slGreen.Children.Add(slGreenOuterMain);
                     slGrey.Children.Add(slGreyOuterMain);
-                    slRed.Children.Add(frameMain);
-                    slBlue.Children.Add(frameMain);
-                    slGreen.Children.Add(frameMain);
-                    slGrey.Children.Add(frameMain);
                     frameRed.Content = new StackLayout { Padding = 4, BackgroundColor = Color.FromHex("#42b3bf"), Children = { labelDetails } };
 
                     // These labels read "header" from Application.Current.Resources, not from this
@@ -495,7 +491,6 @@ namespace LormeLin.Modules.VIGILANCE
                     stackContent.Children.Add(new StackLayout { Children = { labelReceiptDate }, HorizontalOptions = LayoutOptions.CenterAndExpand});
                     imageBind.SetBinding(Image.IsVisibleProperty, new Binding("issharevisible", converter: new BoolToViewConverter()));
                     stackContent.Children.Add(imageBind);
-                    grid.Children.Add(imageBind,1,1);
                     grid.Children.Add(new StackLayout { Children = { stackContent }, HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0 }, 0, 3);
                     Grid.SetColumnSpan(stackContent, 2);
                     Label labelSolutionProvided = new Label { Style = (Style)Application.Current.Resources["header"], HorizontalOptions = LayoutOptions.Center, FontSize = 13, Margin = new Thickness(0, 5, 10, 0) };
@@ -580,9 +575,10 @@ namespace LormeLin.Modules.VIGILANCE
                     ProcessGrievanceList(irefresh);
                     loadMore.IsVisible = false;
                 };
-                // A new button is created on every load, but it is added only when the stack holds
-                // just the header and the list. An existing button at index 2 is kept while more
-                // rows remain and removed once none do.
+                // A new button is created on every load and added when more rows remain; the button
+                // of the previous load at index 2 makes way for it, and is removed once none do.
+                if (needToLoadMore && stack.Children.Count == 3)
+                    stack.Children.RemoveAt(2);
                 if (needToLoadMore && stack.Children.Count == 2)
                 {
                     stack.Children.Add(loadMore);
@@ -629,9 +625,8 @@ namespace LormeLin.Modules.VIGILANCE
             {
 
 
-                // The template reads entries 1 to 6 directly, and lines 844–850 touch indexes 0 to
-                // 6. The response needs at least seven entries, or an ArgumentOutOfRangeException
-                // is thrown.
+                // The template reads the titles of entries 1 to 6 and the reset below clears ifont
+                // on entries 0 to 6; an entry the response lacks leaves its title blank.
                 listProgress.ItemTemplate = new DataTemplate(() =>
                 {
                     BoxView boxline = new BoxView() { HeightRequest = 2, VerticalOptions = LayoutOptions.FillAndExpand, Color = Color.FromHex("#008ac0") };
@@ -650,12 +645,12 @@ namespace LormeLin.Modules.VIGILANCE
                     frameOuterOuter.Content = frameOuter;
                     boxline.SetBinding(BoxView.IsVisibleProperty, new Binding("erefno", converter: new GrievanceProgressLineVisibleConverter()));
 
-                    Label labelTitle1 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[1].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle2 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[2].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle3 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[3].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle4 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[4].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle5 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[5].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle6 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus[6].edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle1 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(1)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle2 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(2)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle3 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(3)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle4 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(4)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle5 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(5)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle6 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(6)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
 
                     // Title n stays hidden only when erefno equals n-1 as a string. Example:
                     // erefno "2" hides labelTitle3 and shows the other five titles.
@@ -842,9 +837,6 @@ namespace LormeLin.Modules.VIGILANCE
                         outerStack.Children.Add(letgreenimage1);
                         outerStack.Children.Add(defaultSatckStatus1);
                         outerStack.Children.Add(defaultSatckStatus);
-                        // The same two view instances are added a second time to the same parent.
-                        outerStack.Children.Add(defaultSatckStatus1);
-                        outerStack.Children.Add(defaultSatckStatus);
                     }
                     else
                     {
@@ -861,13 +853,7 @@ namespace LormeLin.Modules.VIGILANCE
                 // Resets the build counter before ItemsSource is set, so the first cell created
                 // for this list is treated as index 0.
                 this.iteratenumber = 0;
-                GrievanceDetailStatus[0].ifont = false;
-                GrievanceDetailStatus[1].ifont = false;
-                GrievanceDetailStatus[2].ifont = false;
-                GrievanceDetailStatus[3].ifont = false;
-                GrievanceDetailStatus[4].ifont = false;
-                GrievanceDetailStatus[5].ifont = false;
-                GrievanceDetailStatus[6].ifont = false;
+                foreach (var ac in GrievanceDetailStatus.Take(7)) ac.ifont = false;
                 // Per-entry defaults are reset first: imagepath "NA", white colour and no images.
                 // Only the first entry gets the "red2"/"pink2" icon and a coloured iColor; each
                 // later entry gets the plain icon and white.
