@@ -15,11 +15,11 @@ namespace LormeLin.Modules.GRIEVANCEDG
     {
         public void OnListItemClicked(object sender, EventArgs e)
         {
-            // SelectedItem is cast directly, so a null selection or an item of another type throws
-            // here.
+            // SelectedItem is cast directly, so an item of another type throws here; a null
+            // selection, like the placeholder row without a gid, sends nothing.
             var selectedgrievance = (LormeLin.Models.ListGrievances)listGrievances.SelectedItem;
             
-            if (selectedgrievance.gid != null && selectedgrievance.gid.ToString()!="")
+            if (selectedgrievance?.gid != null && selectedgrievance.gid.ToString()!="")
             {
 
                     // The status check ignores case. A rating of "0" or empty counts as unrated,
@@ -76,7 +76,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 panlistProgress.IsVisible = false;
                 btnaddnewgrievance.Text = "Add New";
             }
-            if (btnaddnewgrievance.Text == "Back To List")
+            else if (btnaddnewgrievance.Text == "Back To List")
             {
 
                 // The list panel is shown again and the progress panel hidden before the refresh,
