@@ -69,6 +69,8 @@ namespace LormeLin.Modules.GRIEVANCEDG
             showProgress();
             base.OnAppearing();
             hideProgress();
+            // The form stays locked while the notice waits for an answer.
+            stackMain.IsEnabled = !ForAlert.IsVisible;
         }
 
         protected override void OnDisappearing()
@@ -219,6 +221,8 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 // extension gives an empty string.
                 string extension = Path.GetExtension(selectedImageFile.Path).Replace(".", "");
                 var base64 = StreamToBase64String(stream);
+                stream.Dispose();
+                (selectedImageFile as IDisposable)?.Dispose();
 
                 // All three entries must be written together with one index value; adding to one
                 // map without the others would pair a file body with the wrong name or extension

@@ -33,6 +33,8 @@ namespace LormeLin.Modules.VIGILANCE
             showProgress();
             base.OnAppearing();
             hideProgress();
+            // The form stays locked while the notice waits for an answer.
+            stackMain.IsEnabled = !ForAlert.IsVisible;
         }
 
         protected override void OnDisappearing()
@@ -175,6 +177,8 @@ namespace LormeLin.Modules.VIGILANCE
                 string ex = Path.GetExtension(selectedImageFile.Path).Replace(".", "");
 
                 string x = StreamToBase64String(stream);
+                stream.Dispose();
+                (selectedImageFile as IDisposable)?.Dispose();
                 // The three objects share the same key ("0", "1", …) for one photo. index rises
                 // only after all three are set, so a failed pick or encode adds no entry to any of
                 // them.
