@@ -179,8 +179,9 @@ public class ModuleTests
         Assert.IsType<INFODMain>(d.Current);
 
         d.TapRow("infoDList", 1);
-        Assert.IsType<INFODMain>(d.Current);
+        Assert.IsType<InfoAttachmentList>(d.Current);
         Assert.Contains("(9 January: finals and prize distribution.)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Sports Meet Schedule.pdf"));
+        Assert.IsType<INFODMain>(d.Current);
         d.TapRow("infoDList", 2);
         Assert.IsType<INFODMain>(d.Current);
         d.Alert("Attachment", "No attachments");

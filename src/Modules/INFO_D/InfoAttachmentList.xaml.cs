@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LormeLin.Data;
@@ -84,11 +85,10 @@ namespace LormeLin.Modules.INFO_D
                         }
                         else if (job["r_data"]["data_0"][0][2].ToString().ToUpper() == "PDF")
                         {
-                            // The page is popped before the action sheet opens, so the sheet,
-                            // alerts and progress overlay are raised from a page already off the
-                            // navigation stack.
+                            // The page is popped only once the action sheet and its alerts are done,
+                            // so they are raised from the page still on the navigation stack.
+                            await HandlePdf(job["r_data"]["data_0"][0][0].ToString(), job["r_data"]["data_0"][0][1].ToString());
                             await Navigation.PopAsync();
-                            HandlePdf(job["r_data"]["data_0"][0][0].ToString(), job["r_data"]["data_0"][0][1].ToString());
                             return;
                         }
                         else
@@ -116,7 +116,7 @@ namespace LormeLin.Modules.INFO_D
         /// Decodes the whole PDF into memory before asking the user; a Cancel or dismissed sheet
         /// does nothing further.
         /// </summary>
-        async void HandlePdf(string pdf, string filename)
+        async Task HandlePdf(string pdf, string filename)
         {
             string extension = "pdf";
             Byte[] bytes = Convert.FromBase64String(pdf);
