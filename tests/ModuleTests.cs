@@ -166,7 +166,7 @@ public class ModuleTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInAndOpenTile<INFODMain>(d, Member, "stackGrid7");
-        Assert.Equal(3, d.Cells("infoDList").Count);
+        Assert.Equal(4, d.Cells("infoDList").Count); // the oldest has id 40104
         Assert.Equal(new[] { "1", "Date: 2026-12-01", "The parade ground is closed for levelling. The plan of the area in use is attached.",
             "Message by: Quartermaster, Directorate" }, d.RowTexts("infoDList", 0));
         d.TapRow("infoDList", 0);
@@ -195,6 +195,7 @@ public class ModuleTests
         TestAccounts.SignInToDashboard(d, Member, 1);
         d.ChooseMenuItem(i => i.Id == 19);
         Assert.IsType<InfoDOthers>(d.Current);
+        Assert.Equal(2, d.Cells("infoDList").Count); // the older has id 40202
         Assert.Equal(new[] { "1", "Date: 2026-11-28", "An ex-servicemen rally is planned for February. Details of the registration are attached.",
             "Message by: Zila Sainik Welfare Office" }, d.RowTexts("infoDList", 0));
         d.TapRow("infoDList", 0);

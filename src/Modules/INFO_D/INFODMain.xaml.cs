@@ -69,11 +69,11 @@ namespace LormeLin.Modules.INFO_D
                         for (int i = 0; i < data.Count(); i++)
                         {
                             // Row layout by index: [0] date, [1] details, [2] sender, [3]
-                            // attachment id; short.Parse throws on a non-numeric or out-of-range
+                            // attachment id; int.Parse throws on a non-numeric or out-of-range
                             // id, which discards the whole list.
                             infoD.Add(new InfoDessiminator
                             {
-                                info_id = short.Parse(jsonObject["r_data"]["data_0"][i][3].ToString()),
+                                info_id = int.Parse(jsonObject["r_data"]["data_0"][i][3].ToString()),
                                 info_date = "Date: " + jsonObject["r_data"]["data_0"][i][0].ToString(),
                                 info_details = jsonObject["r_data"]["data_0"][i][1].ToString(),
                                 info_giver = "Message by: " + jsonObject["r_data"]["data_0"][i][2].ToString(),

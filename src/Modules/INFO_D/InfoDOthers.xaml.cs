@@ -62,7 +62,7 @@ namespace LormeLin.Modules.INFO_D
                             ids.Add(new InfoDessiminator()
                             {
 
-                                info_id = short.Parse(infoList["r_data"]["data_0"][i][3].ToString()),
+                                info_id = int.Parse(infoList["r_data"]["data_0"][i][3].ToString()),
                                 info_date = "Date: " + (infoList["r_data"]["data_0"][i][0]).ToString(),
                                 info_details = (infoList["r_data"]["data_0"][i][1]).ToString(),
                                 info_giver = "Message by: " + (infoList["r_data"]["data_0"][i][2]).ToString(),
