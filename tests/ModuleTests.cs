@@ -177,6 +177,9 @@ public class ModuleTests
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, image);
         d.PressHardwareBack();
         Assert.IsType<INFODMain>(d.Current);
+        d.TapRow("infoDList", 0);
+        Assert.IsType<InfoAttachmentList>(d.Current);
+        d.PressHardwareBack();
 
         d.TapRow("infoDList", 1);
         Assert.IsType<InfoAttachmentList>(d.Current);
@@ -201,5 +204,9 @@ public class ModuleTests
         d.TapRow("infoDList", 0);
         Assert.Contains("(Bring the discharge book, PPO and two photographs.)",
             d.AnswerPdfSheet("PDF: What would you like to do?", "Download", "ESM Rally Registration.pdf"));
+        d.TapRow("infoDList", 0);
+        Assert.IsType<InfoAttachmentList>(d.Current);
+        d.Answer("Cancel");
+        Assert.IsType<InfoDOthers>(d.Current);
     }
 }

@@ -22,14 +22,16 @@ namespace LormeLin.Modules.INFO_D
             App.ActiveMainLayoutI = this;
             populateList();
 
-            // Selecting the same card twice raises no event, so the selection stays until the page
-            // is rebuilt.
+            // The selection is cleared after each tap so the same card can be opened again; the
+            // clearing raises the event once more with no item.
             infoDList.ItemSelected += (sender, e) =>
             {
+                if (e.SelectedItem == null) return;
                 InfoDessiminator selectedItem = (InfoDessiminator)e.SelectedItem;
                 Navigation.PushAsync(
                     new InfoAttachmentList(selectedItem.info_id)
                     );
+                infoDList.SelectedItem = null;
             };
         }
 

@@ -29,8 +29,10 @@ namespace LormeLin.Modules.INFO_D
             populateList();
             infoDList.ItemSelected += async (sender, e) =>
             {
+                if (e.SelectedItem == null) return;
                 var info = (InfoDessiminator)e.SelectedItem;
                 await Navigation.PushAsync(new InfoAttachmentList(info.info_id));
+                infoDList.SelectedItem = null;
             };
         }
 
