@@ -186,8 +186,8 @@ public class ModuleTests
         Assert.Contains("(9 January: finals and prize distribution.)", d.AnswerPdfSheet("PDF: What would you like to do?", "View", "Sports Meet Schedule.pdf"));
         Assert.IsType<INFODMain>(d.Current);
         d.TapRow("infoDList", 2);
-        Assert.IsType<INFODMain>(d.Current);
         d.Alert("Attachment", "No attachments");
+        Assert.IsType<INFODMain>(d.Current);
     }
 
     // J17: notices from others, from the side menu, and the attachment downloaded.

@@ -34,7 +34,7 @@ namespace LormeLin.Modules.INFO_D
 
         /// <summary>
         /// Receives the reply to the request sent from the constructor; any exception, including a
-        /// missing key or a non-base64 payload, pops the page and shows a generic error.
+        /// missing key or a non-base64 payload, shows a generic error and then pops the page.
         /// </summary>
         public async void OnDataReceived(Object oj)
         {
@@ -93,22 +93,22 @@ namespace LormeLin.Modules.INFO_D
                         }
                         else
                         {
-                            await Navigation.PopAsync();
                             await DisplayAlert("Unsupported File Format", "File cannot be displayed !!", "OK");
+                            await Navigation.PopAsync();
                             return;
                         }
                     }
                 }
                 else
                 {
-                    await Navigation.PopAsync();
                     await DisplayAlert("Attachment", "No attachments", "Ok");
+                    await Navigation.PopAsync();
                 }
             }
             catch (Exception ex)
             {
-                await Navigation.PopAsync();
                 await DisplayAlert("Attachment", "Some error occured", "Try agian");
+                await Navigation.PopAsync();
             }
         }
 
