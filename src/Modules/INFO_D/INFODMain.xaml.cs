@@ -47,7 +47,7 @@ namespace LormeLin.Modules.INFO_D
 
         }
 
-        public void OnDataReceived(Object oj)
+        public async void OnDataReceived(Object oj)
         {
             try
             {
@@ -91,8 +91,8 @@ namespace LormeLin.Modules.INFO_D
                 }
                 else
                 {
-                    DisplayAlert("No Data", "There is no message at the moment", "Ok");
-                    // The alert is not awaited, so the page swap runs right after it is shown.
+                    await DisplayAlert("No Data", "There is no message at the moment", "Ok");
+                    // The alert is awaited, so the page swap runs once it is dismissed.
                     Application.Current.MainPage = new NavigationPage(new Dashboard());
                     // if there is no data it goes back to the dashboard
                 }
@@ -101,6 +101,7 @@ namespace LormeLin.Modules.INFO_D
             catch(Exception e)
             {
 
+                await DisplayAlert("No Data", "There is no message at the moment", "Ok");
             }
         }
         protected override bool OnBackButtonPressed()

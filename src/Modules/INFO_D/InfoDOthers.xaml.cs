@@ -47,7 +47,7 @@ namespace LormeLin.Modules.INFO_D
             sc.CallService("InfoDOthers", msg);
         }
 
-        public void OnDataReceived(object oj)
+        public async void OnDataReceived(object oj)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace LormeLin.Modules.INFO_D
                 else
                 {
                     // Any r_code other than "0" is treated as no messages.
-                    DisplayAlert("No Data", "There is no message at the moment", "Ok");
+                    await DisplayAlert("No Data", "There is no message at the moment", "Ok");
                   
                     Application.Current.MainPage = new NavigationPage(new Dashboard());
                 }
@@ -89,6 +89,7 @@ namespace LormeLin.Modules.INFO_D
             catch (Exception)
             {
 
+                await DisplayAlert("No Data", "There is no message at the moment", "Ok");
             }
         }
 
