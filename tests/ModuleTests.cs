@@ -92,8 +92,9 @@ public class ModuleTests
         d.Alert("Selection Error", "Please select the BILL TYPE!!");
         d.Pick("typeFilter", "Salary Bill");
         ClickIn(d, "cpboBillStatus", "Submit");
-        Assert.IsType<CPBOMain>(d.Current);
+        Assert.IsType<BillStatus>(d.Current);
         d.Alert("STATUS NOT AVAILABLE");
+        Assert.IsType<CPBOMain>(d.Current);
     }
 
     // J15: the pension calculator, then procedure documents 12 (viewed) and 13 (downloaded).

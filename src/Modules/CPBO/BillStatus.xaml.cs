@@ -122,10 +122,10 @@ namespace LormeLin.Modules.CPBO
                 }
                 else if (obj["r_code_bill_status"].ToString() == "101")
                 {
-                    // Code "101" leaves this page before the alert is shown; any other non-zero
+                    // Code "101" leaves this page once the alert is answered; any other non-zero
                     // code keeps the page open with an error alert.
-                    await Navigation.PopAsync();
                     await DisplayAlert("STATUS NOT AVAILABLE", "No data found for the selected BILL TYPE for last 6 months.", "OK");
+                    await Navigation.PopAsync();
                     return;
                 }
                 else
