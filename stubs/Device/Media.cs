@@ -22,11 +22,13 @@ namespace Plugin.Media.Abstractions
         public string Directory { get; set; }
     }
 
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path) { Path = path; }
         public string Path { get; }
         public Stream GetStream() => File.OpenRead(Path);
+        // Each stream is the caller's to dispose; the stand-in holds nothing else to release.
+        public void Dispose() { }
     }
 }
 

@@ -222,7 +222,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 string extension = Path.GetExtension(selectedImageFile.Path).Replace(".", "");
                 var base64 = StreamToBase64String(stream);
                 stream.Dispose();
-                (selectedImageFile as IDisposable)?.Dispose();
+                selectedImageFile.Dispose();
 
                 // All three entries must be written together with one index value; adding to one
                 // map without the others would pair a file body with the wrong name or extension

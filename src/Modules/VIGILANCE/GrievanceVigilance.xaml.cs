@@ -178,7 +178,7 @@ namespace LormeLin.Modules.VIGILANCE
 
                 string x = StreamToBase64String(stream);
                 stream.Dispose();
-                (selectedImageFile as IDisposable)?.Dispose();
+                selectedImageFile.Dispose();
                 // The three objects share the same key ("0", "1", …) for one photo. index rises
                 // only after all three are set, so a failed pick or encode adds no entry to any of
                 // them.
