@@ -200,6 +200,19 @@ public class AccountTests
     {
         using var d = new AppDriver();
         TestAccounts.SignInToDashboard(d, "91100001", 2);
+        int sq;
+        lock (d.Server.Store.Lock) { var user = d.Server.Store.FindUser("91100001"); sq = user.SqId; user.SqId = 0; }
+        d.ChooseMenuItem(i => i.Id == 9);
+        d.Alert("Error");                                   // the stored answer could not be had
+        d.Type("txtuserid", "91100001");
+        d.Type("txtoldpassword", TestAccounts.OwnPassword);
+        d.Type("txtnewpassword", "Second2@");
+        d.Tap(d.ByText<View>("OK"));
+        d.Type("txtcpassword", "Second2@");
+        d.Type("txtscqAnswer", "Army School");
+        d.Click("btnSubmit");
+        d.Alert("Security Answer");
+        lock (d.Server.Store.Lock) d.Server.Store.FindUser("91100001").SqId = sq;
         d.ChooseMenuItem(i => i.Id == 9);
         Assert.IsType<ChangePassword>(d.Current);
         Assert.Equal("Q. What is the name of your first school?", d.Find<Label>("lblsecurityquestion").Text);

@@ -151,7 +151,7 @@ namespace LormeLin.Pages
                             {
                                 if (getHashSha256(txtoldpassword.Text) == App.Password)
                                 {
-                                    if(txtscqAnswer.Text.ToUpper()== answer.ToUpper() )
+                                    if(txtscqAnswer.Text.ToUpper()== answer?.ToUpper() )
                                     {
                                         JObject jobject = new JObject();
                                         jobject["srvcID"] = "F100";
