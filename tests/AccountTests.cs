@@ -108,10 +108,13 @@ public class AccountTests
         d.Type("txtOTP", otp);
         d.Click("btnSubmitOTP");
         Assert.True(d.Find<StackLayout>("stackChange").IsVisible);
-        d.Type("txtNewPassword", "Ab1!");
-        d.Type("txtCPassword", "Ab1!");
-        d.Click("btnSubmitChange");
-        d.Alert("Error");
+        foreach (var weak in new[] { "Ab1!", "newpassword1!" })   // too short; 13 characters without a capital
+        {
+            d.Type("txtNewPassword", weak);
+            d.Type("txtCPassword", weak);
+            d.Click("btnSubmitChange");
+            d.Alert("Error");
+        }
         d.Type("txtNewPassword", "Newpass1!");
         d.Click("btnSubmitChange");
         d.Alert("Password Mismatch");
@@ -185,6 +188,15 @@ public class AccountTests
         d.Click("btnSubmit");
         d.Alert("Security Question");
         d.Pick("secutiryQuestion", "In which town were you born?");
+        foreach (var weak in new[] { "Own1!p", "own1!password" })   // under 8 characters; 13 without a capital
+        {
+            d.Type("txtnewpassword", weak);
+            d.Type("txtcpassword", weak);
+            d.Click("btnSubmit");
+            d.Alert("Error");
+        }
+        d.Type("txtnewpassword", "Own1!pass");
+        d.Type("txtcpassword", "Own1!pass");
         d.Click("btnSubmit");
         d.Alert("Success");
         Assert.IsType<Login>(d.Current);

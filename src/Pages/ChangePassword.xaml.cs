@@ -107,7 +107,7 @@ namespace LormeLin.Pages
             {
                 if (txtuserid.Text == App.regtno || txtuserid.Text == App.mobileno)
                 {
-                    if (CheckingPasswordStrength(txtnewpassword.Text) >= 4)
+                    if (CheckingPasswordStrength(txtnewpassword.Text) >= (txtnewpassword.Text.Length >= 12 ? 5 : 4) && txtnewpassword.Text.Length >= 8)
                     {
                         if (txtcpassword.Text == txtnewpassword.Text)
                         {
@@ -192,7 +192,7 @@ namespace LormeLin.Pages
                     else
                     {
                         hideProgress();
-                        DisplayAlert("Error", "Password must be at least 5 characters long and must contain at least one small letter, one capital letter, a number and a special character. ", "Ok");
+                        DisplayAlert("Error", "Password must be at least 8 characters long and must contain at least one small letter, one capital letter, a number and a special character. ", "Ok");
                     }
                 }
                 else

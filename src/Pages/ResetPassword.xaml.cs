@@ -186,9 +186,9 @@ namespace LormeLin.Pages
             {
                 if (txtNewPassword.Text == txtCPassword.Text)
                 {
-                    // A score of 4 can be reached without a symbol when the password is 12 or more
-                    // characters, so the alert text is stricter than this check.
-                    if (CheckingPasswordStrength(txtNewPassword.Text) >= 4)
+                    // From 12 characters on the length earns a fifth point, so a score of 5 is
+                    // asked there; both ways every kind of character the alert names is needed.
+                    if (CheckingPasswordStrength(txtNewPassword.Text) >= (txtNewPassword.Text.Length >= 12 ? 5 : 4))
                     {
                         showProgress();
                         dynamic make = new JObject();
