@@ -96,6 +96,10 @@ public class GrievanceTests
         d.Click("btnaddrating");
         d.Alert("RESPONSE MISSING");
         d.Tap("img1");
+        using (var gone = AppService.Server.Start()) LormeLin.App.RestUrl = gone.Url;   // the server can't be reached
+        d.Click("btnaddrating");
+        Assert.False(Shown("ForProgress", d));
+        LormeLin.App.RestUrl = d.Server.Url;
         d.Click("btnaddrating");
         d.Alert("ALERT", "Thank you, your response is recorded.");
         Assert.True(Shown("panListViewInner", d));

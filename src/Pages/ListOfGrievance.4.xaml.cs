@@ -271,8 +271,8 @@ namespace LormeLin.Pages
 
                     try
                     {
-                        // The spinner started in OnAddNewRating is stopped only here. If the
-                        // rating reply never comes, or has another eventTyp, the page stays
+                        // The spinner started in OnAddNewRating is stopped here, or by a reply
+                        // with another eventTyp. If the rating reply never comes, the page stays
                         // disabled.
                         hideProgress();
                         panNewRating.IsVisible = false;
@@ -303,6 +303,7 @@ namespace LormeLin.Pages
                 else
                 {
                     // Any eventTyp not handled above is shown as a raw alert with its r_data.
+                    hideProgress();
                     DisplayAlert("Main Layout", reply["r_data"].ToString(), "Ok");
                 }
             }
