@@ -412,7 +412,7 @@ namespace LormeLin.Pages
             }
             var file = await Plugin.Media.CrossMedia.Current.TakeVideoAsync(new Plugin.Media.Abstractions.StoreVideoOptions
             {
-                Name = "video" + DateTime.Now.ToString() + ".mp4",
+                Name = "video" + DateTime.Now.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture) + ".mp4",
                 Directory = "Videos",
             });
         }
