@@ -210,7 +210,7 @@ namespace LormeLin.Pages
         public async Task BackButtonPressed()
         {
             
-            if (registerLayout.IsVisible = true)
+            if (registerLayout.IsVisible == true)
             {
                 stackButtons.IsVisible = registerLayout.IsVisible = captchaLayout.IsVisible = false;
                 stackChoice.IsVisible = true;
