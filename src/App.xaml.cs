@@ -149,6 +149,8 @@ namespace LormeLin
 
                 // A null file name is passed on as an empty string.
                 var filePath = Task.Run(() => pdf.SaveFileToDisk(pdfStream, fullFileName ?? "", "download")).Result;
+                pdfStream.Dispose();
+                httpClient.Dispose();
 
                 
                     if (filePath != null)
