@@ -233,6 +233,7 @@ namespace LormeLin.Pages
                 // Removes the dot, so ".jpg" becomes "jpg".
                 var fExt = System.IO.Path.GetExtension(file.Path).Replace(".", "");
                 var st = StreamToBase64String(stream);
+                stream.Dispose();
                 // The same key ("0", "1", ...) is used in attachments, fileN and fileE, so the
                 // image data, name and extension of one pick can be matched up by key. index only
                 // grows, so a new pick never overwrites an earlier one.
