@@ -242,8 +242,7 @@ namespace LormeLin
                         DateTime today = DateTime.Today;
 
                         // A missing or unparsable registerDate throws here. The outer catch then
-                        // swallows it and the progress overlay stays shown, because hideProgress
-                        // is not called on that path.
+                        // hides the progress overlay and shows the invalid-operation alert.
                         DateTime abc = DateTime.Parse(data["registerDate"].ToString());
 
                         // The value is whole days between midnight today and the registration
@@ -295,6 +294,8 @@ namespace LormeLin
             }
             catch (Exception ex)
             {
+                hideProgress();
+                DisplayAlert("Invalid Operation", "Please Enter a Valid User Name & Password", "Ok");
             }
         }
 

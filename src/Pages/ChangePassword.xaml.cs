@@ -265,6 +265,7 @@ namespace LormeLin.Pages
             catch (Exception)
             {
                 hideProgress();
+                DisplayAlert("Error", "Please make sure you have working internet connection.", "Ok");
             }
         }
 

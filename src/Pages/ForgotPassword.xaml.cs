@@ -92,7 +92,10 @@ namespace LormeLin.Pages
                 }
 
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                DisplayAlert("Error", "Failed to connect to network. Please try again", "Try Again");
+            }
         }
     }
 

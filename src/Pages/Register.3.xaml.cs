@@ -17,7 +17,7 @@ namespace LormeLin.Pages
         public void OnDataReceivedR(object oj)
         {
             // The overlay is cleared before parsing so the page is usable again even when the
-            // reply cannot be read and the catch below swallows the error.
+            // reply cannot be read.
             hideProgress();
             try
             {
@@ -79,7 +79,7 @@ namespace LormeLin.Pages
             }
             catch (Exception)
             {
-
+                DisplayAlert("ERROR", "Some error occured, please try again.", "OK");
             }
         }
 

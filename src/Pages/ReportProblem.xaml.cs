@@ -94,8 +94,9 @@ namespace LormeLin.Pages
             }
             catch (Exception)
             {
-                // A malformed reply or a missing field is dropped silently; the overlay is already
+                // A malformed reply or a missing field gets the failed-call alert; the overlay is already
                 // hidden.
+                DisplayAlert("ERROR", "Failed to connect to network. Please try again", "OK");
                 return;
             }
         }

@@ -26,8 +26,8 @@ namespace LormeLin.Pages
         }
         /// <summary>
         /// Handles every back-end reply for this page; the "eventTyp" field selects which step the
-        /// reply belongs to. A reply missing an expected field throws and is dropped silently, with
-        /// the progress overlay already hidden.
+        /// reply belongs to. A reply missing an expected field throws and gets the failed-call alert,
+        /// with the progress overlay already hidden.
         /// </summary>
         public void OnDataReceived(object oj)
         {
@@ -86,6 +86,7 @@ namespace LormeLin.Pages
             }
             catch (Exception)
             {
+                DisplayAlert("Error", "Failed to connect to network. Please try again", "Try Again");
             }
         }
 
