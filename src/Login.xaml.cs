@@ -214,21 +214,22 @@ namespace LormeLin
                         App.fullname = data["fullname"].ToString();
                         App.rankname = data["rankname"].ToString();
                         App.unitid = data["unit"].ToString();
-                        // These fields are optional in the reply. A missing key throws inside this
+                        // These fields are optional in the reply. A missing key (or an empty
+                        // regType) is skipped; a value that can't be read throws inside this
                         // inner try, so it leaves the rest of the login flow running. Because the
                         // three reads share one try, a failure in an earlier one also skips the
                         // later ones.
                         try
                         {
-                            if (data["icno"].ToString() != null)
+                            if (data["icno"] != null)
                             {
                                 App.regtno = data["icno"].ToString();
                             }
-                            if (data["regType"].ToString() != null)
+                            if (data["regType"] != null && data["regType"].ToString() != "")
                             {
                                 App.usertype = Int32.Parse(data["regType"].ToString());
                             }
-                            if (data["mobileno"].ToString() != null)
+                            if (data["mobileno"] != null)
                             {
                                 App.mobileno = data["mobileno"].ToString();
 
