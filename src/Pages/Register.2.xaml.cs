@@ -47,10 +47,10 @@ namespace LormeLin.Pages
                             objHandShakeJSON["email"] = txtemail.Text;
                             // The date is formatted as yyyy-MM-dd, so it does not depend on the
                             // device culture. A date of 5 March 1960 is sent as 1960-03-05.
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd");
+                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             objHandShakeJSON["registerType"] = servingType;
                             objHandShakeJSON["eventTyp"] = "REGISTERX";
-                            objHandShakeJSON["dor"] = dor.Date.ToString("yyyy-MM-dd");
+                            objHandShakeJSON["dor"] = dor.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             objHandShakeJSON["uls"] = lastUnitId;
                             objHandShakeJSON["nok"] = txtNOK.Text;
                             objHandShakeJSON["relation"] = relation;
@@ -92,7 +92,7 @@ namespace LormeLin.Pages
                             objHandShakeJSON["lastname"] = txtname.Text;
                             objHandShakeJSON["pan"] = txtpan.Text;
                             objHandShakeJSON["email"] = txtemail.Text;
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd");
+                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             objHandShakeJSON["registerType"] = servingType;
                             // This payload has no dor, uls, nok or relation fields.
                             objHandShakeJSON["eventTyp"] = "REGISTER";
@@ -131,7 +131,7 @@ namespace LormeLin.Pages
                             objHandShakeJSON["lastname"] = txtname.Text;
                             objHandShakeJSON["pan"] = txtpan.Text;
                             objHandShakeJSON["email"] = txtemail.Text;
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd");
+                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             objHandShakeJSON["registerType"] = servingType;
                             // REGISTERO marks registrations that fall outside the two named
                             // serving types.

@@ -111,7 +111,7 @@ namespace LormeLin.Pages
             _data["lastname"] = txtname.Text;
             _data["pan"] = txtpan.Text;
             _data["email"] = txtemail.Text;
-            _data["dob"] = dob.Date.ToString("yyyy-MM-dd");
+            _data["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
             _data["registerType"] = servingType;
 
             RestService rService = new RestService();
