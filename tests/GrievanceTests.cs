@@ -44,6 +44,11 @@ public class GrievanceTests
         d.Click("btnsavegrievance1");
         Assert.Equal("You have successfully attached 1 image.", d.LastDialog.Message);
         d.Answer(true);
+        using (var gone = AppService.Server.Start()) LormeLin.App.RestUrl = gone.Url;   // the server can't be reached
+        d.Click("btnsavegrievance");
+        d.Alert("ERROR");
+        Assert.IsType<NewGrievance>(d.Current);
+        LormeLin.App.RestUrl = d.Server.Url;
         d.Click("btnsavegrievance");
         d.Alert("SUCCESS");
 

@@ -160,7 +160,8 @@ namespace LormeLin.Pages
 
 
         /// <summary>
-        /// Runs after a grievance is submitted. It pops two pages, asks the service to refresh the
+        /// Runs after a grievance is submitted. A reply whose r_code is not "0" keeps the form for
+        /// another try. Else it pops two pages, asks the service to refresh the
         /// list, and pushes a new list page. Any exception is swallowed, so a failed step skips the
         /// ones after it.
         /// </summary>
@@ -169,6 +170,11 @@ namespace LormeLin.Pages
             try
             {
                 hideProgress();
+                if (JObject.Parse(ob.ToString())["r_code"].ToString() != "0")
+                {
+                    DisplayAlert("ERROR", "Some error occured, please try again.", "OK");
+                    return;
+                }
                 DisplayAlert("SUCCESS", "Grievance submitted successfully.", "OK");
                 Navigation.PopAsync();
                 Navigation.PopAsync();
