@@ -116,7 +116,8 @@ public class GrievanceTests
         d.Click("btnaddnewgrievance");
 
         d.Click(AppDriver.Descendants<Button>(d.Cells("listGrievances")[1]).Single());
-        Assert.Equal("No attachments", d.LastDialog.Message);
+        Assert.IsType<GrievanceAttachment>(d.Current);
+        d.Alert("Attachment", "No attachments");
         Assert.IsType<ListOfGrievance>(d.Current);
     }
 }

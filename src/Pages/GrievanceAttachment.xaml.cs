@@ -67,10 +67,10 @@ namespace LormeLin.Pages {
                         }
                         else
                         {
-                            // The page is popped before the alert, so the alert is raised by a
-                            // page that has already left the stack.
-                            await Navigation.PopAsync();
+                            // The alert is answered before the page is popped, so it is raised by
+                            // the page still on the stack.
                             await DisplayAlert("Unsupported File Format", "File cannot be displayed !!", "OK");
+                            await Navigation.PopAsync();
 
                         }
 
@@ -80,8 +80,8 @@ namespace LormeLin.Pages {
 
                 else
                 {
-                    await Navigation.PopAsync();
                     await DisplayAlert("Attachment", "No attachments", "Ok");
+                    await Navigation.PopAsync();
                 }
 
 
@@ -90,8 +90,8 @@ namespace LormeLin.Pages {
             }
             catch (Exception ex)
             {
-                await Navigation.PopAsync();
                 await DisplayAlert("Attachment", "Some error occured", "Try agian");
+                await Navigation.PopAsync();
             }
 
 

@@ -240,6 +240,7 @@ namespace LormeLin.Pages
                 var fExt = System.IO.Path.GetExtension(file.Path).Replace(".", "");
                 var st = StreamToBase64String(stream);
                 stream.Dispose();
+                file.Dispose();
                 // The same key ("0", "1", ...) is used in attachments, fileN and fileE, so the
                 // image data, name and extension of one pick can be matched up by key. index only
                 // grows, so a new pick never overwrites an earlier one.
