@@ -37,7 +37,7 @@ public class AccountTests
         Assert.Equal("", d.Find<Entry>("captahaEntry").Text);
         Assert.True(inked > 500, "the captcha is drawn again");
 
-        d.Type("captahaEntry", d.Find<string>("Session"));
+        d.Type("captahaEntry", d.Find<string>("captchaCode"));
         d.Click("btnregister");
         Assert.True(d.Find<StackLayout>("panVerify").IsVisible);
         string first = LastSms(d, "9000041101");
@@ -79,7 +79,7 @@ public class AccountTests
         d.Type("txtname", "Kumar");
         d.Type("txticno", "IC41100002");
         d.Type("txtmobileno", "9000041102");
-        d.Type("captahaEntry", d.Find<string>("Session"));
+        d.Type("captahaEntry", d.Find<string>("captchaCode"));
         d.Click("btnregister");
         Assert.True(d.Find<StackLayout>("panVerify").IsVisible);
         var request = d.Server.Store.Registrations.Single().Request;

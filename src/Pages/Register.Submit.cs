@@ -32,8 +32,8 @@ namespace LormeLin.Pages
                     if (txticno.Text != null && txtmobileno.Text != null && txtname.Text != null && captahaEntry.Text != null && lastUnitId != null && txticno.Text != "" && txtmobileno.Text != "" && txtname.Text != "" && captahaEntry.Text != "" && lastUnitId != "")
                     {
                         // The check is an exact, case-sensitive match against the stored captcha
-                        // text (Session).
-                        if (captahaEntry.Text == Session)
+                        // text (captchaCode).
+                        if (captahaEntry.Text == captchaCode)
                         {
                             // A dynamic JObject lets fields be set by name. Each assigned string
                             // or int becomes a JValue.
@@ -82,7 +82,7 @@ namespace LormeLin.Pages
                     // Same required fields as servingType 2, but lastUnitId is not checked.
                     if (txticno.Text != null && txtmobileno.Text != null && txtname.Text != null && captahaEntry.Text != null && txticno.Text != "" && txtmobileno.Text != "" && txtname.Text != "" && captahaEntry.Text != "")
                     {
-                        if (captahaEntry.Text == Session)
+                        if (captahaEntry.Text == captchaCode)
                         {
                             dynamic objHandShakeJSON = new JObject();
 
@@ -121,7 +121,7 @@ namespace LormeLin.Pages
                     // negative values.
                     if (txticno.Text != null && txtmobileno.Text != null && txtname.Text != null && captahaEntry.Text != null && txticno.Text != "" && txtmobileno.Text != "" && txtname.Text != "" && captahaEntry.Text != "")
                     {
-                        if (captahaEntry.Text == Session)
+                        if (captahaEntry.Text == captchaCode)
                         {
                             dynamic objHandShakeJSON = new JObject();
 

@@ -33,7 +33,7 @@ namespace LormeLin.Pages
         /// <summary>
         /// Holds the captcha code currently drawn on the canvas.
         /// </summary>
-        string Session = "";
+        string captchaCode = "";
         int flag = 0;
         string relation = "";
 
@@ -131,9 +131,9 @@ namespace LormeLin.Pages
             for (int i = 0; i < 6; i++)
             {
                 sb.Append(chars[rand.Next(chars.Length)]);
-                // Session is rewritten on every pass, so it holds the complete six-character code
-                // only after the loop ends; the painter draws whatever Session holds.
-                Session = sb.ToString();
+                // captchaCode is rewritten on every pass, so it holds the complete six-character code
+                // only after the loop ends; the painter draws whatever captchaCode holds.
+                captchaCode = sb.ToString();
             }
 
 
@@ -174,23 +174,23 @@ namespace LormeLin.Pages
 
                 // MeasureText fills size with the text's bounding box, measured from the drawing
                 // origin.
-                paint.MeasureText(Session, ref size);
+                paint.MeasureText(captchaCode, ref size);
                 // Subtracting the box's midpoint from the canvas centre centres the drawn glyphs.
                 // For example, a 600-wide canvas and MidX of 150 give xDraw 300 - 150 = 150.
-                float xDraw = (float)xText - size.MidX;
-                float yDraw = (float)yText - size.MidY;
+                float xDraw = xText - size.MidX;
+                float yDraw = yText - size.MidY;
 
                 // The skew affects everything drawn after it on this canvas, so both the code and
                 // the dash line below come out slanted.
                 canvas.Skew(0.25f, 0);
 
-                canvas.DrawText(Session, xDraw, yDraw, paint);
+                canvas.DrawText(captchaCode, xDraw, yDraw, paint);
 
                 // size is measured again for the dash string so that the line is centred on its
                 // own width over the code.
                 paint.MeasureText("----------------", ref size);
-                xDraw = (float)xText - size.MidX;
-                yDraw = (float)yText - size.MidY;
+                xDraw = xText - size.MidX;
+                yDraw = yText - size.MidY;
                 canvas.DrawText("----------------", xDraw, yDraw, paint);
             }
         }
@@ -241,12 +241,12 @@ namespace LormeLin.Pages
         {
             lblProgress.Text = "Loading";
             showProgress();
-            dynamic temp = new JObject();
-            temp["srvcID"] = "F200";
-            temp["eventTyp"] = "GET_UNIT_LIST";
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "GET_UNIT_LIST";
 
-            RestService e11 = new RestService();
-            e11.CallService("Register", temp);
+            RestService restService = new RestService();
+            restService.CallService("Register", request);
 
         }
 
@@ -256,8 +256,7 @@ namespace LormeLin.Pages
 
             // The picker's index is used directly into unitLists, so the picker items must be in
             // the same order as that list.
-            string s1 = unitLists[picker.SelectedIndex].uid;
-            lastUnitId = s1.ToString();
+            lastUnitId = unitLists[picker.SelectedIndex].uid;
 
         }
 
@@ -273,20 +272,20 @@ namespace LormeLin.Pages
             if (txtotp.Text != null && txtotp.Text != "" && txtotp.Text.Length == 6)
             {
 
-                dynamic temp = new JObject();
-                temp["srvcID"] = "F000";
-                temp["eventTyp"] = "VERIFY_OTP";
+                dynamic request = new JObject();
+                request["srvcID"] = "F000";
+                request["eventTyp"] = "VERIFY_OTP";
                 // The identity fields come from App statics rather than from this page's entries.
-                temp["icno"] = App.regtno;
-                temp["mobileno"] = App.mobileno;
-                temp["lastname"] = App.lastname;
-                temp["otp"] = txtotp.Text;
+                request["icno"] = App.regtno;
+                request["mobileno"] = App.mobileno;
+                request["lastname"] = App.lastname;
+                request["otp"] = txtotp.Text;
                 // servingType is 1 after OnClickServing; until then it keeps its initial value of
                 // 5.
-                temp["registerType"] = servingType;
+                request["registerType"] = servingType;
 
-                RestService e11 = new RestService();
-                e11.CallService("Register", temp);
+                RestService restService = new RestService();
+                restService.CallService("Register", request);
             }
             else
             {
