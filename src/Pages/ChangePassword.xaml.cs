@@ -15,18 +15,18 @@ namespace LormeLin.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChangePassword : ContentPage
     {
-        int check;
+        int mode;
         string answer;
         bool flag = true;
-        public ChangePassword(int a)
+        public ChangePassword(int mode)
         {
             InitializeComponent();
             App.ActiveMainLayoutCP = this;
             
             pImage1.Source = pImage2.Source= "show.png";
             showProgress();
-            check = a;
-            if (a != 1)
+            this.mode = mode;
+            if (mode != 1)
             {
                 lbloldpassword.Text = "Old Password";
                 secutiryQuestion.IsVisible = false;
@@ -36,7 +36,7 @@ namespace LormeLin.Pages
             }
             else
             {
-                pupulateQuestions();
+                populateQuestions();
                 secutiryQuestion.IsVisible = true;
                 lblsecurityquestion.IsVisible = false;
             }
@@ -82,13 +82,13 @@ namespace LormeLin.Pages
                 pImage2.Source = "show.png";
             }
         }
-        public void pupulateQuestions()
+        public void populateQuestions()
         {
             JObject jobject = new JObject();
             jobject["srvcID"] = "F200";
             jobject["eventTyp"] = "LOAD_SECURITY_QUESTIONS";
-            RestService resp = new RestService();
-            resp.CallService("ChangePassword",jobject);
+            RestService restService = new RestService();
+            restService.CallService("ChangePassword",jobject);
         }
         public void getAnswer()
         {
@@ -96,11 +96,11 @@ namespace LormeLin.Pages
             jobject["srvcID"] = "F200";
             jobject["eventTyp"] = "GET_SECURITY_ANSWER";
             jobject["icno"] = App.regtno;
-            RestService resp = new RestService();
-            resp.CallService("ChangePassword", jobject);
+            RestService restService = new RestService();
+            restService.CallService("ChangePassword", jobject);
         }
 
-        public void OnSubmit(object sender, EventArgs w)
+        public void OnSubmit(object sender, EventArgs e)
         {
             showProgress();
             if (txtcpassword.Text != null && txtcpassword.Text != "" && txtnewpassword.Text != null && txtnewpassword.Text != "" && txtoldpassword.Text != null && txtoldpassword.Text != "" && txtscqAnswer.Text != null && txtscqAnswer.Text != "" && txtuserid.Text != null && txtuserid.Text != "")
@@ -111,7 +111,7 @@ namespace LormeLin.Pages
                     {
                         if (txtcpassword.Text == txtnewpassword.Text)
                         {
-                            if (check == 1)
+                            if (mode == 1)
                             {
                                 if (getHashSha256(txtoldpassword.Text) == App.def_password)
                                 {
@@ -130,8 +130,8 @@ namespace LormeLin.Pages
                                         jobject["uid"] = App.uid;
                                         jobject["regType"] = App.usertype;
                                         jobject["newpassword"] = getHashSha256(txtnewpassword.Text);
-                                        RestService resp1 = new RestService();
-                                        resp1.CallService("ChangePassword", jobject);
+                                        RestService restService = new RestService();
+                                        restService.CallService("ChangePassword", jobject);
                                     }
                                     else
                                     {
@@ -162,8 +162,8 @@ namespace LormeLin.Pages
                                         jobject["uid"] = App.uid;
                                         jobject["regType"] = App.usertype;
                                         jobject["newpassword"] = getHashSha256(txtnewpassword.Text);
-                                        RestService resp1 = new RestService();
-                                        resp1.CallService("ChangePassword", jobject);
+                                        RestService restService = new RestService();
+                                        restService.CallService("ChangePassword", jobject);
                                     }
                                     else
                                     {
@@ -212,8 +212,8 @@ namespace LormeLin.Pages
         public static string getHashSha256(string text)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(text);
-            SHA256Managed hashstring = new SHA256Managed();
-            byte[] hash = hashstring.ComputeHash(bytes);
+            SHA256Managed sha256 = new SHA256Managed();
+            byte[] hash = sha256.ComputeHash(bytes);
             string hashString = string.Empty;
             foreach (byte x in hash)
             {
@@ -226,33 +226,33 @@ namespace LormeLin.Pages
             hideProgress();
             try
             {
-                JObject job = JObject.Parse(oj.ToString());
-                if (job["r_code"].ToString() == "0")
+                JObject reply = JObject.Parse(oj.ToString());
+                if (reply["r_code"].ToString() == "0")
                 {
-                    if (job["eventTyp"].ToString() == "LOAD_SECURITY_QUESTIONS")
+                    if (reply["eventTyp"].ToString() == "LOAD_SECURITY_QUESTIONS")
                     {
                         List<SecurityQuestion> list = new List<SecurityQuestion>();
-                        for (int i = 0; i < job["r_data"]["data_0"].Count(); i++)
+                        for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                         {
                             list.Add(new SecurityQuestion
                             {
-                                sq_id = int.Parse(job["r_data"]["data_0"][i][0].ToString()),
-                                sq_details = job["r_data"]["data_0"][i][1].ToString()
+                                sq_id = int.Parse(reply["r_data"]["data_0"][i][0].ToString()),
+                                sq_details = reply["r_data"]["data_0"][i][1].ToString()
                             });
                         }
                         secutiryQuestion.ItemsSource = list;
 
                     }
-                    else if (job["eventTyp"].ToString() == "CHANGE_PASSWORD_FIRST" || job["eventTyp"].ToString() == "CHANGE_PASSWORD_NEW")
+                    else if (reply["eventTyp"].ToString() == "CHANGE_PASSWORD_FIRST" || reply["eventTyp"].ToString() == "CHANGE_PASSWORD_NEW")
                     {
-                        DisplayAlert("Success", job["r_response"].ToString(), "OK");
+                        DisplayAlert("Success", reply["r_response"].ToString(), "OK");
                         Application.Current.MainPage = new NavigationPage(new Login());
 
                     }
-                    else if (job["eventTyp"].ToString() == "GET_SECURITY_ANSWER")
+                    else if (reply["eventTyp"].ToString() == "GET_SECURITY_ANSWER")
                     {
-                        lblsecurityquestion.Text = "Q. "+job["r_data"]["data_0"][0][0].ToString();
-                        answer = job["r_data"]["data_0"][0][1].ToString();
+                        lblsecurityquestion.Text = "Q. "+reply["r_data"]["data_0"][0][0].ToString();
+                        answer = reply["r_data"]["data_0"][0][1].ToString();
 
                     }
                 }
@@ -277,7 +277,7 @@ namespace LormeLin.Pages
 
         public async System.Threading.Tasks.Task BackButtonPressed()
         {
-            if (check == 0)
+            if (mode == 0)
             {
                 if (ForALert.IsVisible == true)
                 {
