@@ -156,8 +156,8 @@ namespace LormeLin
         public static string getHashSha256(string text)
         {
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
-            SHA256Managed hashstring = new SHA256Managed();
-            byte[] hash = hashstring.ComputeHash(bytes);
+            SHA256Managed sha256 = new SHA256Managed();
+            byte[] hash = sha256.ComputeHash(bytes);
             string hashString = string.Empty;
             foreach (byte x in hash)
             {
@@ -180,8 +180,8 @@ namespace LormeLin
                         // The version is read as a decimal and compared numerically with
                         // App.app_version, so "1.10" counts as smaller than "1.9". Both sides must
                         // keep the same decimal scheme.
-                        decimal reccentVersion = data["version"].ToObject<decimal>();
-                        if (reccentVersion > App.app_version)
+                        decimal recentVersion = data["version"].ToObject<decimal>();
+                        if (recentVersion > App.app_version)
                         {
                             // DisplayAlert returns true for "OK" and false for "LATER". Choosing
                             // OK on Android ends the process outright, and nothing in this method
