@@ -43,15 +43,15 @@ namespace LormeLin.Pages
             if (txtuserid.Text != "" && txtuserid.Text != null)
             {
                 showProgress();
-                dynamic obj = new JObject();
-                obj["srvcID"] = "F100"; //Service code of the service used for forgot password
-                obj["eventTyp"] = "FORGOT_PASSWORD";
+                dynamic request = new JObject();
+                request["srvcID"] = "F100"; //Service code of the service used for forgot password
+                request["eventTyp"] = "FORGOT_PASSWORD";
                 // The entered number is stored in App.regtno and sent as userid in the same step.
-                App.regtno = obj["userid"] = txtuserid.Text;
+                App.regtno = request["userid"] = txtuserid.Text;
                 RestService restService = new RestService();
                 // Returns without awaiting; the overlay stays up until OnDataReceived runs
                 // hideProgress.
-                restService.CallService("FORGOTPASSWORD", obj); //Service method name
+                restService.CallService("FORGOTPASSWORD", request); //Service method name
             }
             else
             {

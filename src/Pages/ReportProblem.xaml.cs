@@ -46,16 +46,16 @@ namespace LormeLin.Pages
             {
 
                 showProgress();
-                dynamic loginInfo = new JObject();
-                loginInfo["srvcID"] = "F100";
-                loginInfo["eventTyp"] = "REPORT_PROBLEM";
-                loginInfo["userid"] = txtuserid.Text;
-                loginInfo["usertype"] = userType.ToString();
-                loginInfo["details"] = txtdetails.Text;
+                dynamic request = new JObject();
+                request["srvcID"] = "F100";
+                request["eventTyp"] = "REPORT_PROBLEM";
+                request["userid"] = txtuserid.Text;
+                request["usertype"] = userType.ToString();
+                request["details"] = txtdetails.Text;
                 RestService restService = new RestService();
                 // The reply arrives later through OnDataReceived; this handler returns at once,
                 // leaving the overlay up until then.
-                restService.CallService("REPORT_PROBLEM", loginInfo);
+                restService.CallService("REPORT_PROBLEM", request);
             }
             else
             {

@@ -110,19 +110,19 @@ namespace LormeLin.Pages
             if (txtuserid.Text != "" && txtuserid.Text != null)
             {
                 showProgress();
-                dynamic make = new JObject();
-                make["srvcID"] = "F100";
-                make["eventTyp"] = "RESETPASSWORDREQUEST";
+                dynamic request = new JObject();
+                request["srvcID"] = "F100";
+                request["eventTyp"] = "RESETPASSWORDREQUEST";
                 // The number is stored on App so the OTP and reset steps send the same value as
                 // "icno".
-                make["userid"] = App.regtno = txtuserid.Text;
+                request["userid"] = App.regtno = txtuserid.Text;
                 // Stays 0 if the picker was never touched, since only its change handler sets it.
-                make["usertype"] = userType.ToString();
+                request["usertype"] = userType.ToString();
                 // Kept on App because the final reset step reads it from there, not from this
                 // field.
                 App.usertype = userType;
                 RestService rs = new RestService();
-                rs.CallService("RESETPASSWORD", make);
+                rs.CallService("RESETPASSWORD", request);
             }
             else
             {
@@ -135,13 +135,13 @@ namespace LormeLin.Pages
             if (txtOTP.Text != "" && txtOTP.Text != null)
             {
                 showProgress();
-                dynamic make = new JObject();
-                make["srvcID"] = "F100";
-                make["eventTyp"] = "RESETPASSWORDOTP";
-                make["otp"] = txtOTP.Text;
-                make["icno"] = App.regtno;
+                dynamic request = new JObject();
+                request["srvcID"] = "F100";
+                request["eventTyp"] = "RESETPASSWORDOTP";
+                request["otp"] = txtOTP.Text;
+                request["icno"] = App.regtno;
                 RestService rs = new RestService();
-                rs.CallService("RESETPASSWORD", make);
+                rs.CallService("RESETPASSWORD", request);
             }
             else
             {
@@ -192,18 +192,18 @@ namespace LormeLin.Pages
                     if (CheckingPasswordStrength(txtNewPassword.Text) >= (txtNewPassword.Text.Length >= 12 ? 5 : 4))
                     {
                         showProgress();
-                        dynamic make = new JObject();
-                        make["srvcID"] = "F100";
-                        make["eventTyp"] = "RESETPASSWORD";
-                        make["icno"] = App.regtno;
-                        make["tid"] = App.tid;
-                        make["uid"] = App.uid;
-                        make["usertype"] = App.usertype.ToString();
+                        dynamic request = new JObject();
+                        request["srvcID"] = "F100";
+                        request["eventTyp"] = "RESETPASSWORD";
+                        request["icno"] = App.regtno;
+                        request["tid"] = App.tid;
+                        request["uid"] = App.uid;
+                        request["usertype"] = App.usertype.ToString();
                         // Only the lowercase hex SHA-256 of the UTF-8 text is sent, never the
                         // plain password.
-                        make["newpassword"] = getHashSha256(txtNewPassword.Text);
+                        request["newpassword"] = getHashSha256(txtNewPassword.Text);
                         RestService rs = new RestService();
-                        rs.CallService("RESETPASSWORD", make);
+                        rs.CallService("RESETPASSWORD", request);
                     }
                     else
                     {
@@ -255,8 +255,8 @@ namespace LormeLin.Pages
         public static string getHashSha256(string text)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(text);
-            SHA256Managed hashstring = new SHA256Managed();
-            byte[] hash = hashstring.ComputeHash(bytes);
+            SHA256Managed sha256 = new SHA256Managed();
+            byte[] hash = sha256.ComputeHash(bytes);
             string hashString = string.Empty;
             foreach (byte x in hash)
             {
