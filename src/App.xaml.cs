@@ -139,7 +139,7 @@ namespace LormeLin
             {
                 // DependencyService.Get yields null when no platform implementation is registered.
                 // The call below then throws, and the method returns "error".
-                ILocalFileProvider pdf = DependencyService.Get<ILocalFileProvider>();
+                ILocalFileProvider fileProvider = DependencyService.Get<ILocalFileProvider>();
 
                 HttpClient httpClient = new HttpClient();
 
@@ -148,7 +148,7 @@ namespace LormeLin
                 var pdfStream = Task.Run(() => httpClient.GetStreamAsync(url)).Result;
 
                 // A null file name is passed on as an empty string.
-                var filePath = Task.Run(() => pdf.SaveFileToDisk(pdfStream, fullFileName ?? "", "download")).Result;
+                var filePath = Task.Run(() => fileProvider.SaveFileToDisk(pdfStream, fullFileName ?? "", "download")).Result;
                 pdfStream.Dispose();
                 httpClient.Dispose();
 
@@ -177,9 +177,9 @@ namespace LormeLin
         {
             try
             {
-                ILocalFileProvider pdf = DependencyService.Get<ILocalFileProvider>();
+                ILocalFileProvider fileProvider = DependencyService.Get<ILocalFileProvider>();
 
-                var filePath = Task.Run(() => pdf.SaveFileToDisk(data, filename + "." + ext, "download")).Result;
+                var filePath = Task.Run(() => fileProvider.SaveFileToDisk(data, filename + "." + ext, "download")).Result;
 
 
                 if (filePath != null)
@@ -205,9 +205,9 @@ namespace LormeLin
         {
             try
             {
-                ILocalFileProvider pdf = DependencyService.Get<ILocalFileProvider>();
+                ILocalFileProvider fileProvider = DependencyService.Get<ILocalFileProvider>();
 
-                var filePath = Task.Run(() => pdf.SaveFileToDisk(data, filename + "." + ext, "view")).Result;
+                var filePath = Task.Run(() => fileProvider.SaveFileToDisk(data, filename + "." + ext, "view")).Result;
 
 
                 if (filePath != null)
