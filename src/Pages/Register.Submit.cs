@@ -37,29 +37,29 @@ namespace LormeLin.Pages
                         {
                             // A dynamic JObject lets fields be set by name. Each assigned string
                             // or int becomes a JValue.
-                            dynamic objHandShakeJSON = new JObject();
+                            dynamic request = new JObject();
 
-                            objHandShakeJSON["srvcID"] = "F000";
-                            objHandShakeJSON["icno"] = txticno.Text;
-                            objHandShakeJSON["mobileno"] = txtmobileno.Text;
-                            objHandShakeJSON["lastname"] = txtname.Text;
-                            objHandShakeJSON["pan"] = txtpan.Text;
-                            objHandShakeJSON["email"] = txtemail.Text;
+                            request["srvcID"] = "F000";
+                            request["icno"] = txticno.Text;
+                            request["mobileno"] = txtmobileno.Text;
+                            request["lastname"] = txtname.Text;
+                            request["pan"] = txtpan.Text;
+                            request["email"] = txtemail.Text;
                             // The date is formatted as yyyy-MM-dd, so it does not depend on the
                             // device culture. A date of 5 March 1960 is sent as 1960-03-05.
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                            objHandShakeJSON["registerType"] = servingType;
-                            objHandShakeJSON["eventTyp"] = "REGISTERX";
-                            objHandShakeJSON["dor"] = dor.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                            objHandShakeJSON["uls"] = lastUnitId;
-                            objHandShakeJSON["nok"] = txtNOK.Text;
-                            objHandShakeJSON["relation"] = relation;
+                            request["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                            request["registerType"] = servingType;
+                            request["eventTyp"] = "REGISTERX";
+                            request["dor"] = dor.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                            request["uls"] = lastUnitId;
+                            request["nok"] = txtNOK.Text;
+                            request["relation"] = relation;
 
                             RestService objService = new RestService();
 
                             // The result of CallService is not awaited or read here. The progress
                             // indicator stays visible on this path.
-                            objService.CallService("Register", objHandShakeJSON);
+                            objService.CallService("Register", request);
                         }
                         else
                         {
@@ -84,22 +84,22 @@ namespace LormeLin.Pages
                     {
                         if (captahaEntry.Text == captchaCode)
                         {
-                            dynamic objHandShakeJSON = new JObject();
+                            dynamic request = new JObject();
 
-                            objHandShakeJSON["srvcID"] = "F000";
-                            objHandShakeJSON["icno"] = txticno.Text;
-                            objHandShakeJSON["mobileno"] = txtmobileno.Text;
-                            objHandShakeJSON["lastname"] = txtname.Text;
-                            objHandShakeJSON["pan"] = txtpan.Text;
-                            objHandShakeJSON["email"] = txtemail.Text;
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                            objHandShakeJSON["registerType"] = servingType;
+                            request["srvcID"] = "F000";
+                            request["icno"] = txticno.Text;
+                            request["mobileno"] = txtmobileno.Text;
+                            request["lastname"] = txtname.Text;
+                            request["pan"] = txtpan.Text;
+                            request["email"] = txtemail.Text;
+                            request["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                            request["registerType"] = servingType;
                             // This payload has no dor, uls, nok or relation fields.
-                            objHandShakeJSON["eventTyp"] = "REGISTER";
+                            request["eventTyp"] = "REGISTER";
 
                             RestService objService = new RestService();
 
-                            objService.CallService("Register", objHandShakeJSON);
+                            objService.CallService("Register", request);
                         }
                         else
                         {
@@ -123,23 +123,23 @@ namespace LormeLin.Pages
                     {
                         if (captahaEntry.Text == captchaCode)
                         {
-                            dynamic objHandShakeJSON = new JObject();
+                            dynamic request = new JObject();
 
-                            objHandShakeJSON["srvcID"] = "F000";
-                            objHandShakeJSON["icno"] = txticno.Text;
-                            objHandShakeJSON["mobileno"] = txtmobileno.Text;
-                            objHandShakeJSON["lastname"] = txtname.Text;
-                            objHandShakeJSON["pan"] = txtpan.Text;
-                            objHandShakeJSON["email"] = txtemail.Text;
-                            objHandShakeJSON["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
-                            objHandShakeJSON["registerType"] = servingType;
+                            request["srvcID"] = "F000";
+                            request["icno"] = txticno.Text;
+                            request["mobileno"] = txtmobileno.Text;
+                            request["lastname"] = txtname.Text;
+                            request["pan"] = txtpan.Text;
+                            request["email"] = txtemail.Text;
+                            request["dob"] = dob.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                            request["registerType"] = servingType;
                             // REGISTERO marks registrations that fall outside the two named
                             // serving types.
-                            objHandShakeJSON["eventTyp"] = "REGISTERO";
+                            request["eventTyp"] = "REGISTERO";
 
                             RestService objService = new RestService();
 
-                            objService.CallService("Register", objHandShakeJSON);
+                            objService.CallService("Register", request);
                         }
                         else
                         {
