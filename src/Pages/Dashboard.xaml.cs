@@ -14,8 +14,7 @@ namespace LormeLin.Pages
         public Dashboard()
         {
             InitializeComponent();
-            MainCustomDashboard p1 = new MainCustomDashboard();
-            Detail = new NavigationPage(p1);
+            Detail = new NavigationPage(new MainCustomDashboard());
             IsPresented = false;
             // Subscribing after Detail is set means constructing the dashboard never raises a
             // selection; only a tap in the master list reaches the handler.
@@ -79,27 +78,27 @@ namespace LormeLin.Pages
                     IsPresented = false;
                     break;
                 case 4:
-                    Modules.ARCAMS.ARCAMSMain ARCAMSMainPageMain = new Modules.ARCAMS.ARCAMSMain();
-                    ARCAMSMainPageMain.Title = item.Title;
-                    Detail = new NavigationPage(ARCAMSMainPageMain);
+                    Modules.ARCAMS.ARCAMSMain ARCAMSMainPage = new Modules.ARCAMS.ARCAMSMain();
+                    ARCAMSMainPage.Title = item.Title;
+                    Detail = new NavigationPage(ARCAMSMainPage);
                     IsPresented = false;
                     break;
                 case 5:
-                    var ListOfGrievance = new ListOfGrievance();
-                    ListOfGrievance.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievance);
+                    var ListOfGrievancePage = new ListOfGrievance();
+                    ListOfGrievancePage.Title = item.Title;
+                    Detail = new NavigationPage(ListOfGrievancePage);
                     IsPresented = false;
                     break;
                 case 6:
-                    var INFODMain = new Modules.INFO_D.INFODMain();
-                    INFODMain.Title = item.Title;
-                    Detail = new NavigationPage(INFODMain);
+                    var INFODMainPage = new Modules.INFO_D.INFODMain();
+                    INFODMainPage.Title = item.Title;
+                    Detail = new NavigationPage(INFODMainPage);
                     IsPresented = false;
                     break;
                 case 7:
-                    var ListOfGrievanceDG = new Modules.GRIEVANCEDG.ListGrievanceDG();
-                    ListOfGrievanceDG.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievanceDG);
+                    var ListGrievanceDGPage = new Modules.GRIEVANCEDG.ListGrievanceDG();
+                    ListGrievanceDGPage.Title = item.Title;
+                    Detail = new NavigationPage(ListGrievanceDGPage);
                     IsPresented = false;
                     break;
                 case 8:
@@ -152,9 +151,9 @@ namespace LormeLin.Pages
                 case 18:
                     // MainCustomDashboard receives a number here, while the parameterless
                     // constructor is used for the default detail page.
-                    var pCustom = new MainCustomDashboard(16);
-                    pCustom.Title = item.Title;
-                    Detail = new NavigationPage(pCustom);
+                    var userManualPage = new MainCustomDashboard(16);
+                    userManualPage.Title = item.Title;
+                    Detail = new NavigationPage(userManualPage);
                     IsPresented = false;
                     break;
                 case 19:
@@ -164,9 +163,9 @@ namespace LormeLin.Pages
                     IsPresented = false;
                     break;
                 case 20:
-                    var ListOfGrievanceVigilance = new Modules.VIGILANCE.ListGrievanceVigilance();
-                    ListOfGrievanceVigilance.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievanceVigilance);
+                    var ListGrievanceVigilancePage = new Modules.VIGILANCE.ListGrievanceVigilance();
+                    ListGrievanceVigilancePage.Title = item.Title;
+                    Detail = new NavigationPage(ListGrievanceVigilancePage);
                     IsPresented = false;
                     break;
                 case 21:
@@ -176,8 +175,8 @@ namespace LormeLin.Pages
                 case 22:
                     // No Title is assigned, so this page keeps whatever title its own constructor
                     // sets.
-                    var pCustomAbout = new MainCustomDashboard(14);
-                    Detail = new NavigationPage(pCustomAbout);
+                    var faqPage = new MainCustomDashboard(14);
+                    Detail = new NavigationPage(faqPage);
                     IsPresented = false;
                     break;
                 default:
@@ -223,27 +222,27 @@ namespace LormeLin.Pages
                     IsPresented = false;
                     break;
                 case 4:
-                    Modules.ARCAMS.ARCAMSMain ARCAMSMainPageMain = new Modules.ARCAMS.ARCAMSMain();
-                    ARCAMSMainPageMain.Title = item.Title;
-                    Detail = new NavigationPage(ARCAMSMainPageMain);
+                    Modules.ARCAMS.ARCAMSMain ARCAMSMainPage = new Modules.ARCAMS.ARCAMSMain();
+                    ARCAMSMainPage.Title = item.Title;
+                    Detail = new NavigationPage(ARCAMSMainPage);
                     IsPresented = false;
                     break;
                 case 5:
-                    var ListOfGrievance = new ListOfGrievance();
-                    ListOfGrievance.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievance);
+                    var ListOfGrievancePage = new ListOfGrievance();
+                    ListOfGrievancePage.Title = item.Title;
+                    Detail = new NavigationPage(ListOfGrievancePage);
                     IsPresented = false;
                     break;
                 case 6:
-                    var INFODMain = new Modules.INFO_D.INFODMain();
-                    INFODMain.Title = item.Title;
-                    Detail = new NavigationPage(INFODMain);
+                    var INFODMainPage = new Modules.INFO_D.INFODMain();
+                    INFODMainPage.Title = item.Title;
+                    Detail = new NavigationPage(INFODMainPage);
                     IsPresented = false;
                     break;
                 case 7:
-                    var ListOfGrievanceDG = new Modules.GRIEVANCEDG.ListGrievanceDG();
-                    ListOfGrievanceDG.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievanceDG);
+                    var ListGrievanceDGPage = new Modules.GRIEVANCEDG.ListGrievanceDG();
+                    ListGrievanceDGPage.Title = item.Title;
+                    Detail = new NavigationPage(ListGrievanceDGPage);
                     IsPresented = false;
                     break;
                 case 8:
@@ -259,9 +258,9 @@ namespace LormeLin.Pages
                     IsPresented = false;
                     break;
                 case 20:
-                    var ListOfGrievanceVigilance = new Modules.VIGILANCE.ListGrievanceVigilance();
-                    ListOfGrievanceVigilance.Title = item.Title;
-                    Detail = new NavigationPage(ListOfGrievanceVigilance);
+                    var ListGrievanceVigilancePage = new Modules.VIGILANCE.ListGrievanceVigilance();
+                    ListGrievanceVigilancePage.Title = item.Title;
+                    Detail = new NavigationPage(ListGrievanceVigilancePage);
                     IsPresented = false;
                     break;
                 default:
