@@ -18,8 +18,8 @@ namespace LormeLin.Pages
 	{
 		public async Task BackButtonPressed()
 		{
-			bool answer1 = await DisplayAlert("CLOSE THE APP", "Are you sure?", "YES", "NO");
-			if (answer1)
+			bool answer = await DisplayAlert("CLOSE THE APP", "Are you sure?", "YES", "NO");
+			if (answer)
 			{
 				switch (Device.RuntimePlatform)
 				{
@@ -105,8 +105,8 @@ namespace LormeLin.Pages
 		{
 			var filetype = "pdf";
 			// The pdf field must be base64 text.
-			byte[] Bytes = Convert.FromBase64String(pdf);
-			Stream pdfstream = new MemoryStream(Bytes);
+			byte[] bytes = Convert.FromBase64String(pdf);
+			Stream pdfstream = new MemoryStream(bytes);
 			var answer = await DisplayActionSheet("FILE IS READY","Cancel",null,"Download");
 			if (answer == "View")
 			{

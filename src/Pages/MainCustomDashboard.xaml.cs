@@ -79,118 +79,118 @@ namespace LormeLin.Pages
         /// Each menu handler pushes a Dashboard built from a fresh item; the Id chooses the
         /// section, and the Ids are not consecutive (Vigilance is 20, Info Others is 19).
         /// </summary>
-        public void onARGIS(object sender, EventArgs w)
+        public void onARGIS(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 0;
-            k.Title = "ARGIS";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 0;
+            item.Title = "ARGIS";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onSYVOLIN(object sender, EventArgs w)
+        public void onSYVOLIN(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 1;
-            k.Title = "SYVOLIN";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 1;
+            item.Title = "SYVOLIN";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onCPBO(object sender, EventArgs w)
+        public void onCPBO(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 2;
-            k.Title = "CPBO";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 2;
+            item.Title = "CPBO";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onUPAO(object sender, EventArgs w)
+        public void onUPAO(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 3;
-            k.Title = "UPAO";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 3;
+            item.Title = "UPAO";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onRECORDS(object sender, EventArgs w)
+        public void onRECORDS(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 4;
-            k.Title = "RECORD BRANCH";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 4;
+            item.Title = "RECORD BRANCH";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onComplaints(object sender, EventArgs w)
+        public void onComplaints(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 5;
-            k.Title = "NORMAL GRIEVANCE";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 5;
+            item.Title = "NORMAL GRIEVANCE";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onVigilance(object sender, EventArgs w)
+        public void onVigilance(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 20;
-            k.Title = "VIGILANCE GRIEVANCE";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 20;
+            item.Title = "VIGILANCE GRIEVANCE";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onInfo(object sender, EventArgs w)
+        public void onInfo(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 6;
-            k.Title = "INFO/NOTICE DISSEMINATOR";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 6;
+            item.Title = "INFO/NOTICE DISSEMINATOR";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onInfoOthers(object sender, EventArgs w)
+        public void onInfoOthers(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 19;
-            k.Title = "INFO/NOTICE DISS. (OTHERS)";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 19;
+            item.Title = "INFO/NOTICE DISS. (OTHERS)";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onDG(object sender, EventArgs w)
+        public void onDG(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 7;
-            k.Title = "DG GRIEVANCE";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 7;
+            item.Title = "DG GRIEVANCE";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onARCADRE(object sender, EventArgs w)
+        public void onARCADRE(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 8;
-            k.Title = "AR-CADRE OFFICERS";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 8;
+            item.Title = "AR-CADRE OFFICERS";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
-        public void onChangePassword(object sender, EventArgs w)
+        public void onChangePassword(object sender, EventArgs e)
         {
-            DashboardMenuItem k = new DashboardMenuItem();
-            k.Id = 9;
-            k.Title = "CHANGE PASSWORD";
-            k.Colour = "Navy";
-            Navigation.PushAsync(new Dashboard(k));
+            DashboardMenuItem item = new DashboardMenuItem();
+            item.Id = 9;
+            item.Title = "CHANGE PASSWORD";
+            item.Colour = "Navy";
+            Navigation.PushAsync(new Dashboard(item));
         }
 
         /// <summary>
         /// The FAQ is fetched as document id "14" through the shared document request.
         /// </summary>
-        public void onFAQ(object sender, EventArgs w)
+        public void onFAQ(object sender, EventArgs e)
         {
             callPDF("14");
         }
