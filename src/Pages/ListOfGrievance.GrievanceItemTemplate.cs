@@ -103,7 +103,7 @@ namespace LormeLin.Pages
                 noId.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
                 btnAttachment.Triggers.Add(noId);
 
-                var stl1 = new StackLayout
+                var border = new StackLayout
                 {
                     Children =
                     {
@@ -170,14 +170,14 @@ namespace LormeLin.Pages
                 };
                 // This background shows only through the 5-unit margin around the opaque white
                 // inner stack, so it reads as a border colour.
-                stl1.SetDynamicResource(VisualElement.BackgroundColorProperty, "listBorderColor");
+                border.SetDynamicResource(VisualElement.BackgroundColorProperty, "listBorderColor");
 
                 var grid = new Grid
                 {
                     Padding = new Thickness(2, 2, 2, 2),
                     Children =
                     {
-                        stl1
+                        border
                     }
                 };
                 // A single star row and column let the card fill the whole cell inside the 2-unit
@@ -204,9 +204,9 @@ namespace LormeLin.Pages
                 // StyleId is set only when still null, so an identifier assigned earlier is kept.
                 if (lbl_status.StyleId == null)
                     lbl_status.StyleId = "lbl_status";
-                namescope.RegisterName("aaaa", attachmentImage);
+                namescope.RegisterName("attachmentImage", attachmentImage);
                 if (attachmentImage.StyleId == null)
-                    attachmentImage.StyleId = "aaaa";
+                    attachmentImage.StyleId = "attachmentImage";
                 return viewCell;
             }
         }

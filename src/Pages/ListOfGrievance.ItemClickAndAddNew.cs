@@ -37,9 +37,9 @@ namespace LormeLin.Pages
                         jsonObj["utyp"] = App.utyp;
                         jsonObj["gid"] = item.gid.Remove(0, 5);
 
-                        RestService objread = new RestService();
+                        RestService restService = new RestService();
 
-                        objread.CallService("ListOfGrievance", jsonObj);
+                        restService.CallService("ListOfGrievance", jsonObj);
                         lblprogressheader.Text = "Grievance Progress (" + item.gid + "-" + item.grievanceDetails + ")";
          
                         // Category "9" never shows the rating panel, even when the grievance is
@@ -55,17 +55,17 @@ namespace LormeLin.Pages
                 }
                 // Hides any rating panel left open by an earlier selection.
                 panNewRating.IsVisible = false;
-                dynamic jsonObj1 = new JObject();
-                jsonObj1["srvcID"] = "F200";
-                jsonObj1["eventTyp"] = "LIST_GRIEVANCE_PROGRESS";
-                jsonObj1["tid"] = App.tid;
-                jsonObj1["uid"] = App.uid;
-                jsonObj1["utyp"] = App.utyp;
-                jsonObj1["gid"] = item.gid.Remove(0, 5);
+                dynamic progressRequest = new JObject();
+                progressRequest["srvcID"] = "F200";
+                progressRequest["eventTyp"] = "LIST_GRIEVANCE_PROGRESS";
+                progressRequest["tid"] = App.tid;
+                progressRequest["uid"] = App.uid;
+                progressRequest["utyp"] = App.utyp;
+                progressRequest["gid"] = item.gid.Remove(0, 5);
 
-                RestService objread1 = new RestService();
+                RestService progressService = new RestService();
 
-                objread1.CallService("ListOfGrievance", jsonObj1);
+                progressService.CallService("ListOfGrievance", progressRequest);
                 lblprogressheader.Text = "Grievance Progress (" + item.gid + "-" + item.grievanceDetails + ")";
             }
         }

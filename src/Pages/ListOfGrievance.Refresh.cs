@@ -18,7 +18,7 @@ namespace LormeLin.Pages
         /// </summary>
         public void OnListRefresh(object sender, EventArgs e)
         {
-            ListGrievances li_g = (ListGrievances)listGrievances.SelectedItem;
+            ListGrievances item = (ListGrievances)listGrievances.SelectedItem;
 
             if (panlistProgress.IsVisible)
             {
@@ -30,13 +30,13 @@ namespace LormeLin.Pages
                 parms["utyp"]     = App.utyp;
                 // Drops the first five characters of gid before sending; throws if gid is shorter
                 // than five characters.
-                parms["gid"]      = li_g.gid.Remove(0, 5);
+                parms["gid"]      = item.gid.Remove(0, 5);
 
-                RestService rs = new RestService();
-                rs.CallService("ListOfGrievance", parms);
+                RestService restService = new RestService();
+                restService.CallService("ListOfGrievance", parms);
 
                 // The heading uses the full gid, not the trimmed one sent to the service.
-                lblprogressheader.Text = "Grievance Progress (" + li_g.gid + "-" + li_g.grievanceDetails + ")";
+                lblprogressheader.Text = "Grievance Progress (" + item.gid + "-" + item.grievanceDetails + ")";
                 hideProgress();
                 // Set after hideProgress so the panel stays open even if that call hides it.
                 panlistProgress.IsVisible = true;
@@ -54,8 +54,8 @@ namespace LormeLin.Pages
                     parms["uid"] = App.uid;
                     parms["utyp"] = App.utyp;
 
-                    RestService rs = new RestService();
-                    rs.CallService("ListOfGrievance", parms);
+                    RestService restService = new RestService();
+                    restService.CallService("ListOfGrievance", parms);
 
                     hideProgress();
                 }
