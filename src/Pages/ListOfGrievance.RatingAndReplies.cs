@@ -119,14 +119,14 @@ namespace LormeLin.Pages
                                 // The status is compared after ToUpper, so "Replied" and "closed"
                                 // also match. Replied and closed rows are drawn red, every other
                                 // status green.
-                                if (((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper() == "REPLIED" || ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "REPLIED" || reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
                                     listOfGrievances.Add(new Models.ListGrievances
                                     {
                                         gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(),
                                         date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
                                         grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(),
-                                        status = ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         authname = reply["r_data"]["data_0"][i][4].ToString(),
                                         statusColor = Color.Red,
                                         rating = reply["r_data"]["data_0"][i][5].ToString(),
@@ -143,7 +143,7 @@ namespace LormeLin.Pages
                                         gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(),
                                         date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
                                         grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(),
-                                        status = ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         authname = reply["r_data"]["data_0"][i][4].ToString(),
                                         statusColor = Color.Green,
                                         rating = reply["r_data"]["data_0"][i][5].ToString(),
@@ -227,14 +227,14 @@ namespace LormeLin.Pages
                             for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                             {
 
-                                if (((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper() == "REPLIED" || ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "REPLIED" || reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
                                     listOfGrievanceProgress.Add(new Models.ListGrievancesProgress
                                     {
                                         authname = reply["r_data"]["data_0"][i][0].ToString(),
                                         datetime = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
                                         statusremarks = reply["r_data"]["data_0"][i][2].ToString(),
-                                        status = ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         statusColor = Color.Red
 
                                     });
@@ -246,7 +246,7 @@ namespace LormeLin.Pages
                                         authname = reply["r_data"]["data_0"][i][0].ToString(),
                                         datetime = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
                                         statusremarks = reply["r_data"]["data_0"][i][2].ToString(),
-                                        status = ((string)reply["r_data"]["data_0"][i][3].ToString()).ToUpper(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         statusColor = Color.Green
                                     });
                                 }
@@ -367,7 +367,7 @@ namespace LormeLin.Pages
 
         }
 
-        public async void gotoLogin()
+        public async void gotoDashboard()
         {
             await Navigation.PushAsync(new Dashboard());
         }
@@ -378,8 +378,8 @@ namespace LormeLin.Pages
         /// </summary>
         private void OnViewAttachment(object sender, EventArgs e)
         {
-            var st = ((Button)sender).CommandParameter.ToString();
-            Navigation.PushAsync(new GrievanceAttachment(st));
+            var grievanceId = ((Button)sender).CommandParameter.ToString();
+            Navigation.PushAsync(new GrievanceAttachment(grievanceId));
         }
 
         /// <summary>
