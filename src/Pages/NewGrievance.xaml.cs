@@ -23,8 +23,8 @@ namespace LormeLin.Pages
         /// These objects collect the images, keyed by pick order, until the page is left.
         /// </summary>
         JObject attachments = new JObject();
-        JObject fileN = new JObject();
-        JObject fileE = new JObject();
+        JObject fileNames = new JObject();
+        JObject fileExtensions = new JObject();
         int index;
         int coy;
         byte[] bytes;
@@ -95,28 +95,28 @@ namespace LormeLin.Pages
                 showProgress();
                 var piComplaint = (Complaint)pickerTypeOfComplaint.SelectedItem;
 
-                dynamic o = new JObject();
-                o["srvcID"] = "F100";
-                o["eventTyp"] = "NEW_GRIEVANCES";
-                o["details"] = txtdetails.Text;
-                o["complaintId"] = piComplaint.cId;
-                o["tid"] = App.tid;
-                o["uid"] = App.uid;
-                o["utyp"] = App.utyp;
-                o["usertype"] = App.usertype;
-                o["attach"] = attachments;
-                o["filename"] = fileN;
-                o["extension"] = fileE;
+                dynamic request = new JObject();
+                request["srvcID"] = "F100";
+                request["eventTyp"] = "NEW_GRIEVANCES";
+                request["details"] = txtdetails.Text;
+                request["complaintId"] = piComplaint.cId;
+                request["tid"] = App.tid;
+                request["uid"] = App.uid;
+                request["utyp"] = App.utyp;
+                request["usertype"] = App.usertype;
+                request["attach"] = attachments;
+                request["filename"] = fileNames;
+                request["extension"] = fileExtensions;
                 // If no video was picked, these three fields go out as empty strings. Only
                 // OnSelectVideo fills them.
-                o["vidStream"] = base64;
-                o["vidFilename"] = filename;
-                o["vidExtension"] = extension;
-                o["type"] = "1";
-                o["regtlno"] = App.regtno;
-                o["coy"] = coy;
-                RestService ofsada = new RestService();
-                ofsada.CallService("NewGrievance", o);
+                request["vidStream"] = base64;
+                request["vidFilename"] = filename;
+                request["vidExtension"] = extension;
+                request["type"] = "1";
+                request["regtlno"] = App.regtno;
+                request["coy"] = coy;
+                RestService restService = new RestService();
+                restService.CallService("NewGrievance", request);
             }
             else
             {
@@ -139,14 +139,14 @@ namespace LormeLin.Pages
 
         public void OnListRefresh(object sender, EventArgs e)
         {
-            dynamic o = new JObject();
-            o["srvcID"] = "F200";
-            o["eventTyp"] = "LIST_GRIEVANCE";
-            o["tid"] = App.tid;
-            o["uid"] = App.uid;
-            o["utyp"] = App.utyp;
-            RestService ofsada = new RestService();
-            ofsada.CallService("ListOfGrievance", o);
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "LIST_GRIEVANCE";
+            request["tid"] = App.tid;
+            request["uid"] = App.uid;
+            request["utyp"] = App.utyp;
+            RestService restService = new RestService();
+            restService.CallService("ListOfGrievance", request);
             Navigation.PushAsync(new ListOfGrievance());
 
         }
@@ -165,12 +165,12 @@ namespace LormeLin.Pages
         /// list, and pushes a new list page. Any exception is swallowed, so a failed step skips the
         /// ones after it.
         /// </summary>
-        public void OnDataReceivedG(object ob)
+        public void OnDataReceivedG(object reply)
         {
             try
             {
                 hideProgress();
-                if (JObject.Parse(ob.ToString())["r_code"].ToString() != "0")
+                if (JObject.Parse(reply.ToString())["r_code"].ToString() != "0")
                 {
                     DisplayAlert("ERROR", "Some error occured, please try again.", "OK");
                     return;
@@ -179,14 +179,14 @@ namespace LormeLin.Pages
                 Navigation.PopAsync();
                 Navigation.PopAsync();
 
-                dynamic o = new JObject();
-                o["srvcID"] = "F200";
-                o["eventTyp"] = "LIST_GRIEVANCE";
-                o["tid"] = App.tid;
-                o["uid"] = App.uid;
-                o["utyp"] = App.utyp;
-                RestService ofsada = new RestService();
-                ofsada.CallService("ListOfGrievance", o);
+                dynamic request = new JObject();
+                request["srvcID"] = "F200";
+                request["eventTyp"] = "LIST_GRIEVANCE";
+                request["tid"] = App.tid;
+                request["uid"] = App.uid;
+                request["utyp"] = App.utyp;
+                RestService restService = new RestService();
+                restService.CallService("ListOfGrievance", request);
                 Navigation.PushAsync(new ListOfGrievance());
             }
 
@@ -238,15 +238,15 @@ namespace LormeLin.Pages
                 var fName = System.IO.Path.GetFileNameWithoutExtension(file.Path);
                 // Removes the dot, so ".jpg" becomes "jpg".
                 var fExt = System.IO.Path.GetExtension(file.Path).Replace(".", "");
-                var st = StreamToBase64String(stream);
+                var imageBase64 = StreamToBase64String(stream);
                 stream.Dispose();
                 file.Dispose();
-                // The same key ("0", "1", ...) is used in attachments, fileN and fileE, so the
+                // The same key ("0", "1", ...) is used in attachments, fileNames and fileExtensions, so the
                 // image data, name and extension of one pick can be matched up by key. index only
                 // grows, so a new pick never overwrites an earlier one.
-                attachments[index.ToString()] = st;
-                fileN[index.ToString()] = fName;
-                fileE[index.ToString()] = fExt;
+                attachments[index.ToString()] = imageBase64;
+                fileNames[index.ToString()] = fName;
+                fileExtensions[index.ToString()] = fExt;
                 index++;
                 // index has already been incremented here, so it equals the number of images
                 // attached: 1 gives "image", 2 or more gives "images".
@@ -295,7 +295,7 @@ namespace LormeLin.Pages
                     {
                         if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                         {
-                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                            DependencyService.Get<ISettingsService>().openApplicationManager();
 
                         }
                     }
@@ -314,7 +314,7 @@ namespace LormeLin.Pages
                 {
                     if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                     {
-                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                        DependencyService.Get<ISettingsService>().openApplicationManager();
 
                     }
                 }
@@ -345,7 +345,7 @@ namespace LormeLin.Pages
         }
         public interface ISettingsService
         {
-            void openApplicatiopManager();
+            void openApplicationManager();
         }
         /// <summary>
         /// Maps the picker text to a company number from 1 to 7, in list order ("A COY" is 1, "HQ
