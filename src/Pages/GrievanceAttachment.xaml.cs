@@ -11,17 +11,17 @@ namespace LormeLin.Pages {
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class GrievanceAttachment : global::Xamarin.Forms.ContentPage {
         
-        public GrievanceAttachment(string ID)
+        public GrievanceAttachment(string gid)
         {
             InitializeComponent();
             App.ActiveMainLayoutGA = this;
-            dynamic obj = new Newtonsoft.Json.Linq.JObject();
-            obj["srvcID"] = "F200";
-            obj["eventTyp"] = "GET_NG_ATTACHMENT";
-            obj["gid"] = ID;
+            dynamic request = new Newtonsoft.Json.Linq.JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "GET_NG_ATTACHMENT";
+            request["gid"] = gid;
 
-            LormeLin.Data.RestService rs = new LormeLin.Data.RestService();
-            rs.CallService("NormalGrievanceAttachment", obj);
+            LormeLin.Data.RestService restService = new LormeLin.Data.RestService();
+            restService.CallService("NormalGrievanceAttachment", request);
             // The indicator is shown after the request is sent, so a reply that arrives very fast
             // could hide it before it shows.
             showProgress();
@@ -51,10 +51,9 @@ namespace LormeLin.Pages {
                         {
 
 
-                            byte[] imgByte = null;
                             // Column 0 holds the file as Base64. Malformed text throws
                             // FormatException, which the catch handles.
-                            imgByte = Convert.FromBase64String(resp["r_data"]["data_0"][0][0].ToString());
+                            byte[] imgByte = Convert.FromBase64String(resp["r_data"]["data_0"][0][0].ToString());
 
                             // A fresh MemoryStream is built on each load from the same bytes,
                             // because the image may read the stream more than once.
