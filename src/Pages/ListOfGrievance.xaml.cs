@@ -53,8 +53,8 @@ namespace LormeLin.Pages
             jObject["tid"] = App.tid;
             jObject["uid"] = App.uid;
             jObject["utyp"] = App.utyp;
-            RestService _restService = new RestService();
-            _restService.CallService("ListOfGrievance", jObject);
+            RestService restService = new RestService();
+            restService.CallService("ListOfGrievance", jObject);
         }
 
         public void OnLogout(object sender, EventArgs e)
