@@ -44,40 +44,40 @@ namespace LormeLin.Pages
 				dateLayout.Margin = new global::Xamarin.Forms.Thickness (5, 5, 5, 5);
 				// EndAndExpand pushes the date to the right edge of the row.
 				dateLayout.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.EndAndExpand;
-				var label = new global::Xamarin.Forms.Label ();
-				label.SetBinding (global::Xamarin.Forms.Label.TextProperty, "datetime");
-				label.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "labelColor");
-				label.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "listviewlabel");
-				label.FontSize = 15;
-				dateLayout.Children.Add (label);
+				var dateLabel = new global::Xamarin.Forms.Label ();
+				dateLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, "datetime");
+				dateLabel.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "labelColor");
+				dateLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "listviewlabel");
+				dateLabel.FontSize = 15;
+				dateLayout.Children.Add (dateLabel);
 				view.Children.Add (dateLayout);
 
 				var remarksLayout = new global::Xamarin.Forms.StackLayout ();
 				remarksLayout.Margin = new global::Xamarin.Forms.Thickness (5, 5, 5, 5);
-				var label1 = new global::Xamarin.Forms.Label ();
-				label1.SetBinding (global::Xamarin.Forms.Label.TextProperty, "statusremarks");
-				label1.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "backgroundStyle");
-				label1.FontSize = 17;
-				label1.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "btnColorRegister");
+				var remarksLabel = new global::Xamarin.Forms.Label ();
+				remarksLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, "statusremarks");
+				remarksLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "backgroundStyle");
+				remarksLabel.FontSize = 17;
+				remarksLabel.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "btnColorRegister");
 				// Remarks can be long; word wrap keeps the whole text visible instead of cutting
 				// it off.
-				label1.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
-				remarksLayout.Children.Add (label1);
+				remarksLabel.LineBreakMode = global::Xamarin.Forms.LineBreakMode.WordWrap;
+				remarksLayout.Children.Add (remarksLabel);
 				view.Children.Add (remarksLayout);
 
 				var statusLayout = new global::Xamarin.Forms.StackLayout ();
 				statusLayout.Margin = new global::Xamarin.Forms.Thickness (5, 5, 5, 5);
 				statusLayout.Orientation = global::Xamarin.Forms.StackOrientation.Horizontal;
-				var label2 = new global::Xamarin.Forms.Label ();
-				label2.SetBinding (global::Xamarin.Forms.Label.TextProperty, "authname");
-				label2.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "listviewlabel");
-				label2.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "labelColor");
-				label2.FontSize = 15;
-				label2.FontAttributes = global::Xamarin.Forms.FontAttributes.Bold;
+				var authNameLabel = new global::Xamarin.Forms.Label ();
+				authNameLabel.SetBinding (global::Xamarin.Forms.Label.TextProperty, "authname");
+				authNameLabel.SetDynamicResource (global::Xamarin.Forms.VisualElement.StyleProperty, "listviewlabel");
+				authNameLabel.SetDynamicResource (global::Xamarin.Forms.Label.TextColorProperty, "labelColor");
+				authNameLabel.FontSize = 15;
+				authNameLabel.FontAttributes = global::Xamarin.Forms.FontAttributes.Bold;
 				// The officer name expands from the start and the status expands from the end,
 				// which places them at opposite edges of one horizontal line.
-				label2.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.StartAndExpand;
-				statusLayout.Children.Add (label2);
+				authNameLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.StartAndExpand;
+				statusLayout.Children.Add (authNameLabel);
 
 				var lbl_status = new global::Xamarin.Forms.Label ();
 				((global::Xamarin.Forms.Internals.INameScope)nameScope).RegisterName ("lbl_status", lbl_status);
