@@ -1,5 +1,6 @@
-// Stands in for another program's types that the kept fields of the piece src/Modules/GRIEVANCEDG/ListGrievanceDG.3
-// name (cont, contDetails, cont1, grivanceProgressList, sendGrievanceUpdate) and that nothing in this app calls.
+// Stands in for another program's types that the kept fields of the piece
+// src/Modules/GRIEVANCEDG/ListGrievanceDG.Layout.cs name (cont, contDetails, cont1, grivanceProgressList,
+// sendGrievanceUpdate) and that nothing in this app calls.
 namespace LormeLin.Modules.GRIEVANCEDG
 {
     public class HttpResult { }

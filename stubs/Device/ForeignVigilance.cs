@@ -1,5 +1,6 @@
-// Stands in for another program's code (its COMMON module and vigilance models) that the kept lines of the
-// pieces src/Modules/VIGILANCE/ListGrievanceVigilance.5 and .8 name and that nothing in this app calls.
+// Stands in for another program's code (its COMMON module and vigilance models) that the kept lines of the pieces
+// src/Modules/VIGILANCE/ListGrievanceVigilance.Layout.cs and .ProgressItemTemplate.cs name and that nothing in this
+// app calls.
 // Only the named members, compactly; no data of that program exists here.
 using System;
 using System.Collections.Generic;
