@@ -150,7 +150,7 @@ namespace LormeLin.Modules.GRIEVANCEDG {
 
 			listGrievances = new ListView { HasUnevenRows = true };
 			listGrievances.ItemTapped += OnListItemClicked;
-			listGrievances.ItemTemplate = new DataTemplate(new da().LoadDataTemplate);
+			listGrievances.ItemTemplate = new DataTemplate(new GrievanceItemTemplate().LoadDataTemplate);
 
 			panListViewInner = new StackLayout {
 				Padding = new Thickness(2),
@@ -175,7 +175,7 @@ namespace LormeLin.Modules.GRIEVANCEDG {
 				HasUnevenRows = true,
 				BackgroundColor = backgroundColor
 			};
-			listProgress.ItemTemplate = new DataTemplate(LoadGrievanceItemTemplate);
+			listProgress.ItemTemplate = new DataTemplate(LoadProgressItemTemplate);
 
 			panlistProgress = new StackLayout {
 				Padding = new Thickness(2),

@@ -11,8 +11,8 @@ namespace LormeLin.Modules.GRIEVANCEDG
 {
 	public partial class ListGrievanceDG : ContentPage
 	{
-		// Builds one grievance row of the list: date, remarks, author and coloured status.
-		private static object LoadGrievanceItemTemplate()
+		// Builds one row of the progress list: date, remarks, authority and coloured status.
+		private static object LoadProgressItemTemplate()
 		{
 			// Returns a ViewCell so the result can serve as a DataTemplate loader; every text here
 			// is bound by property name to the row's item, so renaming a model property silently

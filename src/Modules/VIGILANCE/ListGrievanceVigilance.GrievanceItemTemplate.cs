@@ -3,7 +3,7 @@ using Xamarin.Forms.Internals;
 namespace LormeLin.Modules.VIGILANCE
 {
 	public partial class ListGrievanceVigilance : ContentPage {
-        private sealed partial class bw
+        private sealed partial class GrievanceItemTemplate
         {
             /// <summary>
             /// Builds one list cell per call; the list needs a fresh tree for each row, so no view
@@ -29,16 +29,16 @@ namespace LormeLin.Modules.VIGILANCE
                 var grid = new Grid();
                 var viewCell = new ViewCell();
 
-                // The cell gets its own name scope so that "lbl_status" and "aaaa" resolve inside
-                // each row; without it, repeated rows would register the same names in one scope.
+                // The cell gets its own name scope so that "lbl_status" and "attachmentImage" resolve
+                // inside each row; without it, repeated rows would register the same names in one scope.
                 var nameScope = new NameScope();
                 NameScope.SetNameScope (viewCell, nameScope);
                 ((INameScope)nameScope).RegisterName ("lbl_status", statusLabel);
                 // StyleId repeats the registered name so the view can also be found by that id,
                 // for example by UI tests or platform renderers.
                 statusLabel.StyleId = "lbl_status";
-                ((INameScope)nameScope).RegisterName ("aaaa", attachmentImage);
-                attachmentImage.StyleId = "aaaa";
+                ((INameScope)nameScope).RegisterName ("attachmentImage", attachmentImage);
+                attachmentImage.StyleId = "attachmentImage";
 
                 grid.Padding = new Thickness (2);
                 grid.ColumnDefinitions.Add (new ColumnDefinition { Width = GridLength.Star });

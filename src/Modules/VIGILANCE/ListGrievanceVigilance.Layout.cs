@@ -215,7 +215,7 @@ namespace LormeLin.Modules.VIGILANCE
 
             listGrievances = new ListView { HasUnevenRows = true };
             listGrievances.ItemTapped += OnListItemClicked;
-            listGrievances.ItemTemplate = new DataTemplate(new bw().LoadDataTemplate);
+            listGrievances.ItemTemplate = new DataTemplate(new GrievanceItemTemplate().LoadDataTemplate);
 
             panListViewInner = new StackLayout
             {
@@ -237,7 +237,7 @@ namespace LormeLin.Modules.VIGILANCE
 
             lblprogressheader = new Label { Text = "Grievance Progress", Style = (Style)Resources["header"], HorizontalOptions = LayoutOptions.Center, FontSize = 20 };
             listProgress = new ListView { HasUnevenRows = true, BackgroundColor = (Color)Resources["backgroundColor"] };
-            listProgress.ItemTemplate = CreateGrievanceItemTemplate();
+            listProgress.ItemTemplate = CreateProgressItemTemplate();
 
             panlistProgress = new StackLayout
             {

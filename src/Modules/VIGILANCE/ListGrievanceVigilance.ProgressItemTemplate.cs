@@ -159,7 +159,7 @@ namespace LormeLin.Modules.VIGILANCE
         /// officer on the left and the coloured status on the right. The binding paths must match
         /// the item's property names exactly, since a path that does not match just shows nothing.
         /// </summary>
-        DataTemplate CreateGrievanceItemTemplate()
+        DataTemplate CreateProgressItemTemplate()
         {
             return new DataTemplate(() =>
             {
