@@ -31,17 +31,16 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         // than five. For example, a gid of "ABCDE123" gives "123".
                         rate_gid = selectedgrievance.gid.Remove(0, 5);
                       
-                        dynamic getListOfGrievance = new JObject();
-                        getListOfGrievance["srvcID"] = "F200";
-                        getListOfGrievance["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
-                        getListOfGrievance["tid"] = App.tid;
-                        getListOfGrievance["uid"] = App.uid;
-                        getListOfGrievance["utyp"] = App.utyp;
+                        dynamic progressRequest = new JObject();
+                        progressRequest["srvcID"] = "F200";
+                        progressRequest["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
+                        progressRequest["tid"] = App.tid;
+                        progressRequest["uid"] = App.uid;
+                        progressRequest["utyp"] = App.utyp;
                         // The server gets the shortened id, while the header below shows the full
                         // gid.
-                        getListOfGrievance["gid"] = selectedgrievance.gid.Remove(0, 5);
-                        RestService _restService = new RestService();
-                        _restService.CallService("ListOfGrievanceDG", getListOfGrievance);
+                        progressRequest["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        new RestService().CallService("ListOfGrievanceDG", progressRequest);
                         lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
                         
                     }
@@ -50,15 +49,14 @@ namespace LormeLin.Modules.GRIEVANCEDG
                        
                         // This request is the same as the one in the rated/open branch, so any
                         // change to the payload must be made in both places.
-                        dynamic getListOfGrievance = new JObject();
-                        getListOfGrievance["srvcID"] = "F200";
-                        getListOfGrievance["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
-                        getListOfGrievance["tid"] = App.tid;
-                        getListOfGrievance["uid"] = App.uid;
-                        getListOfGrievance["utyp"] = App.utyp;
-                        getListOfGrievance["gid"] = selectedgrievance.gid.Remove(0, 5);
-                        RestService _restService = new RestService();
-                        _restService.CallService("ListOfGrievanceDG", getListOfGrievance);
+                        dynamic progressRequest = new JObject();
+                        progressRequest["srvcID"] = "F200";
+                        progressRequest["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_DG";
+                        progressRequest["tid"] = App.tid;
+                        progressRequest["uid"] = App.uid;
+                        progressRequest["utyp"] = App.utyp;
+                        progressRequest["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        new RestService().CallService("ListOfGrievanceDG", progressRequest);
                         lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
                     }
                 

@@ -20,17 +20,16 @@ namespace LormeLin.Modules.GRIEVANCEDG
         /// </summary>
         public void OnAddNewRating(object sender, EventArgs e)
         {
-            dynamic jsonRPC = new JObject();
-            jsonRPC["srvcID"] = "F100";
-            jsonRPC["eventTyp"] = "NEW_RATING";
-            jsonRPC["tid"] = App.tid;
-            jsonRPC["uid"] = App.uid;
-            jsonRPC["utyp"] = App.utyp;
-            jsonRPC["gid"] = rate_gid;
-            jsonRPC["rating"] = str_count;
-            var proc = new RestService();
+            dynamic ratingRequest = new JObject();
+            ratingRequest["srvcID"] = "F100";
+            ratingRequest["eventTyp"] = "NEW_RATING";
+            ratingRequest["tid"] = App.tid;
+            ratingRequest["uid"] = App.uid;
+            ratingRequest["utyp"] = App.utyp;
+            ratingRequest["gid"] = rate_gid;
+            ratingRequest["rating"] = str_count;
             // The reply is not read here.
-            proc.CallService("ListOfGrievanceDG", jsonRPC);
+            new RestService().CallService("ListOfGrievanceDG", ratingRequest);
         }
 
         public void OnDataReceivedL(object oj)
@@ -39,18 +38,18 @@ namespace LormeLin.Modules.GRIEVANCEDG
             // it was with no message.
             try
             {
-                var jsonR = JObject.Parse(oj.ToString());
+                var reply = JObject.Parse(oj.ToString());
 
                 // Both list event types share this branch, so either reply fills the same list
                 // view.
-                if (jsonR["eventTyp"].ToString() == "LIST_GRIEVANCE_DG" || jsonR["eventTyp"].ToString() == "LIST_GRIEVANCE")
+                if (reply["eventTyp"].ToString() == "LIST_GRIEVANCE_DG" || reply["eventTyp"].ToString() == "LIST_GRIEVANCE")
                 {
                     try
                     {
-                        var DataJson = JObject.Parse(jsonR["r_data"].ToString());
+                        var rData = JObject.Parse(reply["r_data"].ToString());
                         List<ListGrievances> listData = new List<ListGrievances>();
 
-                        if (jsonR["r_data"]["data_0"].Count() == 0)
+                        if (reply["r_data"]["data_0"].Count() == 0)
                         {
                             // An empty data_0 still yields one placeholder item so the list shows
                             // a message instead of staying blank; this item has no gid, status or
@@ -59,23 +58,23 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         }
                         else
                         {
-                            for (int i = 0; i < jsonR["r_data"]["data_0"].Count(); i++)
+                            for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                             {
                                 // The status text is upper-cased before comparing, so "Closed" or
                                 // "closed" from the server also gets the red colour; every other
                                 // status is shown green.
-                                if (jsonR["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
                                     // Row columns are read by position: 0 id, 1 date/time, 2
                                     // details, 3 status, 4 authority, 5 rating, 6 type. A row with
                                     // fewer than seven entries throws, and the catch below drops
                                     // the whole list without updating the view.
-                                    listData.Add(new ListGrievances { gid = "ID : " + jsonR["r_data"]["data_0"][i][0].ToString(), date = "DATE/TIME : " + jsonR["r_data"]["data_0"][i][1].ToString(), grievanceDetails = jsonR["r_data"]["data_0"][i][2].ToString(), status = jsonR["r_data"]["data_0"][i][3].ToString().ToUpper(), authname = jsonR["r_data"]["data_0"][i][4].ToString(), statusColor = Color.Red, rating = jsonR["r_data"]["data_0"][i][5].ToString(), grievanceType = "TYPE : " + jsonR["r_data"]["data_0"][i][6].ToString() });
+                                    listData.Add(new ListGrievances { gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(), date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(), grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(), status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(), authname = reply["r_data"]["data_0"][i][4].ToString(), statusColor = Color.Red, rating = reply["r_data"]["data_0"][i][5].ToString(), grievanceType = "TYPE : " + reply["r_data"]["data_0"][i][6].ToString() });
                                 }
 
                                 else
                                 {
-                                    listData.Add(new ListGrievances { gid = "ID : " + jsonR["r_data"]["data_0"][i][0].ToString(), date = "DATE/TIME : " + jsonR["r_data"]["data_0"][i][1].ToString(), grievanceDetails = jsonR["r_data"]["data_0"][i][2].ToString(), status = jsonR["r_data"]["data_0"][i][3].ToString().ToUpper(), authname = jsonR["r_data"]["data_0"][i][4].ToString(), statusColor = Color.Green, rating = jsonR["r_data"]["data_0"][i][5].ToString(), grievanceType = "TYPE : " + jsonR["r_data"]["data_0"][i][6].ToString() });
+                                    listData.Add(new ListGrievances { gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(), date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(), grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(), status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(), authname = reply["r_data"]["data_0"][i][4].ToString(), statusColor = Color.Green, rating = reply["r_data"]["data_0"][i][5].ToString(), grievanceType = "TYPE : " + reply["r_data"]["data_0"][i][6].ToString() });
                                 }
                             }
                         }
@@ -89,33 +88,33 @@ namespace LormeLin.Modules.GRIEVANCEDG
                     }
                 }
 
-                else if (jsonR["eventTyp"].ToString() == "LIST_GRIEVANCE_PROGRESS_DG")
+                else if (reply["eventTyp"].ToString() == "LIST_GRIEVANCE_PROGRESS_DG")
                 {
                     try
                     {
 
-                        var DataJson = JObject.Parse(jsonR["r_data"].ToString());         
+                        var rData = JObject.Parse(reply["r_data"].ToString());         
 
                         List<ListGrievancesProgress> listData = new List<ListGrievancesProgress>();
 
-                        if (jsonR["r_data"]["data_0"].Count() == 0)
+                        if (reply["r_data"]["data_0"].Count() == 0)
                         {
                             listData.Add(new ListGrievancesProgress { authname ="" , datetime= "" , statusremarks = "No Action Taken Till Date !!" , status = ""});                            
                         }
                         else
                         {
-                            for (int i = 0; i < jsonR["r_data"]["data_0"].Count(); i++)
+                            for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                             {
                                 // Progress rows use a different column order from the list: 0
                                 // authority, 1 date/time, 2 remarks, 3 status.
-                                if (jsonR["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
-                                    listData.Add(new ListGrievancesProgress { authname = jsonR["r_data"]["data_0"][i][0].ToString(), datetime = "DATE/TIME : " + jsonR["r_data"]["data_0"][i][1].ToString(), statusremarks = jsonR["r_data"]["data_0"][i][2].ToString(), status = jsonR["r_data"]["data_0"][i][3].ToString().ToUpper(), statusColor = Color.Red });
+                                    listData.Add(new ListGrievancesProgress { authname = reply["r_data"]["data_0"][i][0].ToString(), datetime = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(), statusremarks = reply["r_data"]["data_0"][i][2].ToString(), status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(), statusColor = Color.Red });
                                 }
 
                                 else
                                 {
-                                    listData.Add(new ListGrievancesProgress { authname = jsonR["r_data"]["data_0"][i][0].ToString(), datetime = "DATE/TIME : " + jsonR["r_data"]["data_0"][i][1].ToString(), statusremarks = jsonR["r_data"]["data_0"][i][2].ToString(), status = jsonR["r_data"]["data_0"][i][3].ToString().ToUpper(), statusColor = Color.Green });
+                                    listData.Add(new ListGrievancesProgress { authname = reply["r_data"]["data_0"][i][0].ToString(), datetime = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(), statusremarks = reply["r_data"]["data_0"][i][2].ToString(), status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(), statusColor = Color.Green });
                                 }
                             }
                         }
@@ -136,7 +135,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 {
                     // Any event type not handled above has its r_data shown as raw text in an
                     // alert.
-                    DisplayAlert("Main Layout", jsonR["r_data"].ToString(), "Ok");
+                    DisplayAlert("Main Layout", reply["r_data"].ToString(), "Ok");
                 }
 
 
@@ -188,7 +187,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
             Application.Current.MainPage = new Dashboard();
         }
 
-        public async void gotoLogin()
+        public async void gotoDashboard()
         {
             await Navigation.PushAsync(new Dashboard());
         }

@@ -61,7 +61,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
 
         public void OnListRefresh(object sender, EventArgs e)
         {
-            ListGrievances listGrievances = (ListGrievances)this.listGrievances.SelectedItem;
+            ListGrievances selectedGrievance = (ListGrievances)this.listGrievances.SelectedItem;
             if (panlistProgress.IsVisible)
             {
                 dynamic jObject = new JObject();
@@ -70,22 +70,22 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 jObject["tid"] = App.tid;
                 jObject["uid"] = App.uid;
                 jObject["utyp"] = App.utyp;
-                jObject["gid"] = listGrievances.gid.Remove(0, 5);
+                jObject["gid"] = selectedGrievance.gid.Remove(0, 5);
                 new RestService().CallService("ListOfGrievanceDG", jObject);
-                lblprogressheader.Text = "Grievance Progress (" + listGrievances.gid + "-" + listGrievances.grievanceDetails + ")";
+                lblprogressheader.Text = "Grievance Progress (" + selectedGrievance.gid + "-" + selectedGrievance.grievanceDetails + ")";
                 hideProgress();
                 panlistProgress.IsVisible = true;
                 return;
             }
             try
             {
-                dynamic jObject1 = new JObject();
-                jObject1["srvcID"] = "F200";
-                jObject1["eventTyp"] = "LIST_GRIEVANCE_DG";
-                jObject1["tid"] = App.tid;
-                jObject1["uid"] = App.uid;
-                jObject1["utyp"] = App.utyp;
-                new RestService().CallService("ListOfGrievanceDG", jObject1);
+                dynamic jObject = new JObject();
+                jObject["srvcID"] = "F200";
+                jObject["eventTyp"] = "LIST_GRIEVANCE_DG";
+                jObject["tid"] = App.tid;
+                jObject["uid"] = App.uid;
+                jObject["utyp"] = App.utyp;
+                new RestService().CallService("ListOfGrievanceDG", jObject);
                 hideProgress();
             }
             catch (Exception)

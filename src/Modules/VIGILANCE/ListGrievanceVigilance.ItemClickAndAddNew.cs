@@ -29,36 +29,34 @@ namespace LormeLin.Modules.VIGILANCE
                     // refers to this complaint.
                     rate_gid = lstSelection.gid.Remove(0, 5);
 
-                    dynamic oGrievances = new JObject();
+                    dynamic progressRequest = new JObject();
 
-                    oGrievances["srvcID"] = "F200";
-                    oGrievances["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
-                    oGrievances["tid"] = App.tid;
-                    oGrievances["uid"] = App.uid;
-                    oGrievances["utyp"] = App.utyp;
+                    progressRequest["srvcID"] = "F200";
+                    progressRequest["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
+                    progressRequest["tid"] = App.tid;
+                    progressRequest["uid"] = App.uid;
+                    progressRequest["utyp"] = App.utyp;
                     // The request carries the id without its first five characters; a gid shorter
                     // than five characters makes Remove throw.
-                    oGrievances["gid"] = lstSelection.gid.Remove(0, 5);
+                    progressRequest["gid"] = lstSelection.gid.Remove(0, 5);
 
-                    RestService RestApiObj = new RestService();
-                    RestApiObj.CallService("ListOfGrievanceVigilance", oGrievances);
+                    new RestService().CallService("ListOfGrievanceVigilance", progressRequest);
                     // The header shows the untrimmed gid, unlike the request.
                     this.lblprogressheader.Text = "Grievance Progress (" + lstSelection.gid + "-" + lstSelection.grievanceDetails + ")";
 
                 }
                 else
                 {
-                    dynamic oGrievances = new JObject();
+                    dynamic progressRequest = new JObject();
 
-                    oGrievances["srvcID"] = "F200";
-                    oGrievances["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
-                    oGrievances["tid"] = App.tid;
-                    oGrievances["uid"] = App.uid;
-                    oGrievances["utyp"] = App.utyp;
-                    oGrievances["gid"] = lstSelection.gid.Remove(0, 5);
+                    progressRequest["srvcID"] = "F200";
+                    progressRequest["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
+                    progressRequest["tid"] = App.tid;
+                    progressRequest["uid"] = App.uid;
+                    progressRequest["utyp"] = App.utyp;
+                    progressRequest["gid"] = lstSelection.gid.Remove(0, 5);
 
-                    RestService RestApiObj = new RestService();
-                    RestApiObj.CallService("ListOfGrievanceVigilance", oGrievances);
+                    new RestService().CallService("ListOfGrievanceVigilance", progressRequest);
                     this.lblprogressheader.Text = "Grievance Progress (" + lstSelection.gid + "-" + lstSelection.grievanceDetails + ")";
 
                 }                

@@ -23,16 +23,16 @@ namespace LormeLin.Modules.VIGILANCE
         /// </summary>
         public void OnAddNewRating(Object sender, EventArgs e)
         {
-            dynamic jsonToEcho = new JObject();
+            dynamic ratingRequest = new JObject();
 
-            jsonToEcho["srvcID"] = "F100";
-            jsonToEcho["eventTyp"] = "NEW_RATING";
-            jsonToEcho["tid"] = App.tid;
-            jsonToEcho["uid"] = App.uid;
-            jsonToEcho["utyp"] = App.utyp;
-            jsonToEcho["gid"] = rate_gid;
-            jsonToEcho["rating"] = str_count;
-            new RestService().CallService("ListOfGrievanceDG", jsonToEcho);
+            ratingRequest["srvcID"] = "F100";
+            ratingRequest["eventTyp"] = "NEW_RATING";
+            ratingRequest["tid"] = App.tid;
+            ratingRequest["uid"] = App.uid;
+            ratingRequest["utyp"] = App.utyp;
+            ratingRequest["gid"] = rate_gid;
+            ratingRequest["rating"] = str_count;
+            new RestService().CallService("ListOfGrievanceDG", ratingRequest);
         }
         /// <summary>
         /// Handles a service reply, dispatching on eventTyp. Each reply is expected to carry
@@ -42,19 +42,19 @@ namespace LormeLin.Modules.VIGILANCE
         {
             try
             {
-                JObject o = JObject.Parse(oj.ToString());
-                if (o["eventTyp"].ToString() == "LIST_GRIEVANCE_VIGILANCE")
+                JObject reply = JObject.Parse(oj.ToString());
+                if (reply["eventTyp"].ToString() == "LIST_GRIEVANCE_VIGILANCE")
                 {
                     try
                     {
-                        JObject ps = JObject.Parse(o["r_data"].ToString());
-                        List<ListGrievances> Search_DropDown_Names_OraganizationNames = new List<ListGrievances>();
+                        JObject rData = JObject.Parse(reply["r_data"].ToString());
+                        List<ListGrievances> listData = new List<ListGrievances>();
                         // A reply with zero rows still yields one placeholder item, so the list
                         // shows a message instead of appearing blank.
-                        int maxRows = o["r_data"]["data_0"].Count();
+                        int maxRows = reply["r_data"]["data_0"].Count();
                         if (maxRows == 0)
                         {
-                            Search_DropDown_Names_OraganizationNames.Add(new ListGrievances()
+                            listData.Add(new ListGrievances()
                             {
                                 grievanceType = "No Grievance Found",
                                 grievanceDetails = "You have not submitted any grievance yet !!"
@@ -67,35 +67,35 @@ namespace LormeLin.Modules.VIGILANCE
                                 // Column 3 is the status, compared after upper-casing, so "closed"
                                 // and "Closed" both match. Only CLOSED is shown red; every other
                                 // status, including unknown ones, is shown green.
-                                if (o["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
                                     // Row columns: 0 id, 1 date/time, 2 details, 3 status, 4
                                     // authority name, 5 rating. The id and date get display
                                     // prefixes, for example "ID : 42".
-                                    Search_DropDown_Names_OraganizationNames.Add(new ListGrievances()
+                                    listData.Add(new ListGrievances()
                                     {
-                                        gid = "ID : " + o["r_data"]["data_0"][i][0].ToString(),
-                                        date = "DATE/TIME : " + o["r_data"]["data_0"][i][1].ToString(),
-                                        grievanceDetails = o["r_data"]["data_0"][i][2].ToString(),
-                                        status = o["r_data"]["data_0"][i][3].ToString().ToUpper(),
-                                        authname = o["r_data"]["data_0"][i][4].ToString(),
+                                        gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(),
+                                        date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
+                                        grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
+                                        authname = reply["r_data"]["data_0"][i][4].ToString(),
                                         statusColor = Color.Red,
-                                        rating = o["r_data"]["data_0"][i][5].ToString(),
+                                        rating = reply["r_data"]["data_0"][i][5].ToString(),
                                         grievanceType = "TYPE : VIGILANCE GRIEVANCE",
 
                                     });
                                 }
                                 else
                                 {
-                                    Search_DropDown_Names_OraganizationNames.Add(new ListGrievances()
+                                    listData.Add(new ListGrievances()
                                     {
-                                        gid = "ID : " + o["r_data"]["data_0"][i][0].ToString(),
-                                        date = "DATE/TIME : " + o["r_data"]["data_0"][i][1].ToString(),
-                                        grievanceDetails = o["r_data"]["data_0"][i][2].ToString(),
-                                        status = o["r_data"]["data_0"][i][3].ToString().ToUpper(),
-                                        authname = o["r_data"]["data_0"][i][4].ToString(),
+                                        gid = "ID : " + reply["r_data"]["data_0"][i][0].ToString(),
+                                        date = "DATE/TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
+                                        grievanceDetails = reply["r_data"]["data_0"][i][2].ToString(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
+                                        authname = reply["r_data"]["data_0"][i][4].ToString(),
                                         statusColor = Color.Green,
-                                        rating = o["r_data"]["data_0"][i][5].ToString(),
+                                        rating = reply["r_data"]["data_0"][i][5].ToString(),
                                         grievanceType = "TYPE : VIGILANCE GRIEVANCE",
 
                                     });
@@ -104,7 +104,7 @@ namespace LormeLin.Modules.VIGILANCE
                         }
                         // Replaces the whole ItemsSource rather than adding to it, so each reply
                         // fully redraws the list.
-                        listGrievances.ItemsSource = Search_DropDown_Names_OraganizationNames;
+                        listGrievances.ItemsSource = listData;
                         // Hides the progress-history panel so the complaint list is what the user
                         // sees.
                         panlistProgress.IsVisible = false;
@@ -114,18 +114,18 @@ namespace LormeLin.Modules.VIGILANCE
                     }
 
                 }
-                else if (o["eventTyp"].ToString() == "LIST_GRIEVANCE_PROGRESS_VIGILANCE")
+                else if (reply["eventTyp"].ToString() == "LIST_GRIEVANCE_PROGRESS_VIGILANCE")
                 {
                     try
                     {
-                        JObject ps = JObject.Parse(o["r_data"].ToString());
-                        List<ListGrievancesProgress> Search_DropDown_Names_OraganizationNames = new List<ListGrievancesProgress>();
+                        JObject rData = JObject.Parse(reply["r_data"].ToString());
+                        List<ListGrievancesProgress> listData = new List<ListGrievancesProgress>();
                         // An empty history gets a single "No Action Taken Till Date !!" row, with
                         // the other fields blank.
-                        int maxRows = o["r_data"]["data_0"].Count();
+                        int maxRows = reply["r_data"]["data_0"].Count();
                         if (maxRows == 0)
                         {
-                            Search_DropDown_Names_OraganizationNames.Add(new ListGrievancesProgress()
+                            listData.Add(new ListGrievancesProgress()
                             {
                                 authname = "",
                                 datetime = "",
@@ -139,25 +139,25 @@ namespace LormeLin.Modules.VIGILANCE
                             {
                                 // Progress rows use a different column order from the list rows: 0
                                 // authority name, 1 date/time, 2 remarks, 3 status.
-                                if (o["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
+                                if (reply["r_data"]["data_0"][i][3].ToString().ToUpper() == "CLOSED")
                                 {
-                                    Search_DropDown_Names_OraganizationNames.Add(new ListGrievancesProgress()
+                                    listData.Add(new ListGrievancesProgress()
                                     {
-                                        authname = o["r_data"]["data_0"][i][0].ToString(),
-                                        datetime = "DATE / TIME : " + o["r_data"]["data_0"][i][1].ToString(),
-                                        statusremarks = o["r_data"]["data_0"][i][2].ToString(),
-                                        status = o["r_data"]["data_0"][i][3].ToString().ToUpper(),
+                                        authname = reply["r_data"]["data_0"][i][0].ToString(),
+                                        datetime = "DATE / TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
+                                        statusremarks = reply["r_data"]["data_0"][i][2].ToString(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         statusColor = Color.Red,
                                     });
                                 }
                                 else
                                 {
-                                    Search_DropDown_Names_OraganizationNames.Add(new ListGrievancesProgress()
+                                    listData.Add(new ListGrievancesProgress()
                                     {
-                                        authname = o["r_data"]["data_0"][i][0].ToString(),
-                                        datetime = "DATE / TIME : " + o["r_data"]["data_0"][i][1].ToString(),
-                                        statusremarks = o["r_data"]["data_0"][i][2].ToString(),
-                                        status = o["r_data"]["data_0"][i][3].ToString().ToUpper(),
+                                        authname = reply["r_data"]["data_0"][i][0].ToString(),
+                                        datetime = "DATE / TIME : " + reply["r_data"]["data_0"][i][1].ToString(),
+                                        statusremarks = reply["r_data"]["data_0"][i][2].ToString(),
+                                        status = reply["r_data"]["data_0"][i][3].ToString().ToUpper(),
                                         statusColor = Color.Green,
                                     });
                                 }
@@ -165,7 +165,7 @@ namespace LormeLin.Modules.VIGILANCE
                         }
                         // Switches the view from the list to the history panel. The same button is
                         // relabelled so that it returns to the list.
-                        listProgress.ItemsSource = Search_DropDown_Names_OraganizationNames;
+                        listProgress.ItemsSource = listData;
                         panListViewInner.IsVisible = false;
                         panlistProgress.IsVisible = true;
                         btnaddnewgrievance.Text = "Back To List";
@@ -179,7 +179,7 @@ namespace LormeLin.Modules.VIGILANCE
                 {
                 // Any other eventTyp has its r_data shown as an alert. The call is not awaited, so
                 // this method does not wait for the alert to close.
-                DisplayAlert("Main Layout", o["r_data"].ToString(), "Ok");
+                DisplayAlert("Main Layout", reply["r_data"].ToString(), "Ok");
                }
             }
             catch (Exception ex)
@@ -228,7 +228,7 @@ namespace LormeLin.Modules.VIGILANCE
             // does not return here.
             App.Current.MainPage = new Dashboard();
         }
-        public async void gotoLogin()
+        public async void gotoDashboard()
         {
             // Unlike BackButtonPressed, this pushes the dashboard onto the existing stack, so this
             // page stays beneath it.

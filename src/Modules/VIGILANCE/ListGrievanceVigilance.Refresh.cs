@@ -16,24 +16,23 @@ namespace LormeLin.Modules.VIGILANCE
 		/// </summary>
 		public void OnListRefresh(object sender, EventArgs e)
 		{
-            // SelectedItem may be null; only the progress branch dereferences obj.
-            ListGrievances obj = (ListGrievances)listGrievances.SelectedItem;
+            // SelectedItem may be null; only the progress branch dereferences selectedGrievance.
+            ListGrievances selectedGrievance = (ListGrievances)listGrievances.SelectedItem;
             if (panlistProgress.IsVisible == true)
             {
-                dynamic stuff = new JObject();
-                stuff["srvcID"] = "F200";
-                stuff["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
-                stuff["tid"] = App.tid;
-                stuff["uid"] = App.uid;
-                stuff["utyp"] = App.utyp;
+                dynamic request = new JObject();
+                request["srvcID"] = "F200";
+                request["eventTyp"] = "LIST_GRIEVANCE_PROGRESS_VIGILANCE";
+                request["tid"] = App.tid;
+                request["uid"] = App.uid;
+                request["utyp"] = App.utyp;
                 // Drops the first five characters of gid before sending; the full gid is still
                 // shown in the header. Throws if gid is shorter than five characters.
-                stuff["gid"] = obj.gid.Remove(0, 5);
+                request["gid"] = selectedGrievance.gid.Remove(0, 5);
 
-                var _restService = new RestService();
-                _restService.CallService("ListOfGrievanceVigilance", stuff);
+                new RestService().CallService("ListOfGrievanceVigilance", request);
 
-                lblprogressheader.Text = "Grievance Progress (" + obj.gid + "-" + obj.grievanceDetails + ")";
+                lblprogressheader.Text = "Grievance Progress (" + selectedGrievance.gid + "-" + selectedGrievance.grievanceDetails + ")";
                 hideProgress();
                 // Kept visible after hideProgress so the progress view stays open.
                 panlistProgress.IsVisible = true;
@@ -44,15 +43,14 @@ namespace LormeLin.Modules.VIGILANCE
                 // refresh leaves the screen unchanged.
                 try
                 {
-                    dynamic stuff = new JObject();
-                    stuff["srvcID"] = "F200";
-                    stuff["eventTyp"] = "LIST_GRIEVANCE_VIGILANCE";
-                    stuff["tid"] = App.tid;
-                    stuff["uid"] = App.uid;
-                    stuff["utyp"] = App.utyp;
+                    dynamic request = new JObject();
+                    request["srvcID"] = "F200";
+                    request["eventTyp"] = "LIST_GRIEVANCE_VIGILANCE";
+                    request["tid"] = App.tid;
+                    request["uid"] = App.uid;
+                    request["utyp"] = App.utyp;
 
-                    var _restService = new RestService();
-                    _restService.CallService("ListOfGrievanceVigilance", stuff);
+                    new RestService().CallService("ListOfGrievanceVigilance", request);
                     hideProgress();
                 }
                 catch (Exception)

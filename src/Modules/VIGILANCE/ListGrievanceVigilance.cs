@@ -60,8 +60,7 @@ namespace LormeLin.Modules.VIGILANCE
             service_data["utyp"] = App.utyp;
 
             //invoke rest service
-            RestService restService = new RestService();
-            restService.CallService("ListOfGrievanceVigilance", service_data);
+            new RestService().CallService("ListOfGrievanceVigilance", service_data);
 
         }
 
