@@ -20,17 +20,17 @@ namespace LormeLin.Modules.GRIEVANCEDG
     {
         public interface ISettingsService
         {
-            void openApplicatiopManager();
+            void openApplicationManager();
         }
         /// <summary>
-        /// Next slot key for an attachment. The same key is written to attachments, fileN and
-        /// fileE, so the three objects always stay aligned: photo 0 is "0" in each, photo 1 is "1",
-        /// and so on.
+        /// Next slot key for an attachment. The same key is written to attachments, fileNames and
+        /// fileExtensions, so the three objects always stay aligned: photo 0 is "0" in each, photo 1
+        /// is "1", and so on.
         /// </summary>
         int index = 0;
         JObject attachments = new JObject();
-        JObject fileN = new JObject();
-        JObject fileE = new JObject();
+        JObject fileNames = new JObject();
+        JObject fileExtensions = new JObject();
         public GrievanceDG()
         {
             InitializeComponent();
@@ -40,23 +40,23 @@ namespace LormeLin.Modules.GRIEVANCEDG
             // The confirmation overlay disables the form until the user answers Yes; answering No
             // leaves it disabled and navigates to the dashboard.
             showAlert();
-            var buidlerBlockList4 = new List<Complaint>();
-            buidlerBlockList4.Add(new Complaint
+            var complaintTypes = new List<Complaint>();
+            complaintTypes.Add(new Complaint
             {
                 cId = 10,
                 cName = "Complaints"
             });
-            buidlerBlockList4.Add(new Complaint
+            complaintTypes.Add(new Complaint
             {
                 cId = 11,
                 cName = "Suggestion"
             });
-            buidlerBlockList4.Add(new Complaint
+            complaintTypes.Add(new Complaint
             {
                 cId = 12,
                 cName = "Ideas"
             });
-            pickerTypeOfComplaint.ItemsSource = buidlerBlockList4;
+            pickerTypeOfComplaint.ItemsSource = complaintTypes;
             // Picker shows the first type by default; cId values 10–12 are what the backend
             // receives as complaintId.
             pickerTypeOfComplaint.SelectedIndex = 0;
@@ -103,24 +103,23 @@ namespace LormeLin.Modules.GRIEVANCEDG
             {
                 Complaint item = (Complaint)pickerTypeOfComplaint.SelectedItem;
                 showProgress();
-                dynamic ListOfGrievanceDG = new JObject();
-                ListOfGrievanceDG["srvcID"] = "F100";
-                ListOfGrievanceDG["eventTyp"] = "NEW_GRIEVANCES_DG";
-                ListOfGrievanceDG["details"] = txtdetails.Text;
-                ListOfGrievanceDG["complaintId"] = item.cId;
-                ListOfGrievanceDG["tid"] = App.tid;
-                ListOfGrievanceDG["uid"] = App.uid;
-                ListOfGrievanceDG["utyp"] = App.utyp;
-                ListOfGrievanceDG["usertype"] = App.usertype;
-                ListOfGrievanceDG["regtlno"] = App.regtno;
-                ListOfGrievanceDG["attach"] = attachments;
-                ListOfGrievanceDG["filename"] = fileN;
-                ListOfGrievanceDG["extension"] = fileE;
-                ListOfGrievanceDG["type"] = "3";
-                RestService servGrievanceDG = new RestService();
+                dynamic request = new JObject();
+                request["srvcID"] = "F100";
+                request["eventTyp"] = "NEW_GRIEVANCES_DG";
+                request["details"] = txtdetails.Text;
+                request["complaintId"] = item.cId;
+                request["tid"] = App.tid;
+                request["uid"] = App.uid;
+                request["utyp"] = App.utyp;
+                request["usertype"] = App.usertype;
+                request["regtlno"] = App.regtno;
+                request["attach"] = attachments;
+                request["filename"] = fileNames;
+                request["extension"] = fileExtensions;
+                request["type"] = "3";
                 // The call does not wait here; the progress overlay stays up until OnDataReceived
                 // hides it.
-                servGrievanceDG.CallService("GrievanceDG", ListOfGrievanceDG);
+                new RestService().CallService("GrievanceDG", request);
 
             }
             else
@@ -142,12 +141,12 @@ namespace LormeLin.Modules.GRIEVANCEDG
             Application.Current.MainPage = new NavigationPage(new Login());
             hideProgress();
         }
-        public void OnDataReceived(object ob)
+        public void OnDataReceived(object reply)
         {
             try
             {
                 hideProgress();
-                JObject resultResp = JObject.Parse(ob.ToString());
+                JObject resultResp = JObject.Parse(reply.ToString());
                 // Only an r_code of "0" counts as success. Any other code leaves the page as it
                 // is, and a missing r_code throws and is handled by the catch, which only hides
                 // the spinner.
@@ -159,16 +158,15 @@ namespace LormeLin.Modules.GRIEVANCEDG
                     // replaces this page and the page beneath it on the stack.
                     Navigation.PopAsync();
                     Navigation.PopAsync();
-                    dynamic ListOfGrievanceDG = new JObject();
-                    ListOfGrievanceDG["srvcID"] = "F200";
-                    ListOfGrievanceDG["eventTyp"] = "LIST_GRIEVANCE_DG";                    
-                    ListOfGrievanceDG["tid"] = App.tid;
-                    ListOfGrievanceDG["uid"] = App.uid;
-                    ListOfGrievanceDG["utyp"] = App.utyp;
-                    RestService servGrievanceDG = new RestService();
+                    dynamic request = new JObject();
+                    request["srvcID"] = "F200";
+                    request["eventTyp"] = "LIST_GRIEVANCE_DG";                    
+                    request["tid"] = App.tid;
+                    request["uid"] = App.uid;
+                    request["utyp"] = App.utyp;
                     // The list request goes out before ListGrievanceDG is pushed; its reply is
                     // delivered through the service callback, not to this page.
-                    servGrievanceDG.CallService("ListOfGrievanceDG", ListOfGrievanceDG);
+                    new RestService().CallService("ListOfGrievanceDG", request);
                     Navigation.PushAsync(new ListGrievanceDG());
                 }
             }
@@ -228,8 +226,8 @@ namespace LormeLin.Modules.GRIEVANCEDG
                 // map without the others would pair a file body with the wrong name or extension
                 // on the backend.
                 attachments[index.ToString()] = base64;
-                fileN[index.ToString()] = name;
-                fileE[index.ToString()] = extension;
+                fileNames[index.ToString()] = name;
+                fileExtensions[index.ToString()] = extension;
                 index++;
             }
             catch( Exception er)
@@ -264,7 +262,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         bool confirm = await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No");
                         if (confirm)
                         {
-                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                            DependencyService.Get<ISettingsService>().openApplicationManager();
                         }
                     }
                     var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
@@ -282,7 +280,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
 
                     if (confirm)
                     {
-                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                        DependencyService.Get<ISettingsService>().openApplicationManager();
                     }
 
                 }

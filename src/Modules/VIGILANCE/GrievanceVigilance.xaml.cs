@@ -50,8 +50,8 @@ namespace LormeLin.Modules.VIGILANCE
         /// succeeds.
         /// </summary>
         JObject attachments = new JObject();
-        JObject fileN = new JObject();
-        JObject fileE = new JObject();
+        JObject fileNames = new JObject();
+        JObject fileExtensions = new JObject();
 
         //ON ADD GRIEVANCE 
         public void OnAddNewGrievance(object sender, EventArgs e)
@@ -81,12 +81,11 @@ namespace LormeLin.Modules.VIGILANCE
             // index key. An empty object means no photos were added.
             data["attach"] = attachments;
 
-            data["filename"] = fileN;
-            data["extension"] = fileE;
+            data["filename"] = fileNames;
+            data["extension"] = fileExtensions;
             data["type"] = "3";
 
-            var restServiceVigilance = new RestService();
-            restServiceVigilance.CallService("GrievanceVigilance", data);
+            new RestService().CallService("GrievanceVigilance", data);
 
         }
 
@@ -106,18 +105,17 @@ namespace LormeLin.Modules.VIGILANCE
         }
 
 
-        public void OnDataReceived(Object ob)
+        public void OnDataReceived(Object reply)
         {
             try
             {
                 // The overlay is hidden before parsing, so any response clears it, even one that
                 // fails to parse.
                 hideProgress();
-                JObject Message = JObject.Parse(ob.ToString());
-                var responseCode2 = Message["r_code"];
+                JObject response = JObject.Parse(reply.ToString());
                 // Only r_code "0" counts as success. Any other code leaves the user on this page
                 // with their text and attachments unchanged.
-                if (responseCode2.ToString() == "0")
+                if (response["r_code"].ToString() == "0")
                 {
                     DisplayAlert("Success", "Successfully submitted", "Ok");
                     App.Current.MainPage = new NavigationPage(new Dashboard());
@@ -145,7 +143,6 @@ namespace LormeLin.Modules.VIGILANCE
                       }
             catch (Exception ex)
             {
-                var test = ex;
                 await DisplayAlert("Alert", "Please allow storage Permission", "OK");
             }
       }
@@ -174,17 +171,17 @@ namespace LormeLin.Modules.VIGILANCE
                 string name = Path.GetFileNameWithoutExtension(selectedImageFile.Path);
                 // The extension is sent without its dot, e.g. "IMG_12.jpg" gives "jpg", and a path
                 // with no extension gives "".
-                string ex = Path.GetExtension(selectedImageFile.Path).Replace(".", "");
+                string extension = Path.GetExtension(selectedImageFile.Path).Replace(".", "");
 
-                string x = StreamToBase64String(stream);
+                string base64 = StreamToBase64String(stream);
                 stream.Dispose();
                 selectedImageFile.Dispose();
                 // The three objects share the same key ("0", "1", …) for one photo. index rises
                 // only after all three are set, so a failed pick or encode adds no entry to any of
                 // them.
-                attachments[index.ToString()] = x;
-                fileN[index.ToString()] = name;
-                fileE[index.ToString()] = ex;
+                attachments[index.ToString()] = base64;
+                fileNames[index.ToString()] = name;
+                fileExtensions[index.ToString()] = extension;
                 index++;
             }
             catch (Exception e)
@@ -215,7 +212,7 @@ namespace LormeLin.Modules.VIGILANCE
                     {
                         if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                         {
-                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                            DependencyService.Get<ISettingsService>().openApplicationManager();
                         }
                     }
 
@@ -235,7 +232,7 @@ namespace LormeLin.Modules.VIGILANCE
                 {
                     if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                     {
-                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
+                        DependencyService.Get<ISettingsService>().openApplicationManager();
                     }
                 }
                 return false;
@@ -252,7 +249,7 @@ namespace LormeLin.Modules.VIGILANCE
 
         public interface ISettingsService
         {
-            void openApplicatiopManager();
+            void openApplicationManager();
         }
 
         public void hideProgress()
