@@ -268,7 +268,7 @@ namespace LormeLin.Modules.GRIEVANCEDG {
 			nameScope.RegisterName("lblLoad", lblLoad);
 		}
 		public HttpResult cont;
-		List<GrievanceProgress> grivanceProgressList = new List<GrievanceProgress>();
+		List<GrievanceProgress> grievanceProgressList = new List<GrievanceProgress>();
 		List<SendgrievanceUpdate> sendGrievanceUpdate = new List<SendgrievanceUpdate>();
 		#region list events
 		#endregion list events

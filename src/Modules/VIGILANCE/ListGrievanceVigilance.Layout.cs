@@ -504,9 +504,7 @@ namespace LormeLin.Modules.VIGILANCE
                     grid.Children.Add(labelSolutionProvided, 0, 2);
                     Grid.SetColumnSpan(labelSolutionProvided, 2);
                     slGrey.Children.Add(grid);
-                    ViewCell cell;
-                    cell = new ViewCell { View = frameMain };
-                    return cell;
+                    return new ViewCell { View = frameMain };
                 });
                 // Derives display flags per row. Rows whose strfont is neither "Red" nor "Black"
                 // keep the flag values they arrived with. The comparison is case-sensitive, and a
@@ -554,7 +552,7 @@ namespace LormeLin.Modules.VIGILANCE
                 // listGrievances sits inside panListViewInner, whose first two children are the
                 // header label and the list. A third child can only be the "Load More" button
                 // added below.
-                var stack = (StackLayout)(listGrievances.Parent as StackLayout);
+                var stack = listGrievances.Parent as StackLayout;
 
                 Button loadMore = new Button
                 {
@@ -783,22 +781,22 @@ namespace LormeLin.Modules.VIGILANCE
                     var greenFrame1 = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Transparent, Padding = 0, HeightRequest = 2 };
                     greenFrame1.SetBinding(Label.IsVisibleProperty, "ireadyForProgress");
                     var stackStatus1 = new StackLayout { BackgroundColor = Color.Transparent, Children = { frame11, boxline1 }, Padding = 0};
-                    var fullSatckStatus1 = new StackLayout { Children = { greenFrame1, stackStatus1 }, Padding = 0 };
-                    var fullSatckStatus = new StackLayout { Children = { frame22, boxline } };
+                    var fullStackStatus1 = new StackLayout { Children = { greenFrame1, stackStatus1 }, Padding = 0 };
+                    var fullStackStatus = new StackLayout { Children = { frame22, boxline } };
 
 
-                    var defaultSatckStatus1 = new StackLayout { BackgroundColor = Color.Transparent, Children = { frame11 }, Padding = 0 };
-                    var defaultSatckStatus = new StackLayout { Children = { frame22 } };
+                    var defaultStackStatus1 = new StackLayout { BackgroundColor = Color.Transparent, Children = { frame11 }, Padding = 0 };
+                    var defaultStackStatus = new StackLayout { Children = { frame22 } };
                     // Both "full" variants start hidden. Cells built from them show nothing from
                     // these stacks unless something sets IsVisible later.
-                    fullSatckStatus1.IsVisible = false;
-                    fullSatckStatus.IsVisible = false;
+                    fullStackStatus1.IsVisible = false;
+                    fullStackStatus.IsVisible = false;
 
                     var greenFrame = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.Transparent, Padding = 0, HeightRequest = 2 };
                     greenFrame.SetBinding(Label.IsVisibleProperty, "ireadyForProgress");
                     var stackStatus = new StackLayout { BackgroundColor = Color.Transparent, Children = { ImageStackLayout, boxline }, Padding = 0};
-                    var fullSatckStatus11 = new StackLayout { Children = { greenFrame, stackStatus }, Padding = 0 };
-                    var fullSatckStatus2 = new StackLayout { Children = { frameMain } };
+                    var fullStackStatus11 = new StackLayout { Children = { greenFrame, stackStatus }, Padding = 0 };
+                    var fullStackStatus2 = new StackLayout { Children = { frameMain } };
 
                     var letgreenimage1 = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.FromHex("#008000"), Padding = 2, HeightRequest = 4 };
 
@@ -822,33 +820,31 @@ namespace LormeLin.Modules.VIGILANCE
                     // two entries.
                     if (this.iteratenumber == 1)
                     {
-                        outerStack.Children.Add(fullSatckStatus1);
-                        outerStack.Children.Add(fullSatckStatus);
-                        outerStack.Children.Add(defaultSatckStatus1);
-                        outerStack.Children.Add(defaultSatckStatus);
+                        outerStack.Children.Add(fullStackStatus1);
+                        outerStack.Children.Add(fullStackStatus);
+                        outerStack.Children.Add(defaultStackStatus1);
+                        outerStack.Children.Add(defaultStackStatus);
                     }
                     else if (this.iteratenumber == 0)
                     {
-                        outerStack.Children.Add(fullSatckStatus11);
-                        outerStack.Children.Add(fullSatckStatus2);
+                        outerStack.Children.Add(fullStackStatus11);
+                        outerStack.Children.Add(fullStackStatus2);
                     }
                     else if (this.iteratenumber == GrievanceDetailStatus.Count - 1)
                     {
                         outerStack.Children.Add(letgreenimage1);
-                        outerStack.Children.Add(defaultSatckStatus1);
-                        outerStack.Children.Add(defaultSatckStatus);
+                        outerStack.Children.Add(defaultStackStatus1);
+                        outerStack.Children.Add(defaultStackStatus);
                     }
                     else
                     {
-                        outerStack.Children.Add(fullSatckStatus11);
-                        outerStack.Children.Add(fullSatckStatus2);
+                        outerStack.Children.Add(fullStackStatus11);
+                        outerStack.Children.Add(fullStackStatus2);
                     }
 
                     this.iteratenumber = this.iteratenumber + 1;
                     outerStack.HorizontalOptions = LayoutOptions.FillAndExpand;
-                    ViewCell cell;
-                    cell = new ViewCell { View = outerStack };
-                    return cell;
+                    return new ViewCell { View = outerStack };
                 });
                 // Resets the build counter before ItemsSource is set, so the first cell created
                 // for this list is treated as index 0.
@@ -931,10 +927,10 @@ namespace LormeLin.Modules.VIGILANCE
             // string.Format ignores arguments that have no placeholder. With the default "Hai,{0}"
             // only the user name appears; a localized format may also use {1}, the date, and {2},
             // the language.
-            string shareHeader = string.Format(ConfigCommonModel.GetTerminology("_SHARE_Header", "Hai,{0}"), ConfigCommonModel.UserName, Convert.ToDateTime(DateTime.Now).ToShortDateString(), ConfigCommonModel.language);
+            string shareHeader = string.Format(ConfigCommonModel.GetTerminology("_SHARE_Header", "Hai,{0}"), ConfigCommonModel.UserName, DateTime.Now.ToShortDateString(), ConfigCommonModel.language);
             // With the default "{0}" format the message is just the link. Localized text can place
             // the date and language with {1} and {2}.
-            string shareMessage = string.Format(ConfigCommonModel.GetTerminology("_SHARE_MESSAGE", "{0}"), HttpApp.domain + "/quarenex/" + savedownload, Convert.ToDateTime(DateTime.Now).ToShortDateString(), ConfigCommonModel.language);
+            string shareMessage = string.Format(ConfigCommonModel.GetTerminology("_SHARE_MESSAGE", "{0}"), HttpApp.domain + "/quarenex/" + savedownload, DateTime.Now.ToShortDateString(), ConfigCommonModel.language);
 
             CrossShare.Current.Share(new ShareMessage { Title = shareHeader, Text = shareMessage } );
                 
@@ -954,9 +950,9 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
-            reaturn = (bool)value == true ? "    " : COMMON.Services.Services.getLabelsOnlyForCurrentLanguage("ls_Date31", COMMON.Services.Services.LanguageTypes.TrainingMessage);
-            return reaturn;
+            string result = "";
+            result = (bool)value == true ? "    " : COMMON.Services.Services.getLabelsOnlyForCurrentLanguage("ls_Date31", COMMON.Services.Services.LanguageTypes.TrainingMessage);
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -972,29 +968,29 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((bool)value == true)
             {
                 if (Equals(parameter, COMMON.Constants.LABEL_SYMBOL))
                 {
-                    reaturn = "resolved";
+                    result = "resolved";
                 }
                 else
                 {
-                    reaturn = "Red";
+                    result = "Red";
                 }
                 // This check runs after the symbol/colour choice and overrides it, so the
                 // background parameter ends as "White", not "Red".
                 if (Equals(parameter, COMMON.Constants.LABEL_BACKGROUND_COLOR))
                 {
-                    reaturn = "White";
+                    result = "White";
                 }
             }
             else
             {
-                reaturn = "";
+                result = "";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1011,39 +1007,39 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if (value.ToString().Equals(COMMON.Constants.RED))
             {
                 if (parameter.ToString().Equals(Constants.FORE_COLOR))
                 {
-                    reaturn = Constants.RED;
+                    result = Constants.RED;
                 }
                 else if (parameter.ToString().Equals(Constants.BACK_COLOR))
                 {
-                    reaturn = Constants.WHITE;
+                    result = Constants.WHITE;
                 }
                 else
                 {
-                    reaturn = COMMON.Constants.PINK;
+                    result = COMMON.Constants.PINK;
                 }
             }
             else
             {
                 if (parameter.ToString().Equals(Constants.FORE_COLOR))
                 {
-                    reaturn = COMMON.Constants.PINK;
+                    result = COMMON.Constants.PINK;
                 }
                 else if (parameter.ToString().Equals(Constants.BACK_COLOR))
                 {
-                    reaturn = Constants.WHITE;
+                    result = Constants.WHITE;
                 }
                 else
                 {
-                    reaturn = COMMON.Constants.PINK;
+                    result = COMMON.Constants.PINK;
                 }
             }
             
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1059,16 +1055,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((String)value == " ")
             {
-                reaturn = "True";
+                result = "True";
             }
             else
             {
-                reaturn = "False";
+                result = "False";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1083,16 +1079,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((String)value == "1")
             {
-                reaturn = "True";
+                result = "True";
             }
             else
             {
-                reaturn = "False";
+                result = "False";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1104,16 +1100,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            object reaturn = "";
+            object result = "";
             if ((String)value == "6")
             {
-                reaturn = 20;
+                result = 20;
             }
             else
             {
-                reaturn = 20;
+                result = 20;
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1129,16 +1125,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((String)value == parameter.ToString())
             {
-                reaturn = "True";
+                result = "True";
             }
             else
             {
-                reaturn = "False";
+                result = "False";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1154,16 +1150,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((String)value == parameter.ToString())
             {
-                reaturn = "False";
+                result = "False";
             }
             else
             {
-                reaturn = "True";
+                result = "True";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -1179,16 +1175,16 @@ namespace LormeLin.Modules.VIGILANCE
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string reaturn = "";
+            string result = "";
             if ((String)value == parameter?.ToString())
             {
-                reaturn = "Red";
+                result = "Red";
             }
             else
             {
-                reaturn = "#008ac0";
+                result = "#008ac0";
             }
-            return reaturn;
+            return result;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
