@@ -17,19 +17,19 @@ namespace LormeLin.Modules.GRIEVANCEDG
         {
             // SelectedItem is cast directly, so an item of another type throws here; a null
             // selection, like the placeholder row without a gid, sends nothing.
-            var selectedgrievance = (LormeLin.Models.ListGrievances)listGrievances.SelectedItem;
+            var selectedGrievance = (LormeLin.Models.ListGrievances)listGrievances.SelectedItem;
             
-            if (selectedgrievance?.gid != null && selectedgrievance.gid.ToString()!="")
+            if (selectedGrievance?.gid != null && selectedGrievance.gid!="")
             {
 
                     // The status check ignores case. A rating of "0" or empty counts as unrated,
                     // so only closed, unrated complaints keep an id for rating.
-                    if ((selectedgrievance.rating == "0" || selectedgrievance.rating == "") && selectedgrievance.status.ToUpper()=="CLOSED")
+                    if ((selectedGrievance.rating == "0" || selectedGrievance.rating == "") && selectedGrievance.status.ToUpper()=="CLOSED")
                     {
 
                         // This drops the first five characters of gid and throws if gid is shorter
                         // than five. For example, a gid of "ABCDE123" gives "123".
-                        rate_gid = selectedgrievance.gid.Remove(0, 5);
+                        rate_gid = selectedGrievance.gid.Remove(0, 5);
                       
                         dynamic progressRequest = new JObject();
                         progressRequest["srvcID"] = "F200";
@@ -39,9 +39,9 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         progressRequest["utyp"] = App.utyp;
                         // The server gets the shortened id, while the header below shows the full
                         // gid.
-                        progressRequest["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        progressRequest["gid"] = selectedGrievance.gid.Remove(0, 5);
                         new RestService().CallService("ListOfGrievanceDG", progressRequest);
-                        lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
+                        lblprogressheader.Text = "Grievance Progress (" + selectedGrievance.gid + "-" + selectedGrievance.grievanceDetails + ")";
                         
                     }
                     else//Grievance Progress
@@ -55,9 +55,9 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         progressRequest["tid"] = App.tid;
                         progressRequest["uid"] = App.uid;
                         progressRequest["utyp"] = App.utyp;
-                        progressRequest["gid"] = selectedgrievance.gid.Remove(0, 5);
+                        progressRequest["gid"] = selectedGrievance.gid.Remove(0, 5);
                         new RestService().CallService("ListOfGrievanceDG", progressRequest);
-                        lblprogressheader.Text = "Grievance Progress (" + selectedgrievance.gid + "-" + selectedgrievance.grievanceDetails + ")";
+                        lblprogressheader.Text = "Grievance Progress (" + selectedGrievance.gid + "-" + selectedGrievance.grievanceDetails + ")";
                     }
                 
                

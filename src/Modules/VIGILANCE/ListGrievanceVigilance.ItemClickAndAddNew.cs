@@ -19,7 +19,7 @@ namespace LormeLin.Modules.VIGILANCE
         {
 
             ListGrievances lstSelection = (ListGrievances)listGrievances.SelectedItem;
-            if (lstSelection?.gid != null && lstSelection.gid.ToString() != "")
+            if (lstSelection?.gid != null && lstSelection.gid != "")
             {
                 // Only a closed complaint with no rating ("0" or blank) records rate_gid;
                 // otherwise both branches send the same progress request.
