@@ -354,14 +354,14 @@ namespace LormeLin.Modules.VIGILANCE
             parameters.Add("prmSetProgressActionStatus", "0");
             // Any irefresh other than 1 is sent as "0".
             parameters.Add("prmRefreshstatus", irefresh == 1 ? "1" : "0");
-            List<GrievanceList> GrievanceList = await ProcessController.GetAsync<List<GrievanceList>>(COMMON.Services.Services.WebApiUrl+"Vigilance/GrievanceList", parameters);
+            List<GrievanceList> grievanceList = await ProcessController.GetAsync<List<GrievanceList>>(COMMON.Services.Services.WebApiUrl+"Vigilance/GrievanceList", parameters);
 
-            if (GrievanceList != null && GrievanceList.Count > 0)
+            if (grievanceList != null && grievanceList.Count > 0)
             {
                 // The server reports the total in the first row. Example: recordcount 25 with 10
                 // rows returned sets needToLoadMore to true; recordcount 10 with 10 rows sets it
                 // to false.
-                needToLoadMore = GrievanceList[0].recordcount > GrievanceList.Count;
+                needToLoadMore = grievanceList[0].recordcount > grievanceList.Count;
                 // The template is replaced on every load. Each cell builds its own view tree, and
                 // the DataTemplate is invoked once per cell that is created.
                 listGrievances.ItemTemplate = new DataTemplate(() =>
@@ -509,7 +509,7 @@ namespace LormeLin.Modules.VIGILANCE
                 // Derives display flags per row. Rows whose strfont is neither "Red" nor "Black"
                 // keep the flag values they arrived with. The comparison is case-sensitive, and a
                 // null strfont throws here.
-                GrievanceList.ForEach((ac) =>
+                grievanceList.ForEach((ac) =>
                 {
                     // A resolved grievance always carries status "0" from here on. That value is
                     // later passed as ivehiclestatusid when the row is tapped.
@@ -543,12 +543,12 @@ namespace LormeLin.Modules.VIGILANCE
 
                 // Row 0 is forced visible with its receipt date, remarks, office, share and ready
                 // flags off. This overrides whatever the loop set for it.
-                GrievanceList[0].ibroadcast = true;
-                GrievanceList[0].ireceiptdatevisible = false;
-                GrievanceList[0].iremarksvisible = false;
-                GrievanceList[0].ioffvisible = false;
-                GrievanceList[0].issharevisible = false;
-                GrievanceList[0].iready = false;
+                grievanceList[0].ibroadcast = true;
+                grievanceList[0].ireceiptdatevisible = false;
+                grievanceList[0].iremarksvisible = false;
+                grievanceList[0].ioffvisible = false;
+                grievanceList[0].issharevisible = false;
+                grievanceList[0].iready = false;
                 // listGrievances sits inside panListViewInner, whose first two children are the
                 // header label and the list. A third child can only be the "Load More" button
                 // added below.
@@ -587,7 +587,7 @@ namespace LormeLin.Modules.VIGILANCE
                 }
                 // The list shows only the current window. Moving to rows 11–20 replaces rows 1–10
                 // rather than appending them.
-                listGrievances.ItemsSource = GrievanceList;
+                listGrievances.ItemsSource = grievanceList;
                 panListViewInner11.IsVisible = true;
                 panListViewInner.IsVisible = true;
             }
@@ -613,13 +613,13 @@ namespace LormeLin.Modules.VIGILANCE
             parameters.Add("prmemessagestatusid", emessagestatusid.ToString());
             parameters.Add("prmivehiclestatusid", ivehiclestatusid.ToString());
             parameters.Add("prmieidmarka", ieidmarka.ToString());
-            List<GrievanceDetailStatus> GrievanceDetailStatus = await ProcessController.GetAsync<List<GrievanceDetailStatus>>(COMMON.Services.Services.WebApiUrl + "Vigilance/GrievanceDetailStatusList", parameters);
+            List<GrievanceDetailStatus> detailStatusList = await ProcessController.GetAsync<List<GrievanceDetailStatus>>(COMMON.Services.Services.WebApiUrl + "Vigilance/GrievanceDetailStatusList", parameters);
 
             // Only the first entry in the response sees true here. Every later entry is treated as
             // a following block.
             bool iPreviousBlock = true;
 
-            if (GrievanceDetailStatus != null && GrievanceDetailStatus.Count > 0)
+            if (detailStatusList != null && detailStatusList.Count > 0)
             {
 
 
@@ -643,12 +643,12 @@ namespace LormeLin.Modules.VIGILANCE
                     frameOuterOuter.Content = frameOuter;
                     boxline.SetBinding(BoxView.IsVisibleProperty, new Binding("erefno", converter: new GrievanceProgressLineVisibleConverter()));
 
-                    Label labelTitle1 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(1)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle2 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(2)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle3 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(3)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle4 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(4)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle5 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(5)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
-                    Label labelTitle6 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = GrievanceDetailStatus.ElementAtOrDefault(6)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle1 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(1)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle2 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(2)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle3 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(3)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle4 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(4)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle5 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(5)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
+                    Label labelTitle6 = new Label { Style = (Style)Application.Current.Resources["listviewlabel"], Text = detailStatusList.ElementAtOrDefault(6)?.edata, TextColor = Color.FromHex("#008ac0"), FontAttributes = FontAttributes.Bold, Margin = new Thickness(0, 10, 0, 0) };
 
                     // Title n stays hidden only when erefno equals n-1 as a string. Example:
                     // erefno "2" hides labelTitle3 and shows the other five titles.
@@ -830,7 +830,7 @@ namespace LormeLin.Modules.VIGILANCE
                         outerStack.Children.Add(fullStackStatus11);
                         outerStack.Children.Add(fullStackStatus2);
                     }
-                    else if (this.iteratenumber == GrievanceDetailStatus.Count - 1)
+                    else if (this.iteratenumber == detailStatusList.Count - 1)
                     {
                         outerStack.Children.Add(letgreenimage1);
                         outerStack.Children.Add(defaultStackStatus1);
@@ -849,11 +849,11 @@ namespace LormeLin.Modules.VIGILANCE
                 // Resets the build counter before ItemsSource is set, so the first cell created
                 // for this list is treated as index 0.
                 this.iteratenumber = 0;
-                foreach (var ac in GrievanceDetailStatus.Take(7)) ac.ifont = false;
+                foreach (var ac in detailStatusList.Take(7)) ac.ifont = false;
                 // Per-entry defaults are reset first: imagepath "NA", white colour and no images.
                 // Only the first entry gets the "red2"/"pink2" icon and a coloured iColor; each
                 // later entry gets the plain icon and white.
-                GrievanceDetailStatus.ForEach((ac) =>
+                detailStatusList.ForEach((ac) =>
                 {
                     ac.ireadyForProgress = false;
                     ac.imagepath = "NA";
@@ -891,7 +891,7 @@ namespace LormeLin.Modules.VIGILANCE
                     }
                 }
                                                   );
-                listProgress.ItemsSource = GrievanceDetailStatus;
+                listProgress.ItemsSource = detailStatusList;
 
                 // Shows the progress panel with both overlay layers visible on top of it.
                 // OnPrevPage undoes exactly these four settings.
