@@ -28,7 +28,7 @@ namespace LormeLin.Modules.ARCADRE
             Navigation.PushAsync(new Promotion());
         }
 
-        void onCRDue(object sender, EventArgs e)
+        void onCROptions(object sender, EventArgs e)
         {
             // The Back button and the report sub-menu are always shown or hidden together, and the
             // main choices take the opposite state; OnGoBack and BackButtonPressed reverse this.
@@ -45,13 +45,13 @@ namespace LormeLin.Modules.ARCADRE
             Navigation.PushAsync(new GapCR());
         }
 
-        void onCRDue1(object sender, EventArgs e)
+        void onCRDue(object sender, EventArgs e)
         {
             Navigation.PushAsync(new CR());
         }
        
 
-        void onReceiveds(object sender, EventArgs e)
+        void onReceiptConfirmation(object sender, EventArgs e)
         {
             Navigation.PushAsync(new ReceiptConfirmation());
         }
