@@ -45,35 +45,35 @@ namespace LormeLin.Modules.ARCADRE
             hideProgress();
             try
             {
-                var DataString = JObject.Parse(oj.ToString());
+                var reply = JObject.Parse(oj.ToString());
 
                 // r_code "0" is success, "104" is a connection failure, and any other code is
                 // treated as no record; all non-success paths leave the page.
-                if (DataString["r_code"].ToString() == "0")
+                if (reply["r_code"].ToString() == "0")
                 {
 
                     // A missing key makes the indexer return null and ToString throw, which lands
                     // in the catch; only an empty string shows "NA".
-                    if (DataString["Type"].ToString() != "")
+                    if (reply["Type"].ToString() != "")
                     {
-                        lblTypeOfCr.Text = DataString["Type"].ToString();
+                        lblTypeOfCr.Text = reply["Type"].ToString();
                     }
                     else
                     {
                         lblTypeOfCr.Text = "NA";
                     }
-                    if (DataString["Duration"].ToString() != "")
+                    if (reply["Duration"].ToString() != "")
                     {
-                        lblDuration.Text = DataString["Duration"].ToString();
+                        lblDuration.Text = reply["Duration"].ToString();
 
                     }
                     else
                     {
                         lblDuration.Text = "NA";
                     }
-                    if (DataString["Due_dt"].ToString() != "")
+                    if (reply["Due_dt"].ToString() != "")
                     {
-                        lblDueDate.Text = DataString["Due_dt"].ToString();
+                        lblDueDate.Text = reply["Due_dt"].ToString();
 
                     }
                     else
@@ -83,7 +83,7 @@ namespace LormeLin.Modules.ARCADRE
                     }
 
                 }
-                else if (DataString["r_code"].ToString() == "104")
+                else if (reply["r_code"].ToString() == "104")
                 {
                     DisplayAlert("Connection error", "Could not connect to the server. Please check your internet and try again", "Ok");
                     Navigation.PopAsync();

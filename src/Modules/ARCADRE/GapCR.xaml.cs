@@ -18,14 +18,14 @@ namespace LormeLin.Modules.ARCADRE
             lblName.Text = App.fullname;
             lblARNo.Text = App.regtno;
             lblRank.Text = App.rankname;
-            dynamic jason = new JObject();
-            jason["srvcID"] = "F200";
-            jason["eventTyp"] = "GAPINCR";
-            jason["regtlno"] = App.regtno;
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "GAPINCR";
+            request["regtlno"] = App.regtno;
             RestService restservice = new RestService();
             // The call returns at once; the reply arrives later in OnDataReceived, which hides the
             // overlay shown next.
-            restservice.CallService("GAPCR", jason);
+            restservice.CallService("GAPCR", request);
             showProgress();
 
         }
@@ -36,26 +36,26 @@ namespace LormeLin.Modules.ARCADRE
             {
                 // A missing field makes the indexer return null, so ToString throws and the catch
                 // shows the generic error.
-                var mm = (JObject)JObject.Parse(oj.ToString());
+                var reply = JObject.Parse(oj.ToString());
 
               
                
                 // "0" means success and "104" a connection failure; any other code is treated as
                 // no record.
-                if (mm["r_code"].ToString() == "0")
+                if (reply["r_code"].ToString() == "0")
                 {
                     // Both dates must be non-empty, otherwise the range shows "NA".
-                    if (mm["From_dt"].ToString() != "" && mm["To_dt"].ToString() != "" )
+                    if (reply["From_dt"].ToString() != "" && reply["To_dt"].ToString() != "" )
                     {
-                        lblFrmTo.Text = mm["From_dt"].ToString() + " - " + mm["To_dt"].ToString();
+                        lblFrmTo.Text = reply["From_dt"].ToString() + " - " + reply["To_dt"].ToString();
                     }
                     else
                     {
                         lblFrmTo.Text = "NA";
                     }
-                    if (mm["Duration"].ToString() != "")
+                    if (reply["Duration"].ToString() != "")
                     {
-                        lblGap.Text = mm["Duration"].ToString();
+                        lblGap.Text = reply["Duration"].ToString();
                     }
                     else
                     {
@@ -63,7 +63,7 @@ namespace LormeLin.Modules.ARCADRE
                     }
 
                 }
-                else if (mm["r_code"].ToString() == "104")
+                else if (reply["r_code"].ToString() == "104")
                 {
 
                     DisplayAlert("Connection error", "Could not connect to the server. Please check your internet and try again", "Ok");

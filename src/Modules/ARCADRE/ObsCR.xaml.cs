@@ -27,17 +27,17 @@ namespace LormeLin.Modules.ARCADRE
             lblARNo.Text = App.regtno;
             lblRank.Text = App.rankname;
 
-            dynamic jsonString = new JObject();
+            dynamic request = new JObject();
 
-            jsonString["srvcID"] = "F200";
-            jsonString["eventTyp"] = "OBSINCR";
-            jsonString["regtlno"] = App.regtno;
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "OBSINCR";
+            request["regtlno"] = App.regtno;
 
             RestService rest = new RestService();
 
             // The call returns without the data. The page stays blocked by showProgress until
             // OnDataReceived hides the overlay.
-            rest.CallService("OBSCR", jsonString);
+            rest.CallService("OBSCR", request);
 
             showProgress();
         }

@@ -39,8 +39,8 @@ namespace LormeLin.Modules.ARCADRE
             jObject["regtlno"] = App.regtno;
 
             RestService restApi = new RestService();
-            // The return value is never read. The result is delivered only through OnDataReceived.
-            dynamic conCheck = restApi.CallService("POSTING", jObject);
+            // The result is delivered only through OnDataReceived.
+            restApi.CallService("POSTING", jObject);
 
             // The overlay is shown after the call is started. It stays up and blocks stackMain
             // until OnDataReceived calls hideProgress.
@@ -53,53 +53,53 @@ namespace LormeLin.Modules.ARCADRE
             hideProgress();
             try
             {
-                JObject jsonDataStaff = JObject.Parse(oj.ToString());
-                String ccard = jsonDataStaff["r_code"].ToString();
+                JObject reply = JObject.Parse(oj.ToString());
+                String rCode = reply["r_code"].ToString();
 
                 // r_code "0" means success, "104" means a connection failure, and any other code
                 // is treated as no record.
-                if (ccard == "0")
+                if (rCode == "0")
                 {
 
                     // An empty string shows "NA". A missing key throws on ToString and falls
                     // through to the generic error.
-                    if (jsonDataStaff["present_unit"].ToString() != "")
+                    if (reply["present_unit"].ToString() != "")
                     {
-                        lblPresent.Text = jsonDataStaff["present_unit"].ToString();
+                        lblPresent.Text = reply["present_unit"].ToString();
                     }
                     else
                     {
                         lblPresent.Text = "NA";
                     }
 
-                    if (jsonDataStaff["posted_to"].ToString() != "")
+                    if (reply["posted_to"].ToString() != "")
                     {
-                        lblPostedTo.Text = jsonDataStaff["posted_to"].ToString();
+                        lblPostedTo.Text = reply["posted_to"].ToString();
                     }
                     else
                     {
                         lblPostedTo.Text = "NA";
                     }
 
-                    if (jsonDataStaff["report_dt"].ToString() != "")
+                    if (reply["report_dt"].ToString() != "")
                     {
-                        lblDtOfRpt.Text = jsonDataStaff["report_dt"].ToString();
+                        lblDtOfRpt.Text = reply["report_dt"].ToString();
                     }
                     else
                     {
                         lblDtOfRpt.Text = "NA";
                     }
 
-                    if (jsonDataStaff["remark"].ToString() != "")
+                    if (reply["remark"].ToString() != "")
                     {
-                        lblRemarks.Text = jsonDataStaff["remark"].ToString();
+                        lblRemarks.Text = reply["remark"].ToString();
                     }
                     else
                     {
                         lblRemarks.Text = "NA";
                     }
                 }
-                else if (ccard == "104")
+                else if (rCode == "104")
                 {
                     DisplayAlert("Connection error", "Could not connect to the server. Please check your internet and try again", "Ok");
                     Navigation.PopAsync();

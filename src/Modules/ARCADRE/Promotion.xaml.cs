@@ -19,13 +19,13 @@ namespace LormeLin.Modules.ARCADRE
             lblARNo.Text = App.regtno;
             lblRank.Text = App.rankname;
 
-            dynamic user = new JObject();
-            user["srvcID"] = "F200";
-            user["eventTyp"] = "ARPROMOTION";
-            user["regtlno"] = App.regtno;
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "ARPROMOTION";
+            request["regtlno"] = App.regtno;
 
             RestService restService = new RestService();
-            restService.CallService("PROMOTION", user);
+            restService.CallService("PROMOTION", request);
             showProgress();
 
         }
