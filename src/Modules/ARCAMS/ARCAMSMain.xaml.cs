@@ -26,17 +26,17 @@ namespace LormeLin.Modules.ARCAMS
             hideProgress();
             try 
             {
-                JObject r = JObject.Parse(oj.ToString());
+                JObject reply = JObject.Parse(oj.ToString());
                 // Only "0" counts as success; any other code shows the generic alert, and a reply
                 // missing "r_code" throws into the catch, which shows it too.
-                if (r["r_code"].ToString() == "0")
+                if (reply["r_code"].ToString() == "0")
                 {
-                    if (r["eventTyp"].ToString() == "ARCAMSSERVICE")
+                    if (reply["eventTyp"].ToString() == "ARCAMSSERVICE")
                     {
                         // The PDF is handled only when the reply's event type matches the one sent
                         // in onServiceRecord, so other successful replies are dropped without a
                         // message.
-                        HandlePdf(r["pdfstring"].ToString(), "sheetroll");
+                        HandlePdf(reply["pdfstring"].ToString(), "sheetroll");
                     }
                 }
                 else
@@ -103,13 +103,13 @@ namespace LormeLin.Modules.ARCAMS
             // The overlay stays up until OnDataReceived runs, because CallService is not awaited
             // here.
             showProgress();
-            dynamic o = new JObject();
-            o["srvcID"] = "F200";
-            o["eventTyp"]= "ARCAMSSERVICE";
-            o["icno"] = App.regtno;
-            o["regType"]= App.usertype;
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"]= "ARCAMSSERVICE";
+            request["icno"] = App.regtno;
+            request["regType"]= App.usertype;
             RestService rs = new RestService();
-            rs.CallService("ARCMAINS", o);
+            rs.CallService("ARCMAINS", request);
         }
         private async void HandlePdf(string pdf, string filename)
         {

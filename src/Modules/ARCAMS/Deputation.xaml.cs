@@ -40,7 +40,7 @@ namespace LormeLin.Modules.ARCAMS
             try
             {
                 var json = JObject.Parse(oj.ToString());
-                List<ArPTO> AttendanceD = new List<ArPTO>();
+                List<ArPTO> ptoList = new List<ArPTO>();
                 // An r_code of "0" means success. Any other code alerts the user and leaves the
                 // page.
                 if (json["r_code"].ToString() == "0")
@@ -55,27 +55,27 @@ namespace LormeLin.Modules.ARCAMS
                     {
                         for (var i = 0; i < json["r_data"]["data_0"].Count(); i++)
                         {
-                            string datee = "NA";
+                            string date = "NA";
                             // An empty date column shows "NA". Any other value is parsed and
                             // reformatted as day-month-year.
                             if (json["r_data"]["data_0"][i][3].ToString() != "")
                             {
-                                datee = DateTime.Parse(json["r_data"]["data_0"][i][3].ToString()).ToString("dd-MM-yyyy");
+                                date = DateTime.Parse(json["r_data"]["data_0"][i][3].ToString()).ToString("dd-MM-yyyy");
                             }
 
                             // Each row is read by position: column 0 is the serial, 1 the
                             // description, 2 the PTO number and 3 the date.
-                            AttendanceD.Add(new ArPTO
+                            ptoList.Add(new ArPTO
                             {
                                 Serial = json["r_data"]["data_0"][i][0].ToString(),
                                 Description = json["r_data"]["data_0"][i][1].ToString(),
                                 PTO = json["r_data"]["data_0"][i][2].ToString(),
-                                Date = datee
+                                Date = date
 
                             });
                         }
                         // The list is assigned once, after every row is built.
-                        infoDList.ItemsSource = AttendanceD;
+                        infoDList.ItemsSource = ptoList;
                     }
                 }
                 else

@@ -25,13 +25,13 @@ namespace LormeLin.Modules.ARCAMS {
 		public void loadDetails()
 		{
 			showProgress();
-			dynamic jsonAPStore = new Newtonsoft.Json.Linq.JObject();
-			jsonAPStore["srvcID"] = "F200";
-			jsonAPStore["eventTyp"] = "ARCAMSMACP";
-			jsonAPStore["regtlno"] = App.regtno;
+			dynamic request = new Newtonsoft.Json.Linq.JObject();
+			request["srvcID"] = "F200";
+			request["eventTyp"] = "ARCAMSMACP";
+			request["regtlno"] = App.regtno;
 			
 			LormeLin.Data.RestService rest = new LormeLin.Data.RestService();
-			rest.CallService("MACP", jsonAPStore);
+			rest.CallService("MACP", request);
 		}
 
 		public void OnDataReceived(object oj)
@@ -83,7 +83,7 @@ namespace LormeLin.Modules.ARCAMS {
 				else
 				{
 					// Any r_code other than "0" is treated as failure and the page is closed.
-					var toast = DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
+					DisplayAlert("Error", "Could not retrieve data. Pleasr try again", "Ok");
 					Navigation.PopAsync();
 				}
 			}

@@ -27,15 +27,15 @@ namespace LormeLin.Modules.ARCAMS
         public void loadDetails()
         {
             showProgress();
-            dynamic ob = new JObject();
-            ob["srvcID"] = "F200";
-            ob["eventTyp"] = "ARCAMSPOSTING";
-            ob["regtlno"] = App.regtno;
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "ARCAMSPOSTING";
+            request["regtlno"] = App.regtno;
 
             Data.RestService rss = new Data.RestService();
             // The call does not return the data here; the result arrives later through
             // OnDataReceived, so the overlay stays up until then.
-            rss.CallService("POSTING_PROFILE", ob);
+            rss.CallService("POSTING_PROFILE", request);
 
         }
 
@@ -46,53 +46,53 @@ namespace LormeLin.Modules.ARCAMS
             hideProgress();
             try
             {
-                JObject ob = JObject.Parse(oj.ToString());
+                JObject reply = JObject.Parse(oj.ToString());
                 List<PostingProfile> postingProfilesD = new List<PostingProfile>();
-                if (ob["r_code"].ToString() == "0")
+                if (reply["r_code"].ToString() == "0")
                 {
                     // An empty data_0 array means the call succeeded but the person has no
                     // postings; the page alerts and pops back instead of showing an empty list.
-                    if (ob["r_data"]["data_0"].Count() == 0)
+                    if (reply["r_data"]["data_0"].Count() == 0)
                     {
                         DisplayAlert("No Data", "No record found", "Ok");
                         Navigation.PopAsync();
                     }
                     else
                     {
-                        for (int i = 0; i < ob["r_data"]["data_0"].Count(); i++)
+                        for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                         {
                             string remark = "NA";
-                            string date1 = "NA";
-                            string date2 = "NA";
+                            string tosDate = "NA";
+                            string sosDate = "NA";
 
                             // Each row is a positional array: 0 unit, 1 TOS date, 2 SOS date, 3
                             // posting type, 4 remarks. Blank remarks and dates show as "NA".
-                            if (ob["r_data"]["data_0"][i][4].ToString() != "")
+                            if (reply["r_data"]["data_0"][i][4].ToString() != "")
                             {
-                                remark = (ob["r_data"]["data_0"][i][4]).ToString();
+                                remark = (reply["r_data"]["data_0"][i][4]).ToString();
                             }
 
-                            if (ob["r_data"]["data_0"][i][1].ToString() != "")
+                            if (reply["r_data"]["data_0"][i][1].ToString() != "")
                             {
                                 // Dates arrive as text; DateTime.Parse uses the device culture and
                                 // throws on unparsable input, which the catch below reports,
                                 // leaving the list unset. Example: "2015-03-01" becomes
                                 // "01-03-2015".
-                                date1 = (DateTime.Parse((ob["r_data"]["data_0"][i][1]).ToString()).ToString("dd-MM-yyyy"));
+                                tosDate = (DateTime.Parse((reply["r_data"]["data_0"][i][1]).ToString()).ToString("dd-MM-yyyy"));
                             }
 
-                            if (ob["r_data"]["data_0"][i][2].ToString() != "")
+                            if (reply["r_data"]["data_0"][i][2].ToString() != "")
                             {
-                                date2 = (DateTime.Parse((ob["r_data"]["data_0"][i][2]).ToString()).ToString("dd-MM-yyyy"));
+                                sosDate = (DateTime.Parse((reply["r_data"]["data_0"][i][2]).ToString()).ToString("dd-MM-yyyy"));
                             }
 
 
                             postingProfilesD.Add(new PostingProfile()
                             {
-                                Unit = (ob["r_data"]["data_0"][i][0]).ToString(),
-                                TOS = date1,
-                                SOS = date2,
-                                TOP = (ob["r_data"]["data_0"][i][3]).ToString(),
+                                Unit = (reply["r_data"]["data_0"][i][0]).ToString(),
+                                TOS = tosDate,
+                                SOS = sosDate,
+                                TOP = (reply["r_data"]["data_0"][i][3]).ToString(),
                                 Remarks = remark
                             });
                         }

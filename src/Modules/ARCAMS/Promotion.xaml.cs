@@ -27,11 +27,11 @@ namespace LormeLin.Modules.ARCAMS
             // The overlay disables stackMain until hideProgress runs at the start of
             // OnDataReceived.
             showProgress();
-            dynamic InJson = new JObject();
-            InJson["srvcID"] = "F200";
-            InJson["eventTyp"] = "ARCAMSPROMOTION";
-            InJson["regtlno"] = App.regtno;
-            RestService rs = new RestService(); rs.CallService("PROMOTION_ARCAMS", InJson);
+            dynamic request = new JObject();
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "ARCAMSPROMOTION";
+            request["regtlno"] = App.regtno;
+            RestService rs = new RestService(); rs.CallService("PROMOTION_ARCAMS", request);
         }
 
         public void OnDataReceived(object oj)
@@ -41,42 +41,40 @@ namespace LormeLin.Modules.ARCAMS
             {
                 // oj + "" turns a null reply into an empty string, so Parse throws and the
                 // catch reports it, leaving the list empty and the page open.
-                JObject op = JObject.Parse(oj + "");
+                JObject reply = JObject.Parse(oj + "");
                 var PromDList = new List<ArPromotion>();
-                if (op["r_code"] + "" == "0")
+                if (reply["r_code"] + "" == "0")
                 {
                     // An empty data_0 shows the alert and pops back to the previous screen without
                     // setting ItemsSource.
-                    if (op["r_data"]["data_0"].Count() == 0)
+                    if (reply["r_data"]["data_0"].Count() == 0)
                     {
                         DisplayAlert("No Data", "No record found", "Ok");
                         Navigation.PopAsync(); return;
                     }
                     // Each row is read by position: 0 rank, 1 promotion date, 2 PTO number, 3
                     // remarks.
-                    for (int i = 0; i < op["r_data"]["data_0"].Count(); i++)
+                    for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
                     {
                         string remarks = "NA";
                         string dtOfPromotion = "NA";
-                        if (op["r_data"]["data_0"][i][3] + "" != "")
+                        if (reply["r_data"]["data_0"][i][3] + "" != "")
                         {
-                            remarks = op["r_data"]["data_0"][i][3] + "";
+                            remarks = reply["r_data"]["data_0"][i][3] + "";
                         }
                         // A blank date stays "NA"; any other value is reformatted, for example
                         // 2019-03-05 becomes 05-03-2019.
-                        if (op["r_data"]["data_0"][i][1] + "" != "")
+                        if (reply["r_data"]["data_0"][i][1] + "" != "")
                         {
-                            dtOfPromotion = (DateTime.Parse(op["r_data"]["data_0"][i][1] + "")).ToString("dd-MM-yyyy");
+                            dtOfPromotion = (DateTime.Parse(reply["r_data"]["data_0"][i][1] + "")).ToString("dd-MM-yyyy");
                         }
-                        var PromObj = new ArPromotion
+                        PromDList.Add(new ArPromotion
                         {
-                            Rank = op["r_data"]["data_0"][i][0] + "",
+                            Rank = reply["r_data"]["data_0"][i][0] + "",
                             DtOfPromotion = dtOfPromotion,
-                            pto = op["r_data"]["data_0"][i][2] + "",
+                            pto = reply["r_data"]["data_0"][i][2] + "",
                             Remarks = remarks
-                        };
-
-                        PromDList.Add(PromObj);
+                        });
                     }
                     infoDList.ItemsSource = PromDList;
                 }
