@@ -230,7 +230,7 @@ namespace LormeLin.Modules.ARGIS
         {
             // Switches to the no-record view and hides every other section, so nothing stale stays
             // visible.
-            stackBack.IsVisible = stackNoRecord.IsVisible = true;
+            stackNoData.IsVisible = stackNoRecord.IsVisible = true;
             stackChoice.IsVisible = stackHbaUpdate.IsVisible = stackPaymentStatus.IsVisible = stackReport.IsVisible = stackAnnualStatement.IsVisible = emiStatus.IsVisible = false;
         }
         /// <summary>

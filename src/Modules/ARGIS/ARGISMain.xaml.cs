@@ -20,20 +20,20 @@ namespace LormeLin.Modules.ARGIS
             // 31st of March 2024.
             txtOpenBal.Text = "Opening Balance As On 1st of April " + (year - 1).ToString();
             txtClose.Text= "Closing Balance As On 31st of March " + year.ToString();
-            stackNoRecord.IsVisible=stackBack.IsVisible = false;
+            stackNoRecord.IsVisible=stackNoData.IsVisible = false;
             // On opening only the four tiles show; a tile shows its own section.
             stackAnnualStatement.IsVisible = stackHbaUpdate.IsVisible = stackPaymentStatus.IsVisible = emiStatus.IsVisible = stackButtons.IsVisible = stackReport.IsVisible = false;
             hideProgress();
         }
-        public void OnGoBack(object sender, EventArgs w)
+        public void OnGoBack(object sender, EventArgs e)
         {
             // Every section except stackChoice must be hidden here, or a panel left open would
             // stay visible over the menu.
-            stackNoRecord.IsVisible = stackReport.IsVisible = stackAnnualStatement.IsVisible = emiStatus.IsVisible = stackBack.IsVisible = stackHbaUpdate.IsVisible = stackPaymentStatus.IsVisible = false;
+            stackNoRecord.IsVisible = stackReport.IsVisible = stackAnnualStatement.IsVisible = emiStatus.IsVisible = stackNoData.IsVisible = stackHbaUpdate.IsVisible = stackPaymentStatus.IsVisible = false;
             stackChoice.IsVisible = true;
             hideProgress();
         }
-        public void onAnnualSubscription(object sender, EventArgs w)
+        public void onAnnualSubscription(object sender, EventArgs e)
         {
             
             stackAnnualStatement.IsVisible = true;
@@ -52,7 +52,7 @@ namespace LormeLin.Modules.ARGIS
             srv.CallService("ARGIS", sendData);
             showProgress();
         }
-        public void onFormatClicked(Object sender, EventArgs et) 
+        public void onFormatClicked(Object sender, EventArgs e) 
         {
             callPDF(1);
         }
