@@ -99,16 +99,16 @@ namespace LormeLin.Modules.ARGIS
                         var dtHBAInfo = (JArray)joResponse[ConstValues.KEY_RESULT];
                         var dtARGISImage = (JArray)joResponse["extra1"];
 
-                        var htsloantype = new List<string>();
+                        var loanTypes = new List<string>();
 
                         for (var i = 0; i < dtHBAInfo.Count; i++)
                         {
                             var loantype = dtHBAInfo[i][ConstValues.KEY_LOANTYPENAME].ToString();
-                            htsloantype.Add(loantype);
+                            loanTypes.Add(loantype);
                         }
                         // Setting ItemsSource replaces any earlier list and clears the current
                         // selection.
-                        loanPicker.ItemsSource = htsloantype;
+                        loanPicker.ItemsSource = loanTypes;
                     }
                     else if ((int)joResponse[ConstValues.KEY_STATUS] == 2)
                     {
@@ -259,7 +259,7 @@ namespace LormeLin.Modules.ARGIS
         /// Fetches the report rows for one registration number and shows either the annual
         /// statement or the loan type, total, received and balance.
         /// </summary>
-        public async void getFilterDate(string regNo)
+        public async void getFilterData(string regNo)
         {
             try
             {
@@ -407,7 +407,7 @@ namespace LormeLin.Modules.ARGIS
         #region Picker
         /// <summary>
         /// Runs whenever the picker's selection index changes. It looks up the selected loan's
-        /// registration number and passes it to getFilterDate.
+        /// registration number and passes it to getFilterData.
         /// </summary>
         private async void Handle_PickerChanged(object sender, System.EventArgs e)
         {
@@ -470,14 +470,14 @@ namespace LormeLin.Modules.ARGIS
                         // request.
                         string selectedName = loanPicker.SelectedItem.ToString();
                         // If several loans share the selected type name, only the first match is
-                        // used. If none match, indexing regNo1[0] below throws, and the catch
+                        // used. If none match, indexing matchingLoans[0] below throws, and the catch
                         // shows the exception message.
-                        var regNo1 = dtHBAInfo.Where(x => x[ConstValues.KEY_LOANTYPENAME].ToString().Equals(selectedName)).Select(t => t).ToList();
-                        var regNo = regNo1[0][ConstValues.KEY_REGNO].ToString();
+                        var matchingLoans = dtHBAInfo.Where(x => x[ConstValues.KEY_LOANTYPENAME].ToString().Equals(selectedName)).Select(t => t).ToList();
+                        var regNo = matchingLoans[0][ConstValues.KEY_REGNO].ToString();
                         // This call is not awaited. It shows its own overlay and fills the report
                         // labels once its response arrives, after this handler has already
                         // returned.
-                        getFilterDate(regNo);
+                        getFilterData(regNo);
                     }
                     else if ((int)joResponse[ConstValues.KEY_STATUS] == 2)
                     {

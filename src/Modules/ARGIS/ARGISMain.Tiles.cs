@@ -23,7 +23,7 @@ namespace LormeLin.Modules.ARGIS
 
             // The request differs from the housing-loan update only in eventTyp; both use the same
             // service ID and are sent to the "ARGIS" service.
-            dynamic path = new JObject
+            dynamic request = new JObject
                 {
                     ["srvcID"] = "F200",
                     ["eventTyp"] = "ARGISPAYMENTSTATUS",
@@ -32,8 +32,8 @@ namespace LormeLin.Modules.ARGIS
                     ["tid"] = App.tid,
                     ["uid"] = App.uid
                 };
-            RestService cseRest = new RestService();
-            cseRest.CallService("ARGIS", path);
+            RestService restService = new RestService();
+            restService.CallService("ARGIS", request);
             // Progress is shown after the request is made, not before; the response is handled by
             // code outside these handlers.
             showProgress();
@@ -46,7 +46,7 @@ namespace LormeLin.Modules.ARGIS
 
             txtRN3.Text = "Regimental Number : " + App.regtno;
 
-            dynamic path = new JObject
+            dynamic request = new JObject
                  {
                      ["srvcID"] = "F200",
                      ["eventTyp"] = "HBA_UPDATE",
@@ -55,8 +55,8 @@ namespace LormeLin.Modules.ARGIS
                      ["tid"] = App.tid,
                      ["uid"] = App.uid
                  };
-            RestService cseRest = new RestService();
-            cseRest.CallService("ARGIS", path);
+            RestService restService = new RestService();
+            restService.CallService("ARGIS", request);
             showProgress();
         }
 
