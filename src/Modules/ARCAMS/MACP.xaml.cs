@@ -40,13 +40,13 @@ namespace LormeLin.Modules.ARCAMS {
 
 			try
 			{ 
-				var items = Newtonsoft.Json.Linq.JObject.Parse(oj.ToString());
+				var reply = Newtonsoft.Json.Linq.JObject.Parse(oj.ToString());
 				List<LormeLin.Models.MacpAcp> list = new List<LormeLin.Models.MacpAcp>();
 
-				if (items["r_code"].ToString() == "0")
+				if (reply["r_code"].ToString() == "0")
 				{
 					// Empty data_0 means no records: alert, then leave the page.
-					if (items["r_data"]["data_0"].Count() ==0)
+					if (reply["r_data"]["data_0"].Count() ==0)
 					{
 						DisplayAlert("No Data", "No record found", "Ok");
 						Navigation.PopAsync();
@@ -55,25 +55,25 @@ namespace LormeLin.Modules.ARCAMS {
 					{
 						// Each row is positional: [0] type, [1] grant date, [2] order number, [3]
 						// remarks.
-						for (int i = 0; i < items["r_data"]["data_0"].Count(); i++)
+						for (int i = 0; i < reply["r_data"]["data_0"].Count(); i++)
 						{
 							string Rmks = "NA";
 							string datVal = "NA";
-							if (items["r_data"]["data_0"][i][3].ToString() != "")
+							if (reply["r_data"]["data_0"][i][3].ToString() != "")
 							{
-								Rmks = items["r_data"]["data_0"][i][3].ToString();
+								Rmks = reply["r_data"]["data_0"][i][3].ToString();
 							}
-							if (items["r_data"]["data_0"][i][1].ToString() != "")
+							if (reply["r_data"]["data_0"][i][1].ToString() != "")
 							{
 								// Reformats the date as day-month-year, e.g. 2015-03-07 becomes
 								// "07-03-2015"; a blank date shows "NA".
-								datVal = DateTime.Parse(items["r_data"]["data_0"][i][1].ToString()).ToString("dd-MM-yyyy");
+								datVal = DateTime.Parse(reply["r_data"]["data_0"][i][1].ToString()).ToString("dd-MM-yyyy");
 							}
 							list.Add(new LormeLin.Models.MacpAcp
 							{
-								Type = items["r_data"]["data_0"][i][0].ToString(),
+								Type = reply["r_data"]["data_0"][i][0].ToString(),
 								dt_grnt = datVal,
-								ptO2 = items["r_data"]["data_0"][i][2].ToString(),
+								ptO2 = reply["r_data"]["data_0"][i][2].ToString(),
 								Remarks = Rmks
 							});
 						}
