@@ -28,9 +28,9 @@ namespace LormeLin.Modules.CPBO
 
         private static string extension;
         private static string remarks;
-        private static int n;
-        private static int a;
-        private static int b;
+        private static int yearOffset;
+        private static int fromYearOffset;
+        private static int toYearOffset;
 
         private static int i;
         private static string payMonth = "";
@@ -50,10 +50,10 @@ namespace LormeLin.Modules.CPBO
             App.ActiveMainLayoutCPB = this;
             
             // The Form-16 part list is fixed. pId, "A" or "B", is what gets sent as "part".
-            List<Part> part = new List<Part>();
-            part.Add(new Part { pId = "A", pName = "Part-A" });
-            part.Add(new Part { pId = "B", pName = "Part-B" });
-            partFilter.ItemsSource = part;
+            List<Part> parts = new List<Part>();
+            parts.Add(new Part { pId = "A", pName = "Part-A" });
+            parts.Add(new Part { pId = "B", pName = "Part-B" });
+            partFilter.ItemsSource = parts;
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace LormeLin.Modules.CPBO
             return "";
         }
 
-        public void OnGoBack(object sender, EventArgs w)
+        public void OnGoBack(object sender, EventArgs e)
         {
             stackChoice.IsVisible = true;
             stackBack.IsVisible = false;            
@@ -117,16 +117,16 @@ namespace LormeLin.Modules.CPBO
         {
             DateTime mydate = DateTime.Today;
 
-            List<Month> month = new List<Month>();
+            List<Month> months = new List<Month>();
             // The id holds only the two-digit month. The year comes from monthName, so a list that
             // crosses into the previous year still sends the right year.
-            month.Add(new Month { id = mydate.AddMonths(-1).ToString("MM"), monthName = mydate.AddMonths(-1).ToString("MMMM-yyyy") });
-            month.Add(new Month { id = mydate.AddMonths(-2).ToString("MM"), monthName = mydate.AddMonths(-2).ToString("MMMM-yyyy") });
-            month.Add(new Month { id = mydate.AddMonths(-3).ToString("MM"), monthName = mydate.AddMonths(-3).ToString("MMMM-yyyy") });
-            month.Add(new Month { id = mydate.AddMonths(-4).ToString("MM"), monthName = mydate.AddMonths(-4).ToString("MMMM-yyyy") });
-            month.Add(new Month { id = mydate.AddMonths(-5).ToString("MM"), monthName = mydate.AddMonths(-5).ToString("MMMM-yyyy") });
-            month.Add(new Month { id = mydate.AddMonths(-6).ToString("MM"), monthName = mydate.AddMonths(-6).ToString("MMMM-yyyy") });
-            monthFilter.ItemsSource = month;
+            months.Add(new Month { id = mydate.AddMonths(-1).ToString("MM"), monthName = mydate.AddMonths(-1).ToString("MMMM-yyyy") });
+            months.Add(new Month { id = mydate.AddMonths(-2).ToString("MM"), monthName = mydate.AddMonths(-2).ToString("MMMM-yyyy") });
+            months.Add(new Month { id = mydate.AddMonths(-3).ToString("MM"), monthName = mydate.AddMonths(-3).ToString("MMMM-yyyy") });
+            months.Add(new Month { id = mydate.AddMonths(-4).ToString("MM"), monthName = mydate.AddMonths(-4).ToString("MMMM-yyyy") });
+            months.Add(new Month { id = mydate.AddMonths(-5).ToString("MM"), monthName = mydate.AddMonths(-5).ToString("MMMM-yyyy") });
+            months.Add(new Month { id = mydate.AddMonths(-6).ToString("MM"), monthName = mydate.AddMonths(-6).ToString("MMMM-yyyy") });
+            monthFilter.ItemsSource = months;
             stackChoice.BackgroundColor = Color.White;
             // The choice grid stays dimmed until OnDataReceived or a back press sets Opacity back
             // to 1.
@@ -187,11 +187,11 @@ namespace LormeLin.Modules.CPBO
             DateTime mydate = DateTime.Today;
             // Financial years run April to March. From January to March the year in progress began
             // last calendar year, so the window starts one year earlier.
-            if (mydate.Month <= 3) { n = -3; }
-            else { n = -2; }
+            if (mydate.Month <= 3) { yearOffset = -3; }
+            else { yearOffset = -2; }
             DateTime today = DateTime.Today;
 
-            List<Year> year = new List<Year>();
+            List<Year> years = new List<Year>();
 
            
             // This loop adds two entries. In year Y with a month of April or later, they are
@@ -200,15 +200,15 @@ namespace LormeLin.Modules.CPBO
             i = 1;
             while (i <= 2)
             {
-                a = n;
-                b = n + 1;
+                fromYearOffset = yearOffset;
+                toYearOffset = yearOffset + 1;
                
-                year.Add(new Year { id = today.AddYears(a).Year.ToString() + "-" + today.AddYears(b).Year.ToString(), yearNo = today.AddYears(a).Year.ToString() + "-" + today.AddYears(b).Year.ToString() });
-                n = n + 1;
+                years.Add(new Year { id = today.AddYears(fromYearOffset).Year.ToString() + "-" + today.AddYears(toYearOffset).Year.ToString(), yearNo = today.AddYears(fromYearOffset).Year.ToString() + "-" + today.AddYears(toYearOffset).Year.ToString() });
+                yearOffset = yearOffset + 1;
                 i++;
             }
             
-            yearFilter.ItemsSource = year;
+            yearFilter.ItemsSource = years;
             stackChoice.BackgroundColor = Color.White;
             stackChoice.Opacity = .3;
             cpboYear.IsVisible = true;
@@ -419,9 +419,9 @@ namespace LormeLin.Modules.CPBO
              System.IO.Stream pdfstream = new System.IO.MemoryStream(pdfAsBytes);
             // The sheet offers only "Download". Cancel or dismissing the sheet returns a value
             // that matches neither branch, so nothing is saved.
-            string r = await DisplayActionSheet("FILE IS READY", "Cancel", null, new string[] { "Download"});
+            string action = await DisplayActionSheet("FILE IS READY", "Cancel", null, new string[] { "Download"});
 
-            if (r == "View")
+            if (action == "View")
             {
                 string path = App.ViewFileFromDB(pdfstream, filename, extension);
 
@@ -434,7 +434,7 @@ namespace LormeLin.Modules.CPBO
                     await DependencyService.Get<IOpenFileFromStorage>().OpenFile(path);
                 }
             }
-            else if (r == "Download")
+            else if (action == "Download")
             {
 
                 // The overlay stays up while the file is written. It is hidden after either
