@@ -24,16 +24,16 @@ namespace LormeLin.Modules.CPBO
             // Registers this page globally, so a later instance replaces it as the active one.
             App.ActiveMainLayoutBillStatus = this;
 
-            var bill_type = new List<BillType>();
-            bill_type.Add(new BillType { tId = 1, tName = "Salary Bill" });
-            bill_type.Add(new BillType { tId = 2, tName = "Arrear Bill" });
-            bill_type.Add(new BillType { tId = 3, tName = "DA Arrear Bill" });
-            bill_type.Add(new BillType { tId = 4, tName = "Honorium Bill" });
+            var billTypes = new List<BillType>();
+            billTypes.Add(new BillType { tId = 1, tName = "Salary Bill" });
+            billTypes.Add(new BillType { tId = 2, tName = "Arrear Bill" });
+            billTypes.Add(new BillType { tId = 3, tName = "DA Arrear Bill" });
+            billTypes.Add(new BillType { tId = 4, tName = "Honorium Bill" });
             // Id 5 is not offered; ids are sent as they are and need not be contiguous.
-            bill_type.Add(new BillType { tId = 6, tName = "CDDO Payment Bill" });
-            bill_type.Add(new BillType { tId = 7, tName = "Bonus Bill" });
+            billTypes.Add(new BillType { tId = 6, tName = "CDDO Payment Bill" });
+            billTypes.Add(new BillType { tId = 7, tName = "Bonus Bill" });
 
-            typeFilter.ItemsSource = bill_type;
+            typeFilter.ItemsSource = billTypes;
         }
 
 		private static string selectedBillTypeID = "";
@@ -52,7 +52,7 @@ namespace LormeLin.Modules.CPBO
             // Kept static, so the last chosen type outlives this page instance; App.billType feeds
             // the list heading.
             selectedBillTypeID = selectedBillType.tId.ToString();
-            selectedBillTypeName = App.billType = selectedBillType.tName.ToString();
+            selectedBillTypeName = App.billType = selectedBillType.tName;
             DateTime dt = DateTime.Today; // Current Date
 
             dynamic data = new JObject();
@@ -85,7 +85,7 @@ namespace LormeLin.Modules.CPBO
                 {
                     // A nonzero count is what signals data; zero rows gives the same message as
                     // code "101" but leaves this page open.
-                    int n = (int)(obj["r_data"]).Count();
+                    int n = obj["r_data"].Count();
 
                     if (n == 0)
                     {

@@ -229,8 +229,8 @@ namespace LormeLin.Modules.CPBO
                 showProgress();
                 // The id has the form "AAAA-BBBB". Removing two characters from index 5 drops the
                 // first two digits of the second year. For example, "1999-2000" becomes "1999-00".
-                selectedYear = y.id.Remove(5, 2).ToString();
-                selectedPart = p.pId.ToString();
+                selectedYear = y.id.Remove(5, 2);
+                selectedPart = p.pId;
                 ForProgressBackground.IsVisible = false;
                 cpboYear.IsVisible = false;
                 yearFilter.ItemsSource = null;
