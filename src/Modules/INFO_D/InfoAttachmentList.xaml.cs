@@ -22,14 +22,14 @@ namespace LormeLin.Modules.INFO_D
 
             img1.Source = null;
 
-            dynamic ob = new JObject();
+            dynamic request = new JObject();
 
-            ob["srvcID"] = "F200";
-            ob["eventTyp"] = "INFO_ATTACHMENT";
-            ob["infoID"] = infoId;
+            request["srvcID"] = "F200";
+            request["eventTyp"] = "INFO_ATTACHMENT";
+            request["infoID"] = infoId;
 
             RestService rs = new RestService();
-            rs.CallService("InfoAttachment", ob);
+            rs.CallService("InfoAttachment", request);
         }
 
         /// <summary>
@@ -40,18 +40,18 @@ namespace LormeLin.Modules.INFO_D
         {
             try
             {
-                JObject job = JObject.Parse(oj.ToString());
+                JObject jsonObject = JObject.Parse(oj.ToString());
 
-                if (job["r_code"].ToString() == "0")
+                if (jsonObject["r_code"].ToString() == "0")
                 {
                     // Only the first row's type decides how every row is handled; column 2 holds
                     // the file type, column 0 the base64 content and column 1 the file name.
-                    string attachmentType = job["r_data"]["data_0"][0][2].ToString();
+                    string attachmentType = jsonObject["r_data"]["data_0"][0][2].ToString();
                     attachmentType = attachmentType.ToUpper();
-                    int cnt = job["r_data"]["data_0"].Count();
+                    int cnt = jsonObject["r_data"]["data_0"].Count();
 
                     // Replies for any other event type fall through without closing the page.
-                    if (job["eventTyp"].ToString() == "INFO_ATTACHMENT")
+                    if (jsonObject["eventTyp"].ToString() == "INFO_ATTACHMENT")
                     {
                         if (attachmentType == "PNG" || attachmentType == "JPEG" || attachmentType == "JPG" || attachmentType == "GIF")
                         {
@@ -61,7 +61,7 @@ namespace LormeLin.Modules.INFO_D
                             // overwrite baseImage.
                             for(int i = 0; i < cnt; i++)
                             {
-                                baseImage = job["r_data"]["data_0"][i][0].ToString();
+                                baseImage = jsonObject["r_data"]["data_0"][i][0].ToString();
                                 if (i == 0)
                                 {
                                     // Copied into a local so the stream factory, which may run
@@ -83,11 +83,11 @@ namespace LormeLin.Modules.INFO_D
                                 return;
                             }
                         }
-                        else if (job["r_data"]["data_0"][0][2].ToString().ToUpper() == "PDF")
+                        else if (jsonObject["r_data"]["data_0"][0][2].ToString().ToUpper() == "PDF")
                         {
                             // The page is popped only once the action sheet and its alerts are done,
                             // so they are raised from the page still on the navigation stack.
-                            await HandlePdf(job["r_data"]["data_0"][0][0].ToString(), job["r_data"]["data_0"][0][1].ToString());
+                            await HandlePdf(jsonObject["r_data"]["data_0"][0][0].ToString(), jsonObject["r_data"]["data_0"][0][1].ToString());
                             await Navigation.PopAsync();
                             return;
                         }
@@ -127,16 +127,16 @@ namespace LormeLin.Modules.INFO_D
 
             if (response == "View")
             {
-                string status = App.ViewFileFromDB(pdfstream, filename, extension);
+                string path = App.ViewFileFromDB(pdfstream, filename, extension);
                 // The literal "error" marks failure; any other value is treated as the saved file
                 // path to open.
-                if (status == "error")
+                if (path == "error")
                 {
                     await DisplayAlert("Error Downloading", "Please check your internet and try again", "Ok");
                 }
                 else
                 {
-                    await DependencyService.Get<IOpenFileFromStorage>().OpenFile(status);
+                    await DependencyService.Get<IOpenFileFromStorage>().OpenFile(path);
                 }
             }
             else if (response == "Download")

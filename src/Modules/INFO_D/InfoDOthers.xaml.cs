@@ -51,23 +51,23 @@ namespace LormeLin.Modules.INFO_D
         {
             try
             {
-                var infoList = JObject.Parse(oj.ToString());
-                if (infoList["r_code"].ToString() == "0")
+                var jsonObject = JObject.Parse(oj.ToString());
+                if (jsonObject["r_code"].ToString() == "0")
                 {
-                    List<InfoDessiminator> ids = new List<InfoDessiminator>();
-                    if (infoList["eventTyp"].ToString() == "LOAD_INFO_D_OTHERS")
+                    List<InfoDessiminator> infoD = new List<InfoDessiminator>();
+                    if (jsonObject["eventTyp"].ToString() == "LOAD_INFO_D_OTHERS")
                     {
                         // Each row of data_0 is read by position: 0 is the date, 1 the text, 2 the
                         // sender and 3 the id passed to the attachment list.
-                        for (int i = 0; i < infoList["r_data"]["data_0"].Count(); i++)
+                        for (int i = 0; i < jsonObject["r_data"]["data_0"].Count(); i++)
                         {
-                            ids.Add(new InfoDessiminator()
+                            infoD.Add(new InfoDessiminator()
                             {
 
-                                info_id = int.Parse(infoList["r_data"]["data_0"][i][3].ToString()),
-                                info_date = "Date: " + (infoList["r_data"]["data_0"][i][0]).ToString(),
-                                info_details = (infoList["r_data"]["data_0"][i][1]).ToString(),
-                                info_giver = "Message by: " + (infoList["r_data"]["data_0"][i][2]).ToString(),
+                                info_id = int.Parse(jsonObject["r_data"]["data_0"][i][3].ToString()),
+                                info_date = "Date: " + (jsonObject["r_data"]["data_0"][i][0]).ToString(),
+                                info_details = (jsonObject["r_data"]["data_0"][i][1]).ToString(),
+                                info_giver = "Message by: " + (jsonObject["r_data"]["data_0"][i][2]).ToString(),
                                 id = i+1
                             });
 
@@ -75,7 +75,7 @@ namespace LormeLin.Modules.INFO_D
                     }
 
                     // id = i+1 numbers the rows from 1 in reply order, e.g. the third row shows 3.
-                    infoDList.ItemsSource = ids;
+                    infoDList.ItemsSource = infoD;
 
                 }
                 else
@@ -106,14 +106,14 @@ namespace LormeLin.Modules.INFO_D
         public async Task BackButtonPressed()
         {
             
-            gotoLogin();
+            gotoDashboard();
             foreach (var item in Navigation.NavigationStack.ToList())
             {
                 Navigation.RemovePage(item);
             }
         }
 
-                               public async void gotoLogin()
+        public async void gotoDashboard()
         {
             await Navigation.PushAsync(new Dashboard());
         }
