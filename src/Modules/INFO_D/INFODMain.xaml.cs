@@ -53,15 +53,13 @@ namespace LormeLin.Modules.INFO_D
             {
                 JObject jsonObject = JObject.Parse(oj.ToString());
 
-                var r_code_data = jsonObject["r_code"];
-                string r_code = r_code_data.ToString();
+                string r_code = jsonObject["r_code"].ToString();
 
                 if (r_code == "0")
                 {
                     List<InfoDessiminator> infoD = new List<InfoDessiminator>();
 
-                    var requestType = jsonObject["eventTyp"];
-                    string req_type = requestType.ToString();
+                    string req_type = jsonObject["eventTyp"].ToString();
 
                     if (req_type == "LOAD_INFO_D")
                     {
