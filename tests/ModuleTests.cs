@@ -148,16 +148,16 @@ public class ModuleTests
         using var d = new AppDriver();
         TestAccounts.SignInAndOpenTile<SYVOLINMain>(d, Member, "stackGrid2");
         d.TapTile("stackGrid2");
-        ClickIn(d, "stackPorformaButtons", "Submit");
+        ClickIn(d, "stackProformaButtons", "Submit");
         d.Alert("Claim Type");
         d.Pick("claimPicker", "Medical Grant");
-        ClickIn(d, "stackPorformaButtons", "Submit");
+        ClickIn(d, "stackProformaButtons", "Submit");
         Assert.Equal(new[] { Member, "Havildar", "Ram Bahadur Thapa", "05-03-2026" },
             new[] { "txtRegtlNo", "txtRank", "txtName", "txtDtSubmission" }.Select(n => d.Find<Label>(n).Text));
 
         d.TapTile("stackGrid2");
         d.Pick("claimPicker", "Funeral Grant");
-        ClickIn(d, "stackPorformaButtons", "Submit");
+        ClickIn(d, "stackProformaButtons", "Submit");
         Assert.Equal(new[] { "No record found!" }, AppDriver.Texts(d.Find<StackLayout>("stackNoRecord")));
     }
 

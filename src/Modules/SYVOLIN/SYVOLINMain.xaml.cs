@@ -24,10 +24,10 @@ namespace LormeLin.Modules.SYVOLIN
 				App.ActiveMainLayoutSYVOLIN = this;
 
             stackChoice.IsVisible = stackContact.IsVisible = true;
-            stackDocuments.IsVisible = stackPorforma.IsVisible
+            stackDocuments.IsVisible = stackProforma.IsVisible
                 = stackNoRecord.IsVisible = stackBack.IsVisible = false;
 			// The url field is the pdf_id that callPDF sends to the service, not an address;
-			// claimId is what onPorformaSubmit sends as the claim type.
+			// claimId is what onProformaSubmit sends as the claim type.
 			List<Claims> listData = new List<Claims>();
 			listData.Add(new Claims { claimId = 1, claimName = "Natural Calamity Grant", url = "4", fileName = "Natural Calamity Grant.pdf" });
 			listData.Add(new Claims { claimId = 2, claimName = "Funeral Grant", url = "5", fileName = "Funeral Grant.pdf" });
@@ -47,11 +47,11 @@ namespace LormeLin.Modules.SYVOLIN
 
         }
 
-        public void OnGoBack(object sender, EventArgs w)
+        public void OnGoBack(object sender, EventArgs e)
         {
             // Returns to the start view: only the tile grid and contact details stay visible, and
             // any spinner or "no record" message is cleared.
-            stackDocuments.IsVisible = ForProgress.IsVisible = stackNoRecord.IsVisible = stackPorforma.IsVisible = stackBack.IsVisible = false;
+            stackDocuments.IsVisible = ForProgress.IsVisible = stackNoRecord.IsVisible = stackProforma.IsVisible = stackBack.IsVisible = false;
             stackChoice.IsVisible = stackContact.IsVisible = true;
         }
 
@@ -60,13 +60,13 @@ namespace LormeLin.Modules.SYVOLIN
         /// <summary>
         /// Opens the claim status view with the picker showing and any earlier report hidden.
         /// </summary>
-        public void onPorforma(object sender, EventArgs e)
+        public void onProforma(object sender, EventArgs e)
         {
-			stackPorformaButtons.IsVisible = stackPorforma.IsVisible = stackBack.IsVisible= true;
-			stackChoice .IsVisible= stackPorformaReport.IsVisible = stackContact.IsVisible = ForProgress.IsVisible =stackNoRecord.IsVisible= false;
+			stackProformaButtons.IsVisible = stackProforma.IsVisible = stackBack.IsVisible= true;
+			stackChoice .IsVisible= stackProformaReport.IsVisible = stackContact.IsVisible = ForProgress.IsVisible =stackNoRecord.IsVisible= false;
         }
 
-        public void onPorformaSubmit(object sender, EventArgs e)
+        public void onProformaSubmit(object sender, EventArgs e)
         {
             Claims claim = claimPicker.SelectedItem as Claims;
             // With nothing picked, no request is sent and the spinner stays hidden.
@@ -103,7 +103,7 @@ namespace LormeLin.Modules.SYVOLIN
         public void onDocuments(object sender, EventArgs e)
         {
             stackDocuments.IsVisible = stackBack.IsVisible = true;
-			stackChoice.IsVisible =stackPorforma.IsVisible= stackContact.IsVisible = ForProgress.IsVisible =stackNoRecord.IsVisible= false;
+			stackChoice.IsVisible =stackProforma.IsVisible= stackContact.IsVisible = ForProgress.IsVisible =stackNoRecord.IsVisible= false;
         }
 
 
@@ -160,11 +160,11 @@ namespace LormeLin.Modules.SYVOLIN
         /*********************************************   WORK ON DATA   ********************************************/
 
 
-        public void onPorforma3(object sender, EventArgs e)
+        public void onProforma3(object sender, EventArgs e)
         {
         }
 
-        public void onPorforma4(object sender, EventArgs e)
+        public void onProforma4(object sender, EventArgs e)
         {
         }
 
@@ -185,8 +185,8 @@ namespace LormeLin.Modules.SYVOLIN
 
                     if (obj["eventTyp"].ToString() == "SYVOLIN_PORFORMA")
                     {
-                        stackPorformaButtons.IsVisible = false;
-						stackPorformaReport.IsVisible = true;
+                        stackProformaButtons.IsVisible = false;
+						stackProformaReport.IsVisible = true;
 
                         txtRegtlNo.Text = App.regtno;
                         // Row 0 of data_0 holds the submission date, rank and name in columns 0, 1
@@ -228,7 +228,7 @@ namespace LormeLin.Modules.SYVOLIN
         {
             stackNoRecord.IsVisible = stackBack.IsVisible = true;
             stackChoice.IsVisible  = stackContact.IsVisible = false;
-			stackDocuments.IsVisible = stackPorforma.IsVisible  = false;
+			stackDocuments.IsVisible = stackProforma.IsVisible  = false;
         }
 
         public void hideProgress()
