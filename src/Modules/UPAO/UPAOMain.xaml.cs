@@ -27,7 +27,7 @@ namespace LormeLin.Modules.UPAO
             App.ActiveMainLayoutUPAO = this;
         }
 
-        public void OnGoBack(object sender, System.EventArgs w)
+        public void OnGoBack(object sender, System.EventArgs e)
         {
             //stackChoice back visible
             stackChoice.IsVisible = true;
@@ -78,14 +78,14 @@ namespace LormeLin.Modules.UPAO
             hideProgress();
             try
             {
-                JObject bgetResult = JObject.Parse(oj.ToString());
+                JObject result = JObject.Parse(oj.ToString());
                 // A missing "r_code", "eventTyp", "pdf" or "filename" key makes the indexer return
                 // null. ToString on it then throws and is caught below, so the failure is silent.
-                if (bgetResult["r_code"].ToString() == "0")
+                if (result["r_code"].ToString() == "0")
                 {
-                    if (bgetResult["eventTyp"].ToString() == "GETPDF")
+                    if (result["eventTyp"].ToString() == "GETPDF")
                     {                                      
-                     HandlePdf(bgetResult["pdf"].ToString(), bgetResult["filename"].ToString());                       
+                     HandlePdf(result["pdf"].ToString(), result["filename"].ToString());                       
                     }
                     else
                     {
@@ -109,8 +109,8 @@ namespace LormeLin.Modules.UPAO
             //for Pension
             double basic_pay;
             double percentageDisability;
-            double fp;
-            double sp;
+            double familyPension;
+            double servicePension;
             double disability_pension;
 
             // An empty or non-numeric field shows the page's error alert instead of a result.
@@ -126,12 +126,12 @@ namespace LormeLin.Modules.UPAO
             }
             // Worked example: basic pay 40000 and 60% disability give family pension 12000,
             // service pension 20000 and disability pension 0.30 × 40000 × 0.60 = 7200.
-            fp = 0.30 * basic_pay;
-            sp = 0.50 * basic_pay;
+            familyPension = 0.30 * basic_pay;
+            servicePension = 0.50 * basic_pay;
             disability_pension = (0.30 * basic_pay) * (percentageDisability / 100);
 
-            txtServicePension.Text = sp.ToString();
-            txtFamilyPension.Text = fp.ToString();
+            txtServicePension.Text = servicePension.ToString();
+            txtFamilyPension.Text = familyPension.ToString();
             txtDisabilityPension.Text = disability_pension.ToString();
             //Calculator Pension Stack
             stackPension.IsVisible = true;
