@@ -295,7 +295,7 @@ namespace LormeLin.Pages
                     {
                         if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                         {
-                            DependencyService.Get<ISettingsService>().openApplicationManager();
+                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
 
                         }
                     }
@@ -314,7 +314,7 @@ namespace LormeLin.Pages
                 {
                     if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                     {
-                        DependencyService.Get<ISettingsService>().openApplicationManager();
+                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
 
                     }
                 }
@@ -345,7 +345,7 @@ namespace LormeLin.Pages
         }
         public interface ISettingsService
         {
-            void openApplicationManager();
+            void openApplicatiopManager();
         }
         /// <summary>
         /// Maps the picker text to a company number from 1 to 7, in list order ("A COY" is 1, "HQ

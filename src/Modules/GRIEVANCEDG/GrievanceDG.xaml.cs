@@ -20,7 +20,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
     {
         public interface ISettingsService
         {
-            void openApplicationManager();
+            void openApplicatiopManager();
         }
         /// <summary>
         /// Next slot key for an attachment. The same key is written to attachments, fileNames and
@@ -262,7 +262,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
                         bool confirm = await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No");
                         if (confirm)
                         {
-                            DependencyService.Get<ISettingsService>().openApplicationManager();
+                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
                         }
                     }
                     var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
@@ -280,7 +280,7 @@ namespace LormeLin.Modules.GRIEVANCEDG
 
                     if (confirm)
                     {
-                        DependencyService.Get<ISettingsService>().openApplicationManager();
+                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
                     }
 
                 }

@@ -212,7 +212,7 @@ namespace LormeLin.Modules.VIGILANCE
                     {
                         if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                         {
-                            DependencyService.Get<ISettingsService>().openApplicationManager();
+                            DependencyService.Get<ISettingsService>().openApplicatiopManager();
                         }
                     }
 
@@ -232,7 +232,7 @@ namespace LormeLin.Modules.VIGILANCE
                 {
                     if (await DisplayAlert("Xamarin.Forms Sample", "Storage permission is needed for file picking Do you want to Open Application Manager", "Yes", "No"))
                     {
-                        DependencyService.Get<ISettingsService>().openApplicationManager();
+                        DependencyService.Get<ISettingsService>().openApplicatiopManager();
                     }
                 }
                 return false;
@@ -249,7 +249,7 @@ namespace LormeLin.Modules.VIGILANCE
 
         public interface ISettingsService
         {
-            void openApplicationManager();
+            void openApplicatiopManager();
         }
 
         public void hideProgress()
