@@ -153,7 +153,7 @@ namespace LormeLin.Pages
 
         /// <summary>
         /// Scores 0–5: one point each for length ≥5, length ≥12, any digit, both a lower- and
-        /// upper-case letter, and one listed symbol. Under 4 characters returns early, so "Ab1!"
+        /// upper-case letter, and one listed symbol. Under 4 characters returns early, so "Ab1"
         /// scores only 1. "Abcde1!" scores 4 (length 5, digit, mixed case, symbol); "abcde1!"
         /// scores 3 and is refused.
         /// </summary>
